@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class StartScript : MonoBehaviour {
+    void Start () {
+        Application.LoadLevel("MainMenu");
+    }
+}
