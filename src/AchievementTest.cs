@@ -96,10 +96,9 @@ public class AchievementTest : MonoBehaviour
 	
 	private void OnResetAchievements()
 	{
-		// Despite the handler name, this only shows the achievements and resets nothing.
 		if (this.achievementSystem != null)
 		{
-			this.achievementSystem.ShowAchievements();
+			this.achievementSystem.ResetAchievements();
 		}
 	}
 

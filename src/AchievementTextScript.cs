@@ -16,7 +16,7 @@ public class AchievementTextScript : MonoBehaviour {
 		{
 			string text = achievement;
 
-			LanguageDictionaryScript dictionaryBehavior = GetComponent<LanguageDictionaryScript> ();
+			LanguageDictionaryScript dictionaryBehavior = GameObject.FindGameObjectWithTag ("PlayerPrefs").GetComponent<LanguageDictionaryScript> ();
 
 			// With no key the empty or null text is used as is.
 			if (!string.IsNullOrEmpty (achievement))

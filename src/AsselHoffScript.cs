@@ -263,9 +263,9 @@ public class AsselHoffScript : MonoBehaviour
         {
             if (moveOnlyOnce)
             {
-                // The loop ends here, and SetRotation below still runs this frame while
-                // currentWayPoint equals movePath.Length.
+                // The loop ends here; SetRotation must not run past the last waypoint.
                 Destroy(gameObject);
+                return;
             }
             else
             {

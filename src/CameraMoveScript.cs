@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class CameraMoveScript : MonoBehaviour {
 	public enum SpeedMode {None, Slow, TurboReleased}
-	public enum CameraState {Initial, Locked, AutoMove, Activated, Dragged, Tutorial}
+	public enum CameraState {Initial, Locked, AutoMove, Activated, Dragged, Tutorial, Cutscene, Scrolling}
 	public Vector2 fleischOffsetMinMaxX = new Vector2(0.125f, 0.125f);
 	public Vector2 fleischOffsetMinMaxY = new Vector2(0.5f, 0.125f);	
 	public float cameraSpeed = 5;
@@ -18,7 +18,7 @@ public class CameraMoveScript : MonoBehaviour {
     public Vector2[] initialStartMovePath = null;
     public float initialStartMoveSpeed = -1f;
     readonly Color initialStartPathColor = new Color(0.5f, 0f, 0.5f, 1.0f);
-    int currentWayPoint = -1;
+    int currentWayPoint = 0;
 
     
     CameraState cameraState = CameraState.Locked;

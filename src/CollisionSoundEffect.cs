@@ -12,14 +12,13 @@ public class CollisionSoundEffect : MonoBehaviour
 	
 	void Start()
 	{
-		// Muting only happens when the source came from this object; an assigned soundFx plays
-		// from the first frame.
+		// Muted for the first 30 frames so collisions while the level settles stay silent.
 		if(soundFx == null)
 		{
 			soundFx = GetComponent<AudioSource>();
-			soundFx.mute = true;
-			soundMuteFrameCounter = SOUND_MUTE_FRAMES;
 		}
+		soundFx.mute = true;
+		soundMuteFrameCounter = SOUND_MUTE_FRAMES;
 	}
 	
 	void Update()

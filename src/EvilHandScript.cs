@@ -50,7 +50,7 @@ public class EvilHandScript : MonoBehaviour {
 	
 	void Update() {
 		// The whole state machine freezes while the camera scrolls.
-		if (cameraMoveScript != null && cameraMoveScript.GetCameraState() == CameraState.Scrolling) {
+		if (cameraMoveScript != null && cameraMoveScript.GetCameraState() == CameraMoveScript.CameraState.Scrolling) {
 			return;
 		}
 

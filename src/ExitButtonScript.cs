@@ -28,8 +28,8 @@ public class ExitButtonScript : MonoBehaviour
 	{
 		if(Application.platform == RuntimePlatform.Android)
 		{
-			// Began only arms the button. Ended or Canceled counts as a click, but only while it
-			// is armed.
+			// Began only arms the button. Ended counts as a click, but only while it is armed;
+			// Canceled resets the button.
 			for(int i=0;i<Input.touchCount;++i)
 			{
 				Touch touch = Input.GetTouch(i);
@@ -42,7 +42,7 @@ public class ExitButtonScript : MonoBehaviour
 					OnExitButtonClicked(touch.position);					
 					break;
 				case TouchPhase.Canceled:
-					OnExitButtonClicked(touch.position);					
+					ResetButton();
 					break;
 				}
 			}

@@ -56,7 +56,9 @@ public class GuiCameraScript : MonoBehaviour {
 		Normal,
 		Power,
 		Dwarf,
-		Parachute
+		Parachute,
+		Auto,
+		BULL
 	};
 
 	void Awake(){
@@ -94,7 +96,7 @@ public class GuiCameraScript : MonoBehaviour {
 			touchFx = go2.GetComponentInChildren<TouchFx>();
 		}
 
-		go2 = GameObject.FindGameObjectWithTag("TouchFx");
+		go2 = GameObject.FindGameObjectWithTag("PlayerTouchFx");
 		if(go2 != null){
 			playerTouchFx = go2.GetComponentInChildren<TouchFx>();
 		}
@@ -141,9 +143,9 @@ public class GuiCameraScript : MonoBehaviour {
 			achievementTrophyScript.Reset();
 		}
 		if(pauseScreen != null){
-			// If the pause screen sits left of x = -15 while time is nearly stopped, time scale is
-			// restored to 1. Then the screen is parked at pauseScreenPosition.
-			if(pauseScreen.localPosition.x < -15.0f && Time.timeScale < 0.1f){
+			// If the pause screen was shown (right of x = -15) while time is nearly stopped, time
+			// scale is restored to 1. Then the screen is parked at pauseScreenPosition.
+			if(pauseScreen.localPosition.x > -15.0f && Time.timeScale < 0.1f){
 				Time.timeScale = 1.0f;
 			}
 			pauseScreen.position = pauseScreenPosition;

@@ -144,17 +144,17 @@ public class LevelSuccessScript : MonoBehaviour {
 			// animates toward it.
 			finalScore = activeLevelData.Flys * CAUGHT_FLY_BONUS;
 								
-			// The first state with a non-zero bonus becomes the starting state, so each later
+			// The first state with a bonus above 0 becomes the starting state, so each later
 			// check only adds to the score.
-			if(activeLevelData.StartJumps > 0){
+			// Unused jumps times 100, e.g. 10 start jumps and 4 left give 600.
+			jumpBonus = (activeLevelData.StartJumps - activeLevelData.EndJumps) * JUMP_BONUS;
+			if(jumpBonus > 0){
 				if(showScoreState == ShowScoreState.Start){
 					showScoreState = ShowScoreState.Jumps;
 					scoreText.text = jumpBonusText;
 					scoreText.Commit();
 					HandleScoreSound();
 				}
-				// Unused jumps times 100, e.g. 10 start jumps and 4 left give 600.
-				jumpBonus = (activeLevelData.StartJumps - activeLevelData.EndJumps) * JUMP_BONUS;
 				finalScore += jumpBonus;
 			}
 			// The time budget is (flys + 1) * 20 seconds and the leftover is scaled by (flys + 1)

@@ -245,12 +245,11 @@ public class PlayerPrefsScript : MonoBehaviour
 		{
 			return true;
 		}
-		// Falls back to whether the previous season's last level is open, so season N opens once
-		// the level before its last is finished.
+		// Falls back to whether the previous season's last level is finished.
 		if(season < currentSeasonDataList.Length)
 		{
 			LevelData[] levelList = currentSeasonDataList[season-1].LevelData;
-			return levelList[levelList.Length-1].Open;
+			return levelList[levelList.Length-1].Finished;
 		}
 		return false;
 	}

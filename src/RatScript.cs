@@ -79,14 +79,6 @@ public class RatScript : MonoBehaviour {
             }
         }
 
-        // This lookup runs in the gizmo pass, so achievementSystem is filled only where
-        // OnDrawGizmos has run; otherwise achievement credit is skipped.
-        GameObject gameCenterManager = GameObject.FindGameObjectWithTag("GameCenterManager");
-        if (gameCenterManager != null)
-        {
-            achievementSystem = gameCenterManager.GetComponent<AchievementBehavior>().achievementSystem;
-        }
-
         Gizmos.color = collisionDetectionColor;
         Gizmos.DrawLine(transform.position, transform.position + direction * 0.3f);
         // Same upward slanted direction as the third obstacle ray in OnCollisionEnter.
@@ -111,6 +103,11 @@ public class RatScript : MonoBehaviour {
             alarmGlow.GetComponent<MeshRenderer>().enabled = true;
         }
         sneakingRatSound = GetComponent<AudioSource>();
+        GameObject gameCenterManager = GameObject.FindGameObjectWithTag("GameCenterManager");
+        if (gameCenterManager != null)
+        {
+            achievementSystem = gameCenterManager.GetComponent<AchievementBehavior>().achievementSystem;
+        }
 
         if (moveSpeed <= 0)
         {

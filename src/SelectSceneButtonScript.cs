@@ -513,7 +513,7 @@ internal class SelectSceneButtonScript : MonoBehaviour {
 	{
 		if (levelEnterEvent && flurryUpdater != null)
 		{
-			flurryUpdater.LogLevelEvent(FlurryEvent.LEVEL_ENTER, Application.loadedLevelName);
+			flurryUpdater.LogLevelEvent(FlurryEvent.LEVEL_ENTER, levelName);
 		}
 		
 		// loading bar
