@@ -5,6 +5,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+// Events the stand-in never raises (nothing here fails, cancels or verifies) are kept for the game's handlers.
+#pragma warning disable 0414
+
 public class AmazonItem {
 	internal readonly string sku;
 

@@ -105,7 +105,7 @@ public class tk2dAnimatedSprite : tk2dSprite {
 		int target;
 		if (current.fps > 0f) {
 			time += Time.deltaTime;
-			target = (int)System.Math.Floor(time * current.fps);
+			target = (int)System.Math.Floor(time * current.fps + 1e-4); // the epsilon absorbs float drift of summed steps
 		} else target = frame + 1;
 		int run = version;
 		while (frame < target) {
