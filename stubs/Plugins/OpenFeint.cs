@@ -20,7 +20,7 @@ public class OpenFeintFacade {
 
 	public void Init(string appName, string productKey, string productSecret, string appId, int flags) {
 		initialised = true;
-		Debug.Log("OpenFeint initialised: " + appName);
+		Debug.Log("OpenFeint initialised");
 	}
 
 	public bool isInitialized() {

@@ -39,6 +39,7 @@ namespace UnityEngine {
 		public static bool QuitRequested { get { return quitRequested; } }
 		public static RuntimePlatform Platform { set { Application.platform = value; } }
 		public static SystemLanguage Language { set { Application.systemLanguage = value; } }
+		public static int ProcessorCount { set { SystemInfo.processorCount = value; } }
 
 		public static void SetScreen(int width, int height) {
 			Screen.width = width;
@@ -69,6 +70,7 @@ namespace UnityEngine {
 			Application.platform = RuntimePlatform.Android;
 			Application.systemLanguage = SystemLanguage.English;
 			SetScreen(960, 640);
+			SystemInfo.processorCount = 2;
 			nextTouches = new Touch[0];
 			Input.touches = new Touch[0];
 			nextMouse = Input.mouse = Vector3.zero;

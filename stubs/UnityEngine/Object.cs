@@ -32,6 +32,8 @@ namespace UnityEngine {
 		}
 
 		public override bool Equals(object other) {
+			// As in the engine, an object equals itself even once destroyed (lists can remove it).
+			if (ReferenceEquals(this, other)) return true;
 			Object o = other as Object;
 			return (other == null || o != null) && this == o;
 		}

@@ -113,10 +113,10 @@ namespace UnityEngine {
 			float r = WorldRadius;
 			Vector3 m = ray.origin - c;
 			float b = Vector3.Dot(m, ray.direction), q = Vector3.Dot(m, m) - r * r;
-			if (q > 0f && b > 0f) return -1f;
+			if (q <= 0f || b > 0f) return -1f; // as in the engine, a ray starting inside a collider does not hit it
 			float disc = b * b - q;
 			if (disc < 0f) return -1f;
-			return Mathf.Max(0f, -b - Mathf.Sqrt(disc));
+			return -b - Mathf.Sqrt(disc);
 		}
 
 		internal override Bounds WorldBounds() {
@@ -144,8 +144,8 @@ namespace UnityEngine {
 				tMin = Math.Max(tMin, Math.Min(t1, t2));
 				tMax = Math.Min(tMax, Math.Max(t1, t2));
 			}
-			if (tMax < tMin || tMax < 0f) return -1f;
-			return Math.Max(0f, tMin);
+			if (tMax < tMin || tMin < 0f) return -1f; // behind the ray, or the ray starts inside
+			return tMin;
 		}
 
 		internal override Bounds WorldBounds() {

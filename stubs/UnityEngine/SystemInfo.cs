@@ -12,6 +12,7 @@ namespace UnityEngine {
 			}
 		}
 
-		public static int processorCount => Environment.ProcessorCount;
+		// A dual-core device unless the host sets another (the loading screen and bar depend on it).
+		public static int processorCount { get; internal set; } = 2;
 	}
 }

@@ -1,0 +1,215 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class AchievementTests {
+	const string Enemy1Key = "ACHIEVEMENT_HOPPINGHERBERT_ENEMY_1";
+
+	// The buttons are internal to the game: added by class name, fields set as a scene sets them.
+	static GameObject Button(string script, string name, Vector3 position, string field = null, string value = null) {
+		GameObject button = Scene.Object(name, null, null, position);
+		button.AddComponent<tk2dSprite>();
+		button.AddComponent<BoxCollider>();
+		Component c = button.AddComponent(script);
+		if (field != null) {
+			FieldInfo f = c.GetType().GetField(field);
+			f.SetValue(c, System.Enum.Parse(f.FieldType, value));
+		}
+		return button;
+	}
+
+	static AchievementSystem Achievements() {
+		return GameObject.FindGameObjectWithTag("GameCenterManager").GetComponent<AchievementBehavior>().achievementSystem;
+	}
+
+	// A message sent by name, as the engine's SendMessage delivers it to the test panel.
+	static void Send(Component target, string message) {
+		target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, null);
+	}
+
+	[Fact]
+	public void KnowYourEnemyButtonCompletesAnAchievementKeptShownAsTrophyAndReported() {
+		Scene.Reset();
+		StringWriter console = Scene.Console();
+		Host.Build(Scenes.Kept);
+		Transform trophy = null;
+		Camera camera = Scene.Build(() => {
+			GameObject gui = Scene.Object("GuiCamera", "GuiCamera", null, new Vector3(100f, 0f, -10f));
+			gui.AddComponent<Camera>();
+			AchievementTrophyScript trophyScript = Scene.Object("UI_Trophy_Splash", null, gui.transform, new Vector3(100f, -2f, 0f)).AddComponent<AchievementTrophyScript>();
+			trophyScript.moveToPosition = trophyScript.finalPosition = Vector3.zero;
+			gui.AddComponent<GuiCameraScript>().achievementTrophyScript = trophyScript;
+			trophy = trophyScript.transform;
+			Button("AchievementAddButtonScript", "Scientist", Vector3.zero, "achievementToAdd", "Scientist");
+			Button("GameCenterButtonScript", "Achievements", new Vector3(3f, 0f, 0f), "gameCenterType", "Achievement");
+			return Scene.MainCamera();
+		});
+		Host.Step();
+
+		Scene.Tap(camera, new Vector3(3f, 0f, 0f));
+		Assert.Contains("OpenFeint dashboard opened", console.ToString());
+		Scene.Tap(camera, Vector3.zero);
+		Assert.Equal("1659322,HOPPINGHERBERT_ENEMY_1,1,1", PlayerPrefs.GetString(Enemy1Key));
+		Assert.Contains("OpenFeint achievement 1659322: 100%", console.ToString());
+		Host.Step(10);
+		Assert.True(trophy.localPosition.y > -2f);
+		Scene.Tap(camera, new Vector3(3f, 0f, 0f));
+		Assert.Contains("OpenFeint achievements opened", console.ToString());
+	}
+
+	[Fact]
+	public void AchievementSystemReportsToOpenFeintOnlyAfterTheDashboardWasOpened() {
+		Scene.Reset();
+		StringWriter console = Scene.Console();
+		Host.Build(Scenes.Kept);
+		AchievementSystem system = Achievements();
+		system.AddAchievementProgressElement(Achievement.HUNGRY, 5);
+		system.UpdateAchievementsToGameCenterWithoutWaiting();
+		system.ReportScore(10);
+		Assert.DoesNotContain("OpenFeint achievement", console.ToString());
+		Assert.DoesNotContain("OpenFeint score", console.ToString());
+
+		system.ShowAchievements();
+		Assert.Contains("OpenFeint dashboard opened", console.ToString());
+		Assert.DoesNotContain("OpenFeint achievements opened", console.ToString());
+		system.UpdateAchievementsToGameCenterWithoutWaiting();
+		system.ReportScore(10);
+		Assert.Contains("OpenFeint achievement 1659072: 1%", console.ToString());
+		Assert.Contains("OpenFeint score 10 to leaderboard 1164447", console.ToString());
+	}
+
+	[Fact]
+	public void AchievementDataParsesOnlyFourFieldsWithTheExpectedMaximumAndClampsProgress() {
+		Scene.Reset();
+		AchievementData data = new AchievementData();
+		Assert.True(data.ParseMe("1659012,HOPPINGHERBERT_LONGSLIDER,48,50", 50));
+		data.AddAchievementProgress(5);
+		Assert.Equal(50, data.Quantity);
+		Assert.Equal(100f, data.GetPercentage());
+		Assert.Equal("1659012,HOPPINGHERBERT_LONGSLIDER,50,50", data.GetPlayerPrefsString());
+
+		Assert.False(new AchievementData().ParseMe("1,A,0,10", 50));
+		Assert.False(new AchievementData().ParseMe("1,A,0", 10));
+		Assert.False(new AchievementData().ParseMe("x,A,0,10", 10));
+		Assert.False(new AchievementData().ParseMe("", 10));
+		Assert.False(new AchievementData().ParseMe(null, 10));
+		Assert.Equal(100f, new AchievementData(1, "A", 1, 0).GetPercentage());
+	}
+
+	[Fact]
+	public void StoredProgressIsKeptStaleEntriesRecreatedAndCompletionAnnouncedOnce() {
+		Scene.Reset();
+		PlayerPrefs.SetString("ACHIEVEMENT_HOPPINGHERBERT_RATKILLER", "1659202,HOPPINGHERBERT_RATKILLER,9,10");
+		PlayerPrefs.SetString("ACHIEVEMENT_HOPPINGHERBERT_FOOD", "1659232,HOPPINGHERBERT_FOOD,7,99");
+		AchievementSystem system = new AchievementSystem();
+		Assert.Equal("1659232,HOPPINGHERBERT_FOOD,0,20", PlayerPrefs.GetString("ACHIEVEMENT_HOPPINGHERBERT_FOOD"));
+		Assert.Equal("1659012,HOPPINGHERBERT_LONGSLIDER,0,50", PlayerPrefs.GetString("ACHIEVEMENT_HOPPINGHERBERT_LONGSLIDER"));
+
+		int completed = 0;
+		system.SetOnAchievementCompletedAction(a => completed++);
+		system.AddAchievementProgressElement("NO_SUCH_ACHIEVEMENT");
+		system.AddAchievementProgressElement(Achievement.RATKILLER);
+		system.AddAchievementProgressElement(Achievement.RATKILLER);
+		Assert.Equal(1, completed);
+		Assert.Equal("1659202,HOPPINGHERBERT_RATKILLER,10,10", PlayerPrefs.GetString("ACHIEVEMENT_HOPPINGHERBERT_RATKILLER"));
+	}
+
+	[Fact]
+	public void GameCenterButtonsSignInFirstThenOpenTheLeaderboardOrTheMenu() {
+		Scene.Reset();
+		StringWriter console = Scene.Console();
+		Host.Register("GameCenterMenu", () => { });
+		Host.Build(Scenes.Kept);
+		GameObject iphoneOnly = null;
+		Camera camera = Scene.Build(() => {
+			Button("GameCenterButtonScript", "Leaderboard", Vector3.zero, "gameCenterType", "Leaderboard");
+			Button("GameCenterButtonScript", "Menu", new Vector3(3f, 0f, 0f), "gameCenterType", "GameCenterMenu");
+			iphoneOnly = Button("GameCenterButtonScript", "GameCenter", new Vector3(-3f, 0f, 0f), "deviceType", "IPhone");
+			return Scene.MainCamera();
+		});
+		Host.Step();
+		Assert.True(iphoneOnly == null);
+
+		Scene.Tap(camera, Vector3.zero);
+		Assert.Contains("OpenFeint dashboard opened", console.ToString());
+		Assert.DoesNotContain("OpenFeint leaderboard", console.ToString());
+		Scene.Tap(camera, Vector3.zero);
+		Assert.Contains("OpenFeint leaderboard 1164447 opened", console.ToString());
+		Scene.Tap(camera, new Vector3(3f, 0f, 0f));
+		Assert.Equal("GameCenterMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void TestPanelHandlersCallTheShopAchievementAndAnalyticsSystems() {
+		Scene.Reset();
+		StringWriter console = Scene.Console();
+		Host.Build(Scenes.Kept);
+		AchievementTest panel = Scene.Build(() => Scene.Object("AchievementTest").AddComponent<AchievementTest>());
+		Host.Step();
+
+		Send(panel, "OnLogEvent");
+		Assert.Contains("Flurry event: testevent", console.ToString());
+		Assert.Contains("Tracker action: testevent", console.ToString());
+		Send(panel, "OnBuySecondItem");
+		Assert.Contains("Billing: purchase of unlimitedjumps failed (unpaid)", console.ToString());
+		Send(panel, "OnGiftThisApp");
+		Assert.Contains("Application.OpenURL: " + ProductIdentifiers.GIFT_THIS_APP, console.ToString());
+		Send(panel, "OnForceAuthenticate");
+		Send(panel, "OnReportScore");
+		Assert.Contains("OpenFeint score 1002", console.ToString());
+		Send(panel, "OnShowLeaderboard");
+		Assert.Contains("OpenFeint leaderboard 1164447 opened", console.ToString());
+	}
+
+	[Fact]
+	public void TestPanelHandlersDoNothingWithoutTheManagers() {
+		Scene.Reset();
+		StringWriter console = Scene.Console();
+		AchievementTest panel = Scene.Build(() => Scene.Object("AchievementTest").AddComponent<AchievementTest>());
+		Host.Step();
+		foreach (string handler in new[] { "OnEndEvents", "OnLogEvent", "OnLogEventDic", "OnResetAchievements", "OnSendAchievements",
+			"OnForceAuthenticate", "OnShowLeaderboard", "OnBuyFirstItem", "OnRestoreItems", "OnGiftThisApp", "OnReportScore" })
+			Send(panel, handler);
+		Assert.Equal("", console.ToString());
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void TestPanelResetAchievementsResetsTheProgress() {
+		Scene.Reset();
+		Host.Build(Scenes.Kept);
+		AchievementTest panel = Scene.Build(() => Scene.Object("AchievementTest").AddComponent<AchievementTest>());
+		Host.Step();
+		Achievements().AddAchievementProgressElement(Achievement.ENEMY_1);
+		Assert.Equal("1659322,HOPPINGHERBERT_ENEMY_1,1,1", PlayerPrefs.GetString(Enemy1Key));
+		Send(panel, "OnResetAchievements");
+		Assert.Equal("1659322,HOPPINGHERBERT_ENEMY_1,0,1", PlayerPrefs.GetString(Enemy1Key));
+	}
+
+	[Fact]
+	public void OpenFeintPanelButtonsOpenTheDashboardAndUpdateAnAchievement() {
+		Scene.Reset();
+		StringWriter console = Scene.Console();
+		GameObject second = null;
+		Scene.Build(() => {
+			Scene.Object("OpenFeint").AddComponent<OpenFeintController>();
+			second = Scene.Object("OpenFeint2");
+			second.AddComponent<OpenFeintController>();
+			return 0;
+		});
+		Host.Step();
+		Assert.True(second == null);
+		Assert.Contains("---- INIT OpenFeint ----", console.ToString());
+		Assert.Contains("Open OpenFeint Dashboard", Host.GuiButtons);
+
+		foreach (string button in new[] { "Open OpenFeint Dashboard", "UpdateAchievement", "IsAchievementUnlocked", "GetHighScores", "GetAchievements" }) {
+			Host.PressButton(button);
+			Host.Step();
+		}
+		Assert.Contains("OpenFeint dashboard opened", console.ToString());
+		Assert.Contains("OpenFeint achievement 1598652: 33%", console.ToString());
+		Assert.Contains("OpenFeint notification: Achievement JUMPS unlocked False", console.ToString());
+		Assert.Empty(Host.errors);
+	}
+}

@@ -1,0 +1,277 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class MovingTests {
+	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	static void Set(object target, string field, object value) {
+		target.GetType().GetField(field, Fields).SetValue(target, value);
+	}
+
+	static void Near(Vector3 expected, Vector3 actual) {
+		Assert.True(expected == actual, "expected " + expected + ", got " + actual);
+	}
+
+	/// <summary>One frame with one touch at a world point seen by the main camera.</summary>
+	static void TouchAt(Vector3 world, TouchPhase phase) {
+		Vector3 p = Camera.main.WorldToScreenPoint(world);
+		Scene.Touch(p.x, p.y, phase);
+	}
+
+	/// <summary>A drag frame, then one without touches (the engine moves a body at its next physics step).</summary>
+	static void DragTo(Vector3 world) {
+		TouchAt(world, TouchPhase.Moved);
+		Host.Step();
+	}
+
+	/// <summary>The touch marker as the kept "TouchFx" object holds it.</summary>
+	static MeshRenderer TouchMarker() {
+		GameObject fx = Scene.Object("TouchFx", "TouchFx");
+		MeshRenderer marker = fx.AddComponent<MeshRenderer>();
+		fx.AddComponent("TouchFx");
+		return marker;
+	}
+
+	static GameObject Body(string name, string tag, Vector3 position) {
+		GameObject go = Scene.Object(name, tag, null, position);
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<BoxCollider>();
+		return go;
+	}
+
+	[Fact]
+	public void MovingPlatformFollowsTheDragAlongItsTrack() {
+		Scene.Reset();
+		MeshRenderer glow = null, marker = null;
+		GameObject platform = null;
+		Host.Build(() => {
+			Scene.MainCamera();
+			marker = TouchMarker();
+			platform = Body("MovingPlatform", "MovingPlatform", Vector3.zero);
+			MovingPlatformScript script = platform.AddComponent<MovingPlatformScript>();
+			script.bigWheel = Scene.Object("BigWheel", null, platform.transform).transform;
+			script.smallWheel = Scene.Object("SmallWheel", null, platform.transform).transform;
+			GameObject glowObject = Scene.Object("Glow", null, platform.transform);
+			glowObject.AddComponent<tk2dSprite>();
+			glow = glowObject.AddComponent<MeshRenderer>();
+			glowObject.AddComponent("GlowEffect");
+		});
+		Host.Step();
+
+		TouchAt(Vector3.zero, TouchPhase.Began);
+		Assert.False(glow.enabled);
+		Assert.True(marker.enabled);
+		DragTo(new Vector3(0.5f, 0.3f, 0f));
+		Near(new Vector3(0.5f, 0f, 0f), platform.transform.position);
+		DragTo(new Vector3(3f, 0f, 0f));
+		Near(new Vector3(1f, 0f, 0f), platform.transform.position);
+
+		TouchAt(new Vector3(3f, 0f, 0f), TouchPhase.Ended);
+		Assert.True(glow.enabled);
+		Assert.False(marker.enabled);
+		DragTo(new Vector3(0f, 0f, 0f));
+		Near(new Vector3(1f, 0f, 0f), platform.transform.position);
+	}
+
+	[Fact]
+	public void UpDownPlatformIsGrabbedByItsHandleOnlyAndHoldsWhatRidesIt() {
+		Scene.Reset();
+		GameObject platform = null;
+		Host.Build(() => {
+			Scene.MainCamera();
+			platform = Body("MovingPlatform", "MovingPlatform", new Vector3(0f, 1f, 0f));
+			MovingPlatformScript script = platform.AddComponent<MovingPlatformScript>();
+			script.upDownMovement = true;
+			script.bigWheel = Scene.Object("BigWheel", null, platform.transform).transform;
+			script.smallWheel = Scene.Object("SmallWheel", null, platform.transform).transform;
+		});
+		Host.Step();
+
+		TouchAt(new Vector3(0.5f, 1f, 0f), TouchPhase.Began);
+		DragTo(new Vector3(0.5f, 0f, 0f));
+		Near(new Vector3(0f, 1f, 0f), platform.transform.position);
+		TouchAt(new Vector3(0.5f, 0f, 0f), TouchPhase.Ended);
+
+		Time.timeScale = 0f;
+		TouchAt(new Vector3(0f, 1f, 0f), TouchPhase.Began);
+		DragTo(new Vector3(0f, 0f, 0f));
+		Near(new Vector3(0f, 1f, 0f), platform.transform.position);
+		TouchAt(new Vector3(0f, 0f, 0f), TouchPhase.Ended);
+
+		Time.timeScale = 1f;
+		TouchAt(new Vector3(0f, 1f, 0f), TouchPhase.Began);
+		DragTo(new Vector3(0.4f, 0.2f, 0f));
+		Near(new Vector3(0f, 0.2f, 0f), platform.transform.position);
+		DragTo(new Vector3(0f, -4f, 0f));
+		Near(new Vector3(0f, -1f, 0f), platform.transform.position);
+
+		// while grabbed, a body on it rides along, and one leaving it is pulled down a little
+		Rigidbody crate = Body("Crate", "GravBox", new Vector3(0f, -0.5f, 0f)).GetComponent<Rigidbody>();
+		crate.velocity = Vector3.up;
+		Host.Collide(crate.gameObject, platform, Contact.Stay);
+		Assert.Equal(Vector3.zero, crate.velocity);
+		Host.Collide(crate.gameObject, platform, Contact.Exit);
+		Assert.Equal(-0.002f, crate.velocity.y, 5);
+	}
+
+	[Fact]
+	public void MovableCubeFloatsWhileDraggedAndFallsWhenReleased() {
+		Scene.Reset();
+		GameObject cube = null;
+		AudioSource sound = null;
+		Host.Build(() => {
+			Scene.MainCamera();
+			cube = Body("Cube", "GravBox", Vector3.zero);
+			sound = cube.AddComponent<AudioSource>();
+			cube.AddComponent<MovableCubeScript>().dragForce = 10f;
+		});
+		GameObject floor = Body("Floor", "Floor", new Vector3(0f, -1f, 0f));
+		Host.Step();
+
+		TouchAt(Vector3.zero, TouchPhase.Began);
+		Assert.False(cube.GetComponent<Rigidbody>().useGravity);
+		DragTo(new Vector3(1f, 0.5f, 0f));
+		Assert.Equal(0.2f, cube.transform.position.x, 4);
+		Assert.Equal(0.1f, cube.transform.position.y, 4);
+		TouchAt(new Vector3(1f, 0.5f, 0f), TouchPhase.Ended);
+		Assert.True(cube.GetComponent<Rigidbody>().useGravity);
+
+		// the landing sound stays muted while the level settles, then plays for a real hit only
+		cube.GetComponent<Rigidbody>().velocity = new Vector3(0f, -1f, 0f);
+		Assert.True(sound.mute);
+		Host.Step(27);
+		Assert.False(sound.mute);
+		cube.GetComponent<Rigidbody>().velocity = new Vector3(0f, -0.005f, 0f);
+		Host.Collide(cube, floor, Contact.Enter);
+		Assert.False(sound.isPlaying);
+		cube.GetComponent<Rigidbody>().velocity = new Vector3(0f, -1f, 0f);
+		Host.Collide(cube, Body("Wall", "Untagged", Vector3.one), Contact.Enter);
+		Assert.False(sound.isPlaying);
+		Host.Collide(cube, floor, Contact.Enter);
+		Assert.True(sound.isPlaying);
+	}
+
+	[Fact]
+	public void AutoMovingPlatformTurnsAtItsEndsAndStopsUnderTheFrog() {
+		Scene.Reset();
+		GameObject platform = null;
+		Host.Build(() => {
+			Scenes.Level();
+			platform = Body("AutoPlatform", "AutoMovingPlatform", new Vector3(0f, -0.5f, 0f));
+			AutoMovingPlatformScript script = platform.AddComponent<AutoMovingPlatformScript>();
+			script.maxLeft = -0.45f;
+			script.maxRight = 0.45f;
+			script.speed = 2f;
+		});
+		GameObject frog = GameObject.Find("Body");
+		Host.Step(12);
+		Assert.Equal(0.45f, platform.transform.position.x, 4);
+		Host.Step();
+		Assert.Equal(0.41f, platform.transform.position.x, 4);
+		Host.Step(22);
+		Assert.Equal(-0.45f, platform.transform.position.x, 4);
+		Host.Step(5);
+		Assert.Equal(-0.25f, platform.transform.position.x, 4);
+
+		Host.Collide(frog, platform, Contact.Stay);
+		Host.Step(10);
+		Assert.Equal(-0.25f, platform.transform.position.x, 4);
+		Assert.True(frog.GetComponent<PlayerControlScript>().IsOnMovingPlatform());
+
+		Host.Collide(frog, platform, Contact.Exit);
+		Host.Step(5);
+		Assert.Equal(-0.05f, platform.transform.position.x, 4);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void CableSagsWhereABodyLandsFromAboveAwayFromItsEnds() {
+		Scene.Reset();
+		LineRenderer line = null;
+		GameObject cable = null;
+		Host.Build(() => {
+			cable = Scene.Object("Cable");
+			line = cable.AddComponent<LineRenderer>();
+			Component stretcher = cable.AddComponent("CableStretcher");
+			Set(stretcher, "startPoint", Scene.Object("Start", null, null, new Vector3(-1f, 0f, 0f)).transform);
+			Set(stretcher, "endPoint", Scene.Object("End", null, null, new Vector3(1f, 0f, 0f)).transform);
+		});
+		Host.Step();
+		RaycastHit hit;
+		Assert.True(Physics.Raycast(new Ray(new Vector3(0.9f, 0f, -5f), Vector3.forward), out hit));
+		Assert.Same(cable, hit.collider.gameObject);
+		Assert.False(Physics.Raycast(new Ray(new Vector3(1.1f, 0f, -5f), Vector3.forward), out hit));
+
+		GameObject frog = Body("Frog", "Player", new Vector3(0.3f, 0.1f, 0f));
+		Host.Collide(frog, cable, Contact.Enter);
+		Host.Step();
+		Near(new Vector3(0.3f, -0.04f, 0f), line.GetPosition(1));
+		Host.Step();
+		Assert.Equal(-0.035f, line.GetPosition(1).y, 4);
+		Host.Step(8);
+		Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
+
+		Host.Collide(frog, cable, Contact.Enter);
+		Host.Step();
+		Host.Collide(frog, cable, Contact.Exit);
+		Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
+		Host.Step(10); // the sag of this landing runs out
+
+		frog.transform.position = new Vector3(0.95f, 0.1f, 0f);
+		Host.Collide(frog, cable, Contact.Enter);
+		frog.transform.position = new Vector3(0.3f, -0.1f, 0f);
+		Host.Collide(frog, cable, Contact.Enter);
+		Host.Step();
+		Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
+	}
+
+	[Fact]
+	public void StraightCableSpansItsPointsAndBlocksBetweenThem() {
+		Scene.Reset();
+		LineRenderer line = null;
+		GameObject cable = null;
+		Host.Build(() => {
+			cable = Scene.Object("Cable", null, null, new Vector3(0.5f, 0f, 0f));
+			line = cable.AddComponent<LineRenderer>();
+			Component stretcher = cable.AddComponent("HorizontalCableStretcher");
+			Set(stretcher, "startPoint", Scene.Object("Start", null, null, new Vector3(0.5f, 1f, 0f)).transform);
+			Set(stretcher, "endPoint", Scene.Object("End", null, null, new Vector3(0.5f, 3f, 0f)).transform);
+			Set(stretcher, "createCollider", true);
+		});
+		Host.Step();
+
+		Assert.Equal(2, line.vertexCount);
+		Near(new Vector3(0.5f, 1f, 0f), line.GetPosition(0));
+		Near(new Vector3(0.5f, 3f, 0f), line.GetPosition(1));
+		RaycastHit hit;
+		Assert.True(Physics.Raycast(new Ray(new Vector3(0.52f, 2.9f, -5f), Vector3.forward), out hit));
+		Assert.False(Physics.Raycast(new Ray(new Vector3(0.5f, 0.9f, -5f), Vector3.forward), out hit));
+		Assert.False(Physics.Raycast(new Ray(new Vector3(0.6f, 2f, -5f), Vector3.forward), out hit));
+	}
+
+	[Fact]
+	public void CustomLineCableBuildsAStripTiledAlongItsLength() {
+		Scene.Reset();
+		GameObject cable = null;
+		Host.Build(() => {
+			Scene.MainCamera();
+			cable = Scene.Object("Cable");
+			cable.AddComponent<MeshRenderer>().material.mainTexture = new Texture2D(256, 128);
+			Component stretcher = cable.AddComponent("CustomHorizontalCableStretcher");
+			Set(stretcher, "startPoint", Scene.Object("Start", null, null, new Vector3(-1f, 0f, 0f)).transform);
+			Set(stretcher, "endPoint", Scene.Object("End", null, null, new Vector3(2f, 0f, 0f)).transform);
+		});
+		Host.Step();
+
+		Mesh mesh = cable.GetComponent<MeshFilter>().mesh;
+		Assert.Equal(4, mesh.vertices.Length);
+		Assert.Contains(mesh.vertices, v => v == new Vector3(-1f, 0.1f, 0f));
+		Assert.Contains(mesh.vertices, v => v == new Vector3(-1f, -0.1f, 0f));
+		Assert.Contains(mesh.vertices, v => v == new Vector3(2f, 0.1f, 0f));
+		Assert.Contains(mesh.vertices, v => v == new Vector3(2f, -0.1f, 0f));
+		Assert.Equal(6, mesh.triangles.Length);
+		// 960 / 256 = 3 in ints, divided by 2 * 1.5, times the length 3
+		Assert.Equal(new Vector2(3f, 1f), cable.GetComponent<MeshRenderer>().material.mainTextureScale);
+	}
+}
