@@ -68,6 +68,11 @@ public static class Scenes {
 	public static void MainMenu() {
 		CameraObject("Main Camera", "MainCamera", Vector3.zero).gameObject.AddComponent<CameraMoveMenuScript>().maxX = 4f;
 		Button("Season_1_Trigger", null, new Vector3(0f, 0f, 0f), "SeasonSelection", "Season_1_Level_Selection");
+		SeasonTitle();
+	}
+
+	/// <summary>The menu's caption of the season in view, above the season buttons.</summary>
+	public static void SeasonTitle() {
 		GameObject title = Object("SeasonTitle", null, null, new Vector3(0f, 0.8f, -1f));
 		title.AddComponent<MeshRenderer>();
 		title.AddComponent<tk2dTextMesh>();
@@ -150,7 +155,7 @@ public static class Scenes {
 	}
 
 	/// <summary>A jump button with the pips JumpButtonScript shows: InfiniteRing, JumpFG1..8, JumpBG1..8.</summary>
-	static void JumpButton(GameObject gui, string name, GuiCameraScript.JumpType type) {
+	public static GameObject JumpButton(GameObject gui, string name, GuiCameraScript.JumpType type) {
 		GameObject button = Object(name, null, gui.transform, gui.transform.position + new Vector3(0f, 0.86f, 10f));
 		button.AddComponent<tk2dSprite>();
 		button.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 1f);
@@ -163,21 +168,30 @@ public static class Scenes {
 			SpriteChild("JumpFG" + i, button.transform);
 			SpriteChild("JumpBG" + i, button.transform);
 		}
-	}
-
-	/// <summary>A menu button (SelectSceneButtonScript is internal to the game: its fields are set as
-	/// the engine's serializer sets them).</summary>
-	static GameObject Button(string name, Transform parent, Vector3 position, string type, string toScene) {
-		GameObject button = Object(name, null, parent, position);
-		button.AddComponent<tk2dSprite>();
-		button.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.2f);
-		Component script = button.AddComponent("SelectSceneButtonScript");
-		Set(script, "buttonType", type);
-		Set(script, "toScene", toScene);
 		return button;
 	}
 
-	static Camera CameraObject(string name, string tag, Vector3 position) {
+	/// <summary>The collider size of the menus' buttons.</summary>
+	public static readonly Vector3 MenuButtonSize = new Vector3(0.5f, 0.5f, 0.2f);
+
+	/// <summary>A menu button (SelectSceneButtonScript is internal to the game: its fields are set as
+	/// the engine's serializer sets them).</summary>
+	public static GameObject Button(string name, Transform parent, Vector3 position, string type, string toScene) {
+		return Button(name, parent, position, MenuButtonSize, "SelectSceneButtonScript", "buttonType", type, "toScene", toScene);
+	}
+
+	/// <summary>A button as the scenes hold them: a sprite, a box collider of the given size (Vector3.one is
+	/// the collider's own) and its script, added by class name with its fields set (see Add).</summary>
+	public static GameObject Button(string name, Transform parent, Vector3 position, Vector3 size, string script, params object[] fieldsAndValues) {
+		GameObject button = Object(name, null, parent, position);
+		button.AddComponent<tk2dSprite>();
+		button.AddComponent<BoxCollider>().size = size;
+		Add(button, script, fieldsAndValues);
+		return button;
+	}
+
+	/// <summary>A camera 10 units nearer than the position (z - 10), its orthographic view 1 unit from centre to top.</summary>
+	public static Camera CameraObject(string name, string tag, Vector3 position) {
 		Camera camera = Object(name, tag, null, position + new Vector3(0f, 0f, -10f)).AddComponent<Camera>();
 		camera.orthographicSize = 1f;
 		return camera;
@@ -189,12 +203,23 @@ public static class Scenes {
 		return go.AddComponent<MeshRenderer>();
 	}
 
-	static void Set(Component target, string field, object value) {
+	/// <summary>Adds a script by class name (most of the game's classes are internal) and sets its fields,
+	/// given as name, value pairs, as the engine's serializer does from a scene.</summary>
+	public static Component Add(GameObject go, string script, params object[] fieldsAndValues) {
+		Component c = go.AddComponent(script);
+		for (int i = 0; i < fieldsAndValues.Length; i += 2) Set(c, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
+		return c;
+	}
+
+	/// <summary>Sets a field, public or not, as the engine's serializer does; a string for an enum field
+	/// names its member.</summary>
+	public static void Set(object target, string field, object value) {
 		FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		f.SetValue(target, value is string && f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)value) : value);
 	}
 
-	static GameObject Object(string name, string tag = null, Transform parent = null, Vector3 position = default(Vector3)) {
+	/// <summary>A new object, named, tagged (when a tag is given), under the parent (when given) and at the world position.</summary>
+	public static GameObject Object(string name, string tag = null, Transform parent = null, Vector3 position = default(Vector3)) {
 		GameObject go = new GameObject(name);
 		if (tag != null) go.tag = tag;
 		if (parent != null) go.transform.parent = parent;

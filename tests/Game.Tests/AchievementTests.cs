@@ -4,24 +4,7 @@ using UnityEngine;
 using Xunit;
 
 public class AchievementTests {
-	const string Enemy1Key = "ACHIEVEMENT_HOPPINGHERBERT_ENEMY_1";
-
-	// The buttons are internal to the game: added by class name, fields set as a scene sets them.
-	static GameObject Button(string script, string name, Vector3 position, string field = null, string value = null) {
-		GameObject button = Scene.Object(name, null, null, position);
-		button.AddComponent<tk2dSprite>();
-		button.AddComponent<BoxCollider>();
-		Component c = button.AddComponent(script);
-		if (field != null) {
-			FieldInfo f = c.GetType().GetField(field);
-			f.SetValue(c, System.Enum.Parse(f.FieldType, value));
-		}
-		return button;
-	}
-
-	static AchievementSystem Achievements() {
-		return GameObject.FindGameObjectWithTag("GameCenterManager").GetComponent<AchievementBehavior>().achievementSystem;
-	}
+	static readonly string Enemy1Key = Scene.AchievementKey(Achievement.ENEMY_1);
 
 	// A message sent by name, as the engine's SendMessage delivers it to the test panel.
 	static void Send(Component target, string message) {
@@ -35,14 +18,14 @@ public class AchievementTests {
 		Host.Build(Scenes.Kept);
 		Transform trophy = null;
 		Camera camera = Scene.Build(() => {
-			GameObject gui = Scene.Object("GuiCamera", "GuiCamera", null, new Vector3(100f, 0f, -10f));
+			GameObject gui = Scenes.Object("GuiCamera", "GuiCamera", null, new Vector3(100f, 0f, -10f));
 			gui.AddComponent<Camera>();
-			AchievementTrophyScript trophyScript = Scene.Object("UI_Trophy_Splash", null, gui.transform, new Vector3(100f, -2f, 0f)).AddComponent<AchievementTrophyScript>();
+			AchievementTrophyScript trophyScript = Scenes.Object("UI_Trophy_Splash", null, gui.transform, new Vector3(100f, -2f, 0f)).AddComponent<AchievementTrophyScript>();
 			trophyScript.moveToPosition = trophyScript.finalPosition = Vector3.zero;
 			gui.AddComponent<GuiCameraScript>().achievementTrophyScript = trophyScript;
 			trophy = trophyScript.transform;
-			Button("AchievementAddButtonScript", "Scientist", Vector3.zero, "achievementToAdd", "Scientist");
-			Button("GameCenterButtonScript", "Achievements", new Vector3(3f, 0f, 0f), "gameCenterType", "Achievement");
+			Scenes.Button("Scientist", null, Vector3.zero, Vector3.one, "AchievementAddButtonScript", "achievementToAdd", "Scientist");
+			Scenes.Button("Achievements", null, new Vector3(3f, 0f, 0f), Vector3.one, "GameCenterButtonScript", "gameCenterType", "Achievement");
 			return Scene.MainCamera();
 		});
 		Host.Step();
@@ -50,7 +33,7 @@ public class AchievementTests {
 		Scene.Tap(camera, new Vector3(3f, 0f, 0f));
 		Assert.Contains("OpenFeint dashboard opened", console.ToString());
 		Scene.Tap(camera, Vector3.zero);
-		Assert.Equal("1659322,HOPPINGHERBERT_ENEMY_1,1,1", PlayerPrefs.GetString(Enemy1Key));
+		Assert.Equal("1659322," + Achievement.ENEMY_1 + ",1,1", PlayerPrefs.GetString(Enemy1Key));
 		Assert.Contains("OpenFeint achievement 1659322: 100%", console.ToString());
 		Host.Step(10);
 		Assert.True(trophy.localPosition.y > -2f);
@@ -63,7 +46,7 @@ public class AchievementTests {
 		Scene.Reset();
 		StringWriter console = Scene.Console();
 		Host.Build(Scenes.Kept);
-		AchievementSystem system = Achievements();
+		AchievementSystem system = Scene.Achievements();
 		system.AddAchievementProgressElement(Achievement.HUNGRY, 5);
 		system.UpdateAchievementsToGameCenterWithoutWaiting();
 		system.ReportScore(10);
@@ -83,11 +66,11 @@ public class AchievementTests {
 	public void AchievementDataParsesOnlyFourFieldsWithTheExpectedMaximumAndClampsProgress() {
 		Scene.Reset();
 		AchievementData data = new AchievementData();
-		Assert.True(data.ParseMe("1659012,HOPPINGHERBERT_LONGSLIDER,48,50", 50));
+		Assert.True(data.ParseMe("1659012," + Achievement.LONGSLIDER + ",48,50", 50));
 		data.AddAchievementProgress(5);
 		Assert.Equal(50, data.Quantity);
 		Assert.Equal(100f, data.GetPercentage());
-		Assert.Equal("1659012,HOPPINGHERBERT_LONGSLIDER,50,50", data.GetPlayerPrefsString());
+		Assert.Equal("1659012," + Achievement.LONGSLIDER + ",50,50", data.GetPlayerPrefsString());
 
 		Assert.False(new AchievementData().ParseMe("1,A,0,10", 50));
 		Assert.False(new AchievementData().ParseMe("1,A,0", 10));
@@ -100,11 +83,11 @@ public class AchievementTests {
 	[Fact]
 	public void StoredProgressIsKeptStaleEntriesRecreatedAndCompletionAnnouncedOnce() {
 		Scene.Reset();
-		PlayerPrefs.SetString("ACHIEVEMENT_HOPPINGHERBERT_RATKILLER", "1659202,HOPPINGHERBERT_RATKILLER,9,10");
-		PlayerPrefs.SetString("ACHIEVEMENT_HOPPINGHERBERT_FOOD", "1659232,HOPPINGHERBERT_FOOD,7,99");
+		PlayerPrefs.SetString(Scene.AchievementKey(Achievement.RATKILLER), "1659202," + Achievement.RATKILLER + ",9,10");
+		PlayerPrefs.SetString(Scene.AchievementKey(Achievement.FOOD), "1659232," + Achievement.FOOD + ",7,99");
 		AchievementSystem system = new AchievementSystem();
-		Assert.Equal("1659232,HOPPINGHERBERT_FOOD,0,20", PlayerPrefs.GetString("ACHIEVEMENT_HOPPINGHERBERT_FOOD"));
-		Assert.Equal("1659012,HOPPINGHERBERT_LONGSLIDER,0,50", PlayerPrefs.GetString("ACHIEVEMENT_HOPPINGHERBERT_LONGSLIDER"));
+		Assert.Equal("1659232," + Achievement.FOOD + ",0,20", PlayerPrefs.GetString(Scene.AchievementKey(Achievement.FOOD)));
+		Assert.Equal("1659012," + Achievement.LONGSLIDER + ",0,50", PlayerPrefs.GetString(Scene.AchievementKey(Achievement.LONGSLIDER)));
 
 		int completed = 0;
 		system.SetOnAchievementCompletedAction(a => completed++);
@@ -112,7 +95,7 @@ public class AchievementTests {
 		system.AddAchievementProgressElement(Achievement.RATKILLER);
 		system.AddAchievementProgressElement(Achievement.RATKILLER);
 		Assert.Equal(1, completed);
-		Assert.Equal("1659202,HOPPINGHERBERT_RATKILLER,10,10", PlayerPrefs.GetString("ACHIEVEMENT_HOPPINGHERBERT_RATKILLER"));
+		Assert.Equal("1659202," + Achievement.RATKILLER + ",10,10", PlayerPrefs.GetString(Scene.AchievementKey(Achievement.RATKILLER)));
 	}
 
 	[Fact]
@@ -123,9 +106,9 @@ public class AchievementTests {
 		Host.Build(Scenes.Kept);
 		GameObject iphoneOnly = null;
 		Camera camera = Scene.Build(() => {
-			Button("GameCenterButtonScript", "Leaderboard", Vector3.zero, "gameCenterType", "Leaderboard");
-			Button("GameCenterButtonScript", "Menu", new Vector3(3f, 0f, 0f), "gameCenterType", "GameCenterMenu");
-			iphoneOnly = Button("GameCenterButtonScript", "GameCenter", new Vector3(-3f, 0f, 0f), "deviceType", "IPhone");
+			Scenes.Button("Leaderboard", null, Vector3.zero, Vector3.one, "GameCenterButtonScript", "gameCenterType", "Leaderboard");
+			Scenes.Button("Menu", null, new Vector3(3f, 0f, 0f), Vector3.one, "GameCenterButtonScript", "gameCenterType", "GameCenterMenu");
+			iphoneOnly = Scenes.Button("GameCenter", null, new Vector3(-3f, 0f, 0f), Vector3.one, "GameCenterButtonScript", "deviceType", "IPhone");
 			return Scene.MainCamera();
 		});
 		Host.Step();
@@ -145,7 +128,7 @@ public class AchievementTests {
 		Scene.Reset();
 		StringWriter console = Scene.Console();
 		Host.Build(Scenes.Kept);
-		AchievementTest panel = Scene.Build(() => Scene.Object("AchievementTest").AddComponent<AchievementTest>());
+		AchievementTest panel = Scene.Build(() => Scenes.Object("AchievementTest").AddComponent<AchievementTest>());
 		Host.Step();
 
 		Send(panel, "OnLogEvent");
@@ -166,7 +149,7 @@ public class AchievementTests {
 	public void TestPanelHandlersDoNothingWithoutTheManagers() {
 		Scene.Reset();
 		StringWriter console = Scene.Console();
-		AchievementTest panel = Scene.Build(() => Scene.Object("AchievementTest").AddComponent<AchievementTest>());
+		AchievementTest panel = Scene.Build(() => Scenes.Object("AchievementTest").AddComponent<AchievementTest>());
 		Host.Step();
 		foreach (string handler in new[] { "OnEndEvents", "OnLogEvent", "OnLogEventDic", "OnResetAchievements", "OnSendAchievements",
 			"OnForceAuthenticate", "OnShowLeaderboard", "OnBuyFirstItem", "OnRestoreItems", "OnGiftThisApp", "OnReportScore" })
@@ -179,12 +162,12 @@ public class AchievementTests {
 	public void TestPanelResetAchievementsResetsTheProgress() {
 		Scene.Reset();
 		Host.Build(Scenes.Kept);
-		AchievementTest panel = Scene.Build(() => Scene.Object("AchievementTest").AddComponent<AchievementTest>());
+		AchievementTest panel = Scene.Build(() => Scenes.Object("AchievementTest").AddComponent<AchievementTest>());
 		Host.Step();
-		Achievements().AddAchievementProgressElement(Achievement.ENEMY_1);
-		Assert.Equal("1659322,HOPPINGHERBERT_ENEMY_1,1,1", PlayerPrefs.GetString(Enemy1Key));
+		Scene.Achievements().AddAchievementProgressElement(Achievement.ENEMY_1);
+		Assert.Equal("1659322," + Achievement.ENEMY_1 + ",1,1", PlayerPrefs.GetString(Enemy1Key));
 		Send(panel, "OnResetAchievements");
-		Assert.Equal("1659322,HOPPINGHERBERT_ENEMY_1,0,1", PlayerPrefs.GetString(Enemy1Key));
+		Assert.Equal("1659322," + Achievement.ENEMY_1 + ",0,1", PlayerPrefs.GetString(Enemy1Key));
 	}
 
 	[Fact]
@@ -193,8 +176,8 @@ public class AchievementTests {
 		StringWriter console = Scene.Console();
 		GameObject second = null;
 		Scene.Build(() => {
-			Scene.Object("OpenFeint").AddComponent<OpenFeintController>();
-			second = Scene.Object("OpenFeint2");
+			Scenes.Object("OpenFeint").AddComponent<OpenFeintController>();
+			second = Scenes.Object("OpenFeint2");
 			second.AddComponent<OpenFeintController>();
 			return 0;
 		});

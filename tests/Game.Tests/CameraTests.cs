@@ -8,11 +8,11 @@ public class CameraTests {
 
 	/// <summary>The level with an intro path for the main camera (speed 5).</summary>
 	static GameObject Level(int frames, params Vector2[] path) {
-		return Frog.Level(3, (gui, attributes) => {
+		return Scene.Level((gui, attributes) => {
 			CameraMoveScript camera = GameObject.Find("Main Camera").GetComponent<CameraMoveScript>();
 			camera.initialStartMovePath = path;
 			camera.initialStartMoveSpeed = 5f;
-		}, true, frames);
+		}, frames);
 	}
 
 	static void Near(float x, float y, float tolerance = 0.02f) {
@@ -53,8 +53,8 @@ public class CameraTests {
 	public void DraggingEmptySpaceMovesTheCameraAndADoubleTapCentresItOnTheFrog() {
 		Scene.Reset();
 		GameObject banner = null;
-		Frog.Level(3, (gui, attributes) => {
-			banner = Scene.Object("MoveBanner");
+		Scene.Level((gui, attributes) => {
+			banner = Scenes.Object("MoveBanner");
 			CameraTutorialScript tutorial = banner.AddComponent<CameraTutorialScript>();
 			tutorial.camTutorialType = CameraTutorialScript.CameraTutorialType.Move;
 			tutorial.removeBanner = banner.transform;
@@ -75,7 +75,7 @@ public class CameraTests {
 	[Fact]
 	public void APinchZoomsOutUpToTheLevelSizeAndLiftingAFingerResetsIt() {
 		Scene.Reset();
-		Frog.Level();
+		Scene.Level();
 		Touches(Host.Touch(300f, 320f, TouchPhase.Began, 0), Host.Touch(660f, 320f, TouchPhase.Began, 1));
 		Touches(Host.Touch(325f, 320f, TouchPhase.Moved, 0), Host.Touch(635f, 320f, TouchPhase.Moved, 1));
 		Assert.Equal(1f + 50f / ((float)Math.Sqrt(960 * 960 + 640 * 640) / 4f), Camera.main.orthographicSize, 3); // 50 px of a quarter diagonal
@@ -91,7 +91,7 @@ public class CameraTests {
 	[Fact]
 	public void TheCameraFollowsTheFrogInFlightWithinTheLevelBounds() {
 		Scene.Reset();
-		GameObject body = Frog.Level();
+		GameObject body = Scene.Level();
 		Frog.Drag(body, 0f, -160f);
 		body.transform.position = new Vector3(1f, 3f, 0f);
 		Host.Step();
@@ -106,8 +106,8 @@ public class CameraTests {
 	public void LandingOnACameraColliderTurnsTheFrogAndShiftsTheView() {
 		Scene.Reset();
 		GameObject platform = null;
-		GameObject body = Frog.Level(3, (gui, attributes) => {
-			platform = Scene.Object("Platform", "Platform", null, new Vector3(0f, -0.3f, 0f));
+		GameObject body = Scene.Level((gui, attributes) => {
+			platform = Scenes.Object("Platform", "Platform", null, new Vector3(0f, -0.3f, 0f));
 			platform.AddComponent<BoxCollider>();
 			CameraMoveOnColliderScriptNew script = platform.AddComponent<CameraMoveOnColliderScriptNew>();
 			script.changeLookDirection = CameraMoveOnColliderScriptNew.ChangeLookDirection.Right;

@@ -1,56 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
-
-/// <summary>Season 1's first level (Scenes.Level: frog "Body" at the origin, camera on it) with a
-/// test's own objects, loaded after the kept managers; used by the death, enemy and launcher tests.</summary>
-static class Levels {
-	public const string Name = "Season_1_Level_1";
-
-	/// <summary>Builds the kept managers, loads the level with the extras and runs one frame; returns the frog.</summary>
-	public static GameObject Load(Action extras) {
-		Host.Build(Scenes.Kept);
-		Host.Register(Name, () => {
-			Scenes.Level();
-			if (extras != null) extras();
-		});
-		Host.Load(Name);
-		Host.Step();
-		return GameObject.Find("Body");
-	}
-
-	/// <summary>An object with a box collider (a trigger when asked) and an optional script.</summary>
-	public static GameObject Box(string name, string tag, Vector3 position, bool trigger, Transform parent = null) {
-		GameObject go = Scene.Object(name, tag, parent, position);
-		go.AddComponent<BoxCollider>().isTrigger = trigger;
-		return go;
-	}
-
-	/// <summary>The progress of an achievement as saved in PlayerPrefs ("id,name,quantity,max").</summary>
-	public static int Achieved(string achievement) {
-		string saved = PlayerPrefs.GetString("ACHIEVEMENT_" + achievement);
-		return string.IsNullOrEmpty(saved) ? 0 : int.Parse(saved.Split(',')[2]);
-	}
-
-	/// <summary>Adds a script by name (for the game's internal classes) and sets its fields, given as name, value pairs,
-	/// as the engine's serializer does.</summary>
-	public static Component Add(GameObject go, string script, params object[] fields) {
-		Component c = go.AddComponent(script);
-		for (int i = 0; i < fields.Length; i += 2)
-			c.GetType().GetField((string)fields[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(c, fields[i + 1]);
-		return c;
-	}
-
-	public static void Near(Vector3 expected, Vector3 actual) {
-		Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
-	}
-
-	public static Vector3 Velocity(GameObject go) {
-		return go.GetComponent<Rigidbody>().velocity;
-	}
-}
 
 public class DeathTests {
 	/// <summary>Clips with an event on their first frame, so every Play is written to the log.</summary>
@@ -62,20 +13,20 @@ public class DeathTests {
 	}
 
 	static GameObject Hand(Vector3 position) {
-		GameObject hand = Scene.Object("Evil_Hand", "SpecialObject", null, position);
+		GameObject hand = Scenes.Object("Evil_Hand", "SpecialObject", null, position);
 		hand.AddComponent<Rigidbody>().isKinematic = true;
 		hand.AddComponent<BoxCollider>();
 		EvilHandScript script = hand.AddComponent<EvilHandScript>();
 		script.deathFrames = 20;
-		script.electricFlash1 = Scene.Object("Flash1", null, hand.transform).AddComponent<tk2dAnimatedSprite>();
-		script.electricFlash2 = Scene.Object("Flash2", null, hand.transform).AddComponent<tk2dAnimatedSprite>();
-		script.electricFlash3 = Scene.Object("Flash3", null, hand.transform).AddComponent<tk2dAnimatedSprite>();
-		script.electricFlash4 = Scene.Object("Flash4", null, hand.transform).AddComponent<tk2dAnimatedSprite>();
+		script.electricFlash1 = Scenes.Object("Flash1", null, hand.transform).AddComponent<tk2dAnimatedSprite>();
+		script.electricFlash2 = Scenes.Object("Flash2", null, hand.transform).AddComponent<tk2dAnimatedSprite>();
+		script.electricFlash3 = Scenes.Object("Flash3", null, hand.transform).AddComponent<tk2dAnimatedSprite>();
+		script.electricFlash4 = Scenes.Object("Flash4", null, hand.transform).AddComponent<tk2dAnimatedSprite>();
 		return hand;
 	}
 
 	static ElectricFlashScript Flash(string name, Vector3 position, int on, int off) {
-		GameObject go = Levels.Box(name, "Trap", position, true);
+		GameObject go = Scene.Box(name, "Trap", position, true);
 		go.AddComponent<tk2dAnimatedSprite>();
 		ElectricFlashScript flash = go.AddComponent<ElectricFlashScript>();
 		flash.intervalFramesOn = on;
@@ -87,22 +38,22 @@ public class DeathTests {
 	public void SpikesKillTheFrogAndTheLevelRestarts() {
 		Scene.Reset();
 		var console = Scene.Console();
-		GameObject frog = Levels.Load(() =>
-			Levels.Box("Spikes", "Trap", new Vector3(0f, -0.3f, 0f), true).AddComponent<DeathTriggerScript>().deathType = DeathTypes.Spike);
+		GameObject frog = Scene.Level((gui, attributes) =>
+			Scene.Box("Spikes", "Trap", new Vector3(0f, -0.3f, 0f), true).AddComponent<DeathTriggerScript>().deathType = DeathTypes.Spike, frames: 1);
 		GameObject spikes = GameObject.Find("Spikes");
 
 		Host.Trigger(frog, spikes, Contact.Enter);
 		Assert.Equal("DeadPlayer", frog.tag);
-		Assert.True(Levels.Velocity(frog).y > 0f); // the dead frog hops up and falls through
-		Assert.Equal(1, Levels.Achieved(Achievement.PEFORATED));
+		Assert.True(Scene.Velocity(frog).y > 0f); // the dead frog hops up and falls through
+		Assert.Equal(1, Scene.Achieved(Achievement.PEFORATED));
 		Assert.Contains("LevelLost", console.ToString());
-		Assert.Contains(Levels.Name, console.ToString());
+		Assert.Contains(Scenes.Season1[0], console.ToString());
 
 		Host.Step(60);
 		Assert.False(frog == null); // still dying
 		Host.Step();
 		Assert.True(frog == null);
-		Assert.Equal(Levels.Name, Application.loadedLevelName);
+		Assert.Equal(Scenes.Season1[0], Application.loadedLevelName);
 		Assert.Equal("Player", GameObject.Find("Body").tag);
 		Assert.Empty(Host.errors);
 	}
@@ -110,14 +61,14 @@ public class DeathTests {
 	[Fact]
 	public void DeathTriggersSpareAStretchingFrogAndHolesSpareRats() {
 		Scene.Reset();
-		GameObject frog = Levels.Load(() => {
-			Levels.Box("Hole", "Trap", new Vector3(0f, -0.5f, 0f), true).AddComponent<DeathTriggerScript>();
-			Levels.Box("Spikes", "Trap", new Vector3(1f, -0.5f, 0f), true).AddComponent<DeathTriggerScript>().deathType = DeathTypes.Spike;
-			GameObject rat = Levels.Box("Enemy_Rat", "Enemy", new Vector3(1f, -0.5f, 0f), false);
+		GameObject frog = Scene.Level((gui, attributes) => {
+			Scene.Box("Hole", "Trap", new Vector3(0f, -0.5f, 0f), true).AddComponent<DeathTriggerScript>();
+			Scene.Box("Spikes", "Trap", new Vector3(1f, -0.5f, 0f), true).AddComponent<DeathTriggerScript>().deathType = DeathTypes.Spike;
+			GameObject rat = Scene.Box("Enemy_Rat", "Enemy", new Vector3(1f, -0.5f, 0f), false);
 			rat.AddComponent<Rigidbody>();
 			rat.AddComponent<tk2dAnimatedSprite>();
 			rat.AddComponent<RatScript>();
-		});
+		}, frames: 1);
 		GameObject hole = GameObject.Find("Hole"), spikes = GameObject.Find("Spikes"), rat = GameObject.Find("Enemy_Rat");
 
 		frog.GetComponent<Collider>().isTrigger = true; // a frog aiming or taking off
@@ -126,7 +77,7 @@ public class DeathTests {
 		hole.GetComponent<DeathTriggerScript>().canKillStretchingPlayer = true;
 		Host.Trigger(frog, hole, Contact.Stay);
 		Assert.Equal("DeadPlayer", frog.tag);
-		Assert.Equal(1, Levels.Achieved(Achievement.DOWNWARDS));
+		Assert.Equal(1, Scene.Achieved(Achievement.DOWNWARDS));
 
 		Host.Trigger(rat, hole, Contact.Enter);
 		Assert.Equal("Enemy", rat.tag);
@@ -138,18 +89,18 @@ public class DeathTests {
 	public void AnimatedTrapFiresOnceForWhateverEntersFirst() {
 		Scene.Reset();
 		var log = new List<string>();
-		GameObject frog = Levels.Load(() => {
+		GameObject frog = Scene.Level((gui, attributes) => {
 			foreach (string name in new[] { "Trap_A", "Trap_B" }) {
-				GameObject trap = Levels.Box(name, "Trap", new Vector3(0f, -0.5f, 0f), true);
+				GameObject trap = Scene.Box(name, "Trap", new Vector3(0f, -0.5f, 0f), true);
 				Sprite(trap, log, "TrapSnap");
 				trap.AddComponent<AudioSource>();
 				AnimatedTrapScript script = trap.AddComponent<AnimatedTrapScript>();
 				script.animationName = "TrapSnap";
 				script.deathType = DeathTypes.Spike;
 			}
-			GameObject box = Levels.Box("Crate", "GravBox", new Vector3(0f, 1f, 0f), false);
+			GameObject box = Scene.Box("Crate", "GravBox", new Vector3(0f, 1f, 0f), false);
 			box.AddComponent<Rigidbody>();
-		});
+		}, frames: 1);
 		GameObject a = GameObject.Find("Trap_A"), b = GameObject.Find("Trap_B");
 
 		Host.Trigger(GameObject.Find("Crate"), a, Contact.Enter);
@@ -168,17 +119,17 @@ public class DeathTests {
 	public void AcidDropCyclesToppingDroppingOffAsItsAnimationsEnd() {
 		Scene.Reset();
 		var log = new List<string>();
-		GameObject frog = Levels.Load(() => {
-			GameObject source = Scene.Object("Acid_Source", null, null, new Vector3(1f, 1f, 0f));
+		GameObject frog = Scene.Level((gui, attributes) => {
+			GameObject source = Scenes.Object("Acid_Source", null, null, new Vector3(1f, 1f, 0f));
 			Sprite(source, log, "Slime_Topping", "Slime_Reg");
-			GameObject drop = Scene.Object("Acid_Drop", null, source.transform, new Vector3(1f, 0.9f, 0f));
+			GameObject drop = Scenes.Object("Acid_Drop", null, source.transform, new Vector3(1f, 0.9f, 0f));
 			Sprite(drop, log, "Slime_Dropping", "Slime_Off");
 			drop.AddComponent<Rigidbody>().useGravity = false;
 			drop.AddComponent<SphereCollider>().isTrigger = true;
 			AcidDroppingScript acid = drop.AddComponent<AcidDroppingScript>();
 			acid.idleSecondsMin = acid.idleSecondsMax = 0.1f;
-			Levels.Box("Floor", "Floor", new Vector3(1f, -0.5f, 0f), false);
-		});
+			Scene.Box("Floor", "Floor", new Vector3(1f, -0.5f, 0f), false);
+		}, frames: 1);
 		GameObject drop = GameObject.Find("Acid_Drop");
 		Rigidbody body = drop.GetComponent<Rigidbody>();
 
@@ -203,16 +154,16 @@ public class DeathTests {
 
 		Host.Trigger(drop, frog, Contact.Enter);
 		Assert.Equal("DeadPlayer", frog.tag);
-		Assert.Equal(1, Levels.Achieved(Achievement.POISON));
+		Assert.Equal(1, Scene.Achieved(Achievement.POISON));
 	}
 
 	[Fact]
 	public void ElectricFlashKillsOnlyWhileOnAndKillsTheEvilHand() {
 		Scene.Reset();
-		GameObject frog = Levels.Load(() => {
+		GameObject frog = Scene.Level((gui, attributes) => {
 			Flash("Electric_Flash", new Vector3(0f, -0.5f, 0f), 5, 5);
 			Hand(new Vector3(1f, 2f, 0f));
-		});
+		}, frames: 1);
 		ElectricFlashScript flash = GameObject.Find("Electric_Flash").GetComponent<ElectricFlashScript>();
 		GameObject hand = GameObject.Find("Evil_Hand");
 
@@ -235,21 +186,21 @@ public class DeathTests {
 		while (!flash.IsElectricFlashOn()) Host.Step();
 		Host.Trigger(frog, flash.gameObject, Contact.Stay);
 		Assert.Equal("DeadPlayer", frog.tag);
-		Assert.Equal(1, Levels.Achieved(Achievement.ELECTRICITY));
+		Assert.Equal(1, Scene.Achieved(Achievement.ELECTRICITY));
 	}
 
 	[Fact]
 	public void ElectricArcKillsOnlyWhileBothEmittersAreOnAndInLine() {
 		Scene.Reset();
-		GameObject frog = Levels.Load(() => {
+		GameObject frog = Scene.Level((gui, attributes) => {
 			ElectricFlashScript up = Flash("Up", new Vector3(0f, 1f, 0f), 1, 0);
 			ElectricFlashScript down = Flash("Down", new Vector3(0.1f, -1f, 0f), 1, 0);
-			GameObject arc = Levels.Box("Arc", "Trap", new Vector3(0.5f, 0f, 0f), true);
+			GameObject arc = Scene.Box("Arc", "Trap", new Vector3(0.5f, 0f, 0f), true);
 			arc.AddComponent<tk2dAnimatedSprite>();
 			ElectricStrikeScript strike = arc.AddComponent<ElectricStrikeScript>();
 			strike.electricFlashUp = up.transform;
 			strike.electricFlashDown = down.transform;
-		});
+		}, frames: 1);
 		GameObject arc = GameObject.Find("Arc"), down = GameObject.Find("Down");
 
 		Host.Step();
@@ -268,7 +219,7 @@ public class DeathTests {
 	[Fact]
 	public void EvilHandFollowsTheFrogInEveryCameraStateButScrolling() {
 		Scene.Reset();
-		GameObject frog = Levels.Load(() => Hand(new Vector3(0f, 2f, 0f)));
+		GameObject frog = Scene.Level((gui, attributes) => Hand(new Vector3(0f, 2f, 0f)), frames: 1);
 		GameObject hand = GameObject.Find("Evil_Hand");
 		CameraMoveScript camera = Camera.main.GetComponent<CameraMoveScript>();
 
@@ -286,20 +237,20 @@ public class DeathTests {
 	[Fact]
 	public void EvilHandKillsTheFrogAndTheRestartedLevelShowsADecalStripe() {
 		Scene.Reset();
-		GameObject frog = Levels.Load(() => {
+		GameObject frog = Scene.Level((gui, attributes) => {
 			Hand(new Vector3(0f, 2f, 0f));
-			Levels.Box("Floor", "Floor", new Vector3(0f, -0.5f, 0f), false);
+			Scene.Box("Floor", "Floor", new Vector3(0f, -0.5f, 0f), false);
 			foreach (int start in new[] { 0, -5 }) {
-				GameObject decal = Scene.Object("Decal" + start);
+				GameObject decal = Scenes.Object("Decal" + start);
 				decal.AddComponent<MeshRenderer>();
 				MeshRenderer[] lines = new MeshRenderer[4];
 				for (int i = 0; i < 4; i++) {
-					lines[i] = Scene.Object("Line" + i, null, decal.transform).AddComponent<MeshRenderer>();
+					lines[i] = Scenes.Object("Line" + i, null, decal.transform).AddComponent<MeshRenderer>();
 					lines[i].enabled = false;
 				}
-				Levels.Add(decal, "DecalStripeScript", "startDeathCount", start, "lines", lines);
+				Scenes.Add(decal, "DecalStripeScript", "startDeathCount", start, "lines", lines);
 			}
-		});
+		}, frames: 1);
 		GameObject hand = GameObject.Find("Evil_Hand");
 
 		Host.Collide(hand, GameObject.Find("Floor"), Contact.Enter);

@@ -4,7 +4,7 @@ using Xunit;
 
 public class EnemyTests {
 	static GameObject Rat(Vector3 position, float aggroRange) {
-		GameObject rat = Levels.Box("Enemy_Rat", "Enemy", position, false);
+		GameObject rat = Scene.Box("Enemy_Rat", "Enemy", position, false);
 		rat.GetComponent<BoxCollider>().size = new Vector3(0.2f, 0.1f, 0.2f);
 		rat.AddComponent<Rigidbody>().isKinematic = true;
 		rat.AddComponent<tk2dAnimatedSprite>();
@@ -17,23 +17,23 @@ public class EnemyTests {
 	static void Spider() {
 		Transform[] chain = new Transform[2];
 		for (int i = 0; i < 2; i++) {
-			GameObject link = Levels.Box("Chain_" + i, null, new Vector3(1f, 1.8f - 0.15f * i, 0f), true);
+			GameObject link = Scene.Box("Chain_" + i, null, new Vector3(1f, 1.8f - 0.15f * i, 0f), true);
 			link.AddComponent<Rigidbody>().isKinematic = true;
 			chain[i] = link.transform;
 		}
-		GameObject spider = Levels.Box("Spider", "Enemy", new Vector3(1f, 1.5f, 0f), false);
+		GameObject spider = Scene.Box("Spider", "Enemy", new Vector3(1f, 1.5f, 0f), false);
 		spider.AddComponent<Rigidbody>().isKinematic = true;
 		spider.AddComponent<tk2dAnimatedSprite>();
 		spider.AddComponent<AudioSource>();
-		Levels.Add(spider, "SpiderScript", "chain", chain, "lineRenderer", spider.AddComponent<LineRenderer>(),
+		Scenes.Add(spider, "SpiderScript", "chain", chain, "lineRenderer", spider.AddComponent<LineRenderer>(),
 			"spiderNet", chain[0], "deathType", DeathTypes.Enemy, "moveDownY", 0.1f, "idleTimeMinInSeconds", 0.1f, "idleTimeMaxInSeconds", 0.1f);
 		foreach (Transform link in chain) link.gameObject.AddComponent<SpiderChainScript>().spider = spider.transform;
-		GameObject pad = Levels.Box("BouncePad", null, new Vector3(1f, 1.6f, 0f), false, spider.transform);
+		GameObject pad = Scene.Box("BouncePad", null, new Vector3(1f, 1.6f, 0f), false, spider.transform);
 		pad.AddComponent<SpiderTrampolinTriggerScript>().bounceOffDirection = new Vector3(0.5f, 1f, 0f);
 	}
 
 	static GameObject Woodlouse(Vector2[] path, bool once, Transform cover = null) {
-		GameObject louse = Scene.Object("Common_Asselhoff", "Enemy", null, new Vector3(0.5f, 1f, 0f));
+		GameObject louse = Scenes.Object("Common_Asselhoff", "Enemy", null, new Vector3(0.5f, 1f, 0f));
 		louse.AddComponent<tk2dAnimatedSprite>().AddClip("Asseloff_Splat_Animation", 4, 10f, false, 0);
 		louse.AddComponent<AudioSource>();
 		AsselHoffScript script = louse.AddComponent<AsselHoffScript>();
@@ -47,33 +47,33 @@ public class EnemyTests {
 	[Fact]
 	public void RatPatrolsKillsTheFrogAndDiesOnSpikesCountingFoodAndRatKiller() {
 		Scene.Reset();
-		GameObject frog = Levels.Load(() => {
+		GameObject frog = Scene.Level((gui, attributes) => {
 			Rat(new Vector3(0.8f, -0.1f, 0f), 0f);
-			Levels.Box("Spikes", "Trap", new Vector3(1f, -0.5f, 0f), true).AddComponent<DeathTriggerScript>().deathType = DeathTypes.Spike;
-		});
+			Scene.Box("Spikes", "Trap", new Vector3(1f, -0.5f, 0f), true).AddComponent<DeathTriggerScript>().deathType = DeathTypes.Spike;
+		}, frames: 1);
 		GameObject rat = GameObject.Find("Enemy_Rat");
 
 		Host.Step(10);
 		Assert.True(rat.transform.position.x > 0.85f); // sneaking right at moveSpeed
 		Host.Collide(rat, frog, Contact.Enter);
 		Assert.Equal("DeadPlayer", frog.tag);
-		Assert.Equal(1, Levels.Achieved(Achievement.FOOD)); // issue 12 slip 4: looked up in Start
+		Assert.Equal(1, Scene.Achieved(Achievement.FOOD)); // issue 12 slip 4: looked up in Start
 
 		Host.Trigger(rat, GameObject.Find("Spikes"), Contact.Enter);
 		Assert.Equal("DeathEnemy", rat.tag);
 		Assert.True(rat.GetComponent<Collider>().isTrigger); // falls through the level
-		Assert.Equal(1, Levels.Achieved(Achievement.RATKILLER));
+		Assert.Equal(1, Scene.Achieved(Achievement.RATKILLER));
 	}
 
 	[Fact]
 	public void RatTurnsOnlyAtWallsAheadAndChargesAFrogInRange() {
 		Scene.Reset();
-		Levels.Load(() => {
+		Scene.Level((gui, attributes) => {
 			Rat(new Vector3(-1f, 0f, 0f), 0f);
 			Rat(new Vector3(0.5f, 0f, 0f), 1f).name = "Guard";
-			Levels.Box("Floor", "Floor", new Vector3(-1f, -0.7f, 0f), false);
-			Levels.Box("Wall", "Untagged", new Vector3(-0.6f, 0f, 0f), false).transform.localScale = new Vector3(0.1f, 1f, 1f);
-		});
+			Scene.Box("Floor", "Floor", new Vector3(-1f, -0.7f, 0f), false);
+			Scene.Box("Wall", "Untagged", new Vector3(-0.6f, 0f, 0f), false).transform.localScale = new Vector3(0.1f, 1f, 1f);
+		}, frames: 1);
 		RatScript rat = GameObject.Find("Enemy_Rat").GetComponent<RatScript>();
 		RatScript guard = GameObject.Find("Guard").GetComponent<RatScript>();
 
@@ -95,7 +95,7 @@ public class EnemyTests {
 	[Fact]
 	public void SpiderBouncePadLaunchesTheFrogAndKillsTheSpider() {
 		Scene.Reset();
-		GameObject frog = Levels.Load(Spider);
+		GameObject frog = Scene.Level((gui, attributes) => Spider(), frames: 1);
 		GameObject spider = GameObject.Find("Spider"), pad = GameObject.Find("BouncePad");
 
 		Host.Step();
@@ -107,19 +107,19 @@ public class EnemyTests {
 
 		Host.Collide(frog, pad, Contact.Enter);
 		Assert.Equal("DeathEnemy", spider.tag);
-		Levels.Near(new Vector3(-5f, 10f, 0f), Levels.Velocity(frog)); // bounce direction turned to the spider's facing
-		Assert.Equal(1, Levels.Achieved(Achievement.SPIDERKILLER));
-		Assert.Equal(1, Levels.Achieved(Achievement.PUNCH));
+		Scene.Near(new Vector3(-5f, 10f, 0f), Scene.Velocity(frog), 1e-3f); // bounce direction turned to the spider's facing
+		Assert.Equal(1, Scene.Achieved(Achievement.SPIDERKILLER));
+		Assert.Equal(1, Scene.Achieved(Achievement.PUNCH));
 
 		frog.GetComponent<Rigidbody>().velocity = Vector3.zero;
 		Host.Collide(frog, pad, Contact.Enter);
-		Assert.Equal(Vector3.zero, Levels.Velocity(frog)); // a dead spider bounces no more
+		Assert.Equal(Vector3.zero, Scene.Velocity(frog)); // a dead spider bounces no more
 	}
 
 	[Fact]
 	public void HangingSpiderBobsOnItsChainAndKillsOnContact() {
 		Scene.Reset();
-		GameObject frog = Levels.Load(Spider);
+		GameObject frog = Scene.Level((gui, attributes) => Spider(), frames: 1);
 		Transform link = GameObject.Find("Chain_1").transform;
 
 		Host.Step(20);
@@ -129,14 +129,14 @@ public class EnemyTests {
 
 		Host.Collide(GameObject.Find("Spider"), frog, Contact.Stay);
 		Assert.Equal("DeadPlayer", frog.tag);
-		Assert.Equal(1, Levels.Achieved(Achievement.DELIGHT));
+		Assert.Equal(1, Scene.Achieved(Achievement.DELIGHT));
 	}
 
 	[Fact]
 	public void TappedWoodlouseIsSquashed() {
 		Scene.Reset();
 		var log = new List<string>();
-		Levels.Load(() => Woodlouse(new[] { new Vector2(0.5f, 2f) }, false));
+		Scene.Level((gui, attributes) => Woodlouse(new[] { new Vector2(0.5f, 2f) }, false), frames: 1);
 		GameObject louse = GameObject.Find("Common_Asselhoff");
 		louse.GetComponent<tk2dAnimatedSprite>().animationEventDelegate = (s, clip, frame, num) => log.Add(clip.name);
 
@@ -148,7 +148,7 @@ public class EnemyTests {
 		Scene.Tap(Camera.main, louse.transform.position);
 		Assert.Equal(new[] { "Asseloff_Splat_Animation" }, log);
 		Assert.True(louse.GetComponent<AudioSource>().isPlaying);
-		Assert.Equal(1, Levels.Achieved(Achievement.CRUSH));
+		Assert.Equal(1, Scene.Achieved(Achievement.CRUSH));
 		Vector3 squashed = louse.transform.position;
 		Host.Step(10);
 		Assert.Equal(squashed, louse.transform.position);
@@ -157,13 +157,13 @@ public class EnemyTests {
 	[Fact]
 	public void WoodlouseWaitsBehindItsCoverAndMovingOnceIsGoneAtThePathsEnd() {
 		Scene.Reset();
-		Levels.Load(() => Woodlouse(new[] { new Vector2(0.5f, 1.05f), new Vector2(0.5f, 1.1f) }, true, Levels.Box("Cover", null, new Vector3(0.5f, 1f, 0f), true).transform));
+		Scene.Level((gui, attributes) => Woodlouse(new[] { new Vector2(0.5f, 1.05f), new Vector2(0.5f, 1.1f) }, true, Scene.Box("Cover", null, new Vector3(0.5f, 1f, 0f), true).transform), frames: 1);
 		GameObject louse = GameObject.Find("Common_Asselhoff");
 
 		Host.Step(10);
 		Assert.Equal(1f, louse.transform.position.y);
 		Scene.Tap(Camera.main, louse.transform.position);
-		Assert.Equal(0, Levels.Achieved(Achievement.CRUSH)); // hidden: cannot be squashed
+		Assert.Equal(0, Scene.Achieved(Achievement.CRUSH)); // hidden: cannot be squashed
 		Host.Trigger(louse, GameObject.Find("Cover"), Contact.Exit);
 		for (int i = 0; i < 30 && louse != null; i++) Host.Step();
 		Assert.True(louse == null);

@@ -11,7 +11,7 @@ public class ExampleFlowTests {
 
 		Play.Run(lines.Add);
 
-		PlayerPrefsScript prefs = GameObject.FindGameObjectWithTag("PlayerPrefs").GetComponent<PlayerPrefsScript>();
+		PlayerPrefsScript prefs = Scene.Prefs();
 		Assert.Empty(Host.errors);
 		Assert.Equal(new[] { "Start", "MainMenu", "Season_1_Level_Selection", "Season_1_Level_1", "Success_Layer", "Season_1_Level_2" },
 			lines.FindAll(l => l.StartsWith("Scene loaded: ")).ConvertAll(l => l.Substring("Scene loaded: ".Length)));

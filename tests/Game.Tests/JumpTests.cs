@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -6,7 +5,7 @@ public class JumpTests {
 	[Fact]
 	public void DraggingTheFrogAimsWithALineAndTheMarkerAndReleaseJumpsAwayFromTheDrag() {
 		Scene.Reset();
-		GameObject body = Frog.Level();
+		GameObject body = Scene.Level();
 		LineRenderer line = body.GetComponent<LineRenderer>();
 		Vector3 finger = Camera.main.WorldToScreenPoint(body.transform.position) + new Vector3(60f, -160f, 0f);
 
@@ -17,7 +16,7 @@ public class JumpTests {
 		Assert.Equal(Camera.main.ScreenToWorldPoint(finger).x, Frog.Marker().transform.position.x, 3);
 
 		Scene.Touch(finger.x, finger.y, TouchPhase.Ended);
-		Vector3 velocity = Frog.Velocity(body);
+		Vector3 velocity = Scene.Velocity(body);
 		Assert.Equal(10f, velocity.magnitude, 3);
 		Assert.True(Vector3.Dot(velocity.normalized, new Vector3(60f, -160f, 0f).normalized) < -0.999f, "velocity " + velocity);
 		Assert.Equal(Vector3.zero, line.GetPosition(line.vertexCount - 1));
@@ -27,7 +26,7 @@ public class JumpTests {
 	[Fact]
 	public void LiftingWithoutDraggingDraggingBackUpOrOntoTheBottomStripCancelsTheJump() {
 		Scene.Reset();
-		GameObject body = Frog.Level();
+		GameObject body = Scene.Level();
 		LineRenderer line = body.GetComponent<LineRenderer>();
 		Vector3 frog = Camera.main.WorldToScreenPoint(body.transform.position);
 
@@ -40,19 +39,19 @@ public class JumpTests {
 		Scene.Touch(frog.x, 5f, TouchPhase.Moved);
 		Scene.Touch(frog.x, 5f, TouchPhase.Ended);
 
-		Assert.True(Frog.Velocity(body).magnitude < 0.1f, "no jump: " + Frog.Velocity(body));
+		Assert.True(Scene.Velocity(body).magnitude < 0.1f, "no jump: " + Scene.Velocity(body));
 		Assert.Equal(Vector3.zero, body.transform.position);
 		Assert.Equal(0f, body.transform.eulerAngles.z);
 		Assert.Equal(Vector3.zero, line.GetPosition(line.vertexCount - 1));
 		Assert.False(Frog.Marker().enabled);
 		Frog.Drag(body, 40f, -160f);
-		Assert.True(Frog.Velocity(body).y > 9f, "the frog can still jump");
+		Assert.True(Scene.Velocity(body).y > 9f, "the frog can still jump");
 	}
 
 	[Fact]
 	public void ADoubleTapOnTheFrogTurnsItOnceAndTheCameraFollowsItsNewSide() {
 		Scene.Reset();
-		GameObject body = Frog.Level();
+		GameObject body = Scene.Level();
 		Vector3 frog = Camera.main.WorldToScreenPoint(body.transform.position);
 
 		Scene.Touch(frog.x, frog.y, TouchPhase.Began, 2);
@@ -69,11 +68,11 @@ public class JumpTests {
 	[Fact]
 	public void ALevelReloadHidesThePlayerTouchMarker() {
 		Scene.Reset();
-		GameObject body = Frog.Level();
+		GameObject body = Scene.Level();
 		Frog.Drag(body, 40f, -160f, false);
 		Assert.True(Frog.Marker().enabled);
 
-		Host.Load(Frog.Level1);
+		Host.Load(Scenes.Season1[0]);
 		Host.Step();
 		Assert.False(Frog.Marker().enabled);
 	}
@@ -82,10 +81,10 @@ public class JumpTests {
 	public void JumpButtonsSpendTheirOwnJumpsAndRunningOutRestartsTheLevel() {
 		Scene.Reset();
 		GameObject power = null;
-		GameObject body = Frog.Level(1, (gui, attributes) => {
-			power = Frog.JumpButton(gui, GuiCameraScript.JumpType.Power);
+		GameObject body = Scene.Level((gui, attributes) => {
+			power = Scenes.JumpButton(gui, "PowerJump", GuiCameraScript.JumpType.Power);
 			attributes.numberOfPowerJumps = 1;
-		});
+		}, normalJumps: 1);
 		int loads = 0;
 		Host.SceneLoaded += name => loads++;
 		Camera gui = GameObject.Find("GuiCamera").GetComponent<Camera>();
@@ -94,10 +93,10 @@ public class JumpTests {
 		Scene.Touch(button.x, button.y, TouchPhase.Began);
 		Scene.Touch(button.x, button.y, TouchPhase.Ended);
 		Frog.Drag(body, 0f, -160f);
-		Assert.Equal(12.5f, Frog.Velocity(body).magnitude, 3);
+		Assert.Equal(12.5f, Scene.Velocity(body).magnitude, 3);
 		Frog.Land(body);
 		Frog.Drag(body, 0f, -160f);
-		Assert.Equal(10f, Frog.Velocity(body).magnitude, 3);
+		Assert.Equal(10f, Scene.Velocity(body).magnitude, 3);
 		Host.Step(20);
 		Assert.True(power.transform.localPosition.y > 5f, "the spent power button is moved away");
 		Assert.Equal(0, loads);
@@ -106,20 +105,20 @@ public class JumpTests {
 		Assert.Equal("DeadPlayer", body.tag);
 		Host.Step(60);
 		Assert.Equal(1, loads);
-		Assert.Equal(Frog.Level1, Application.loadedLevelName);
-		Assert.Equal(1, GameObject.FindGameObjectWithTag("PlayerPrefs").GetComponent<PlayerPrefsScript>().GetOutOfJumpsCounter());
+		Assert.Equal(Scenes.Season1[0], Application.loadedLevelName);
+		Assert.Equal(1, Scene.Prefs().GetOutOfJumpsCounter());
 	}
 
 	[Fact]
 	public void JumpButtonsSortDwarfLastThenParachuteThenPower() {
 		Scene.Reset();
 		GameObject[] buttons = new GameObject[3];
-		Frog.Level(1, (gui, attributes) => {
-			buttons[0] = Frog.JumpButton(gui, GuiCameraScript.JumpType.Dwarf);
-			buttons[1] = Frog.JumpButton(gui, GuiCameraScript.JumpType.Parachute);
-			buttons[2] = Frog.JumpButton(gui, GuiCameraScript.JumpType.Power);
+		Scene.Level((gui, attributes) => {
+			buttons[0] = Scenes.JumpButton(gui, "DwarfJump", GuiCameraScript.JumpType.Dwarf);
+			buttons[1] = Scenes.JumpButton(gui, "ParachuteJump", GuiCameraScript.JumpType.Parachute);
+			buttons[2] = Scenes.JumpButton(gui, "PowerJump", GuiCameraScript.JumpType.Power);
 			attributes.numberOfDwarfJumps = attributes.numberOfParachuteJumps = attributes.numberOfPowerJumps = 1;
-		});
+		}, normalJumps: 1);
 
 		Assert.Equal(-0.32f, GameObject.Find("NormalJump").transform.localPosition.x, 3);
 		Assert.Equal(-0.025f, buttons[2].transform.localPosition.x, 3);
@@ -133,58 +132,25 @@ public class JumpTests {
 		IABAndroid.MarkPaid(ProductIdentifiers.UNLIMITEDJUMPS);
 		Host.Build(Scenes.Kept);
 		GameObject.FindGameObjectWithTag("StoreKitManager").GetComponent<ShopSystemBehavior>().shopSystem.PurchaseProduct(ProductIdentifiers.UNLIMITEDJUMPS, 1);
-		GameObject body = Frog.Level(1, null, false);
+		GameObject body = Scene.Level(normalJumps: 1, kept: false);
 
 		Assert.True(GameObject.Find("NormalJump").transform.Find("InfiniteRing").GetComponent<MeshRenderer>().enabled);
 		Frog.Drag(body, 0f, -160f);
 		Frog.Land(body);
 		Assert.Equal("Player", body.tag);
 		Frog.Drag(body, 0f, -160f);
-		Assert.Equal(10f, Frog.Velocity(body).magnitude, 3);
+		Assert.Equal(10f, Scene.Velocity(body).magnitude, 3);
 
 		LevelAttributes attributes = GameObject.Find("LevelAttributes").GetComponent<LevelAttributes>();
 		Assert.Equal(-1, attributes.GetNumberOfJumps(GuiCameraScript.JumpType.Normal));
 		Assert.Equal(0, attributes.GetNumberOfJumps(GuiCameraScript.JumpType.Power));
-		GameObject.FindGameObjectWithTag("PlayerPrefs").GetComponent<PlayerPrefsScript>().GetOptionData().UnimitedJumps = false;
+		Scene.Prefs().GetOptionData().UnimitedJumps = false;
 		Assert.Equal(1, attributes.GetNumberOfJumps(GuiCameraScript.JumpType.Normal));
 	}
 }
 
-/// <summary>The first level as Scenes.Level builds it and the player's moves in it; shared by the level tests.</summary>
+/// <summary>The player's moves in the first level as Scene.Level loads it; shared by the level tests.</summary>
 static class Frog {
-	public const string Level1 = "Season_1_Level_1";
-
-	/// <summary>The kept managers and Scenes.Level loaded as the first season's first level, with
-	/// more jump buttons or changes made in the same build; returns the frog's body.</summary>
-	public static GameObject Level(int normalJumps = 3, Action<GameObject, LevelAttributes> extra = null, bool kept = true, int frames = 30) {
-		if (kept) Host.Build(Scenes.Kept);
-		Host.Register(Level1, () => {
-			Scenes.Level(normalJumps);
-			if (extra != null) extra(GameObject.Find("GuiCamera"), GameObject.Find("LevelAttributes").GetComponent<LevelAttributes>());
-		});
-		Host.Load(Level1);
-		Host.Step(frames); // the intro ends and the jump buttons fade in
-		return GameObject.Find("Body");
-	}
-
-	/// <summary>A jump button as Scenes.Level makes it: sprite, collider, type sprite, ring and eight pips.</summary>
-	public static GameObject JumpButton(GameObject gui, GuiCameraScript.JumpType type) {
-		GameObject button = Scene.Object(type + "Jump", null, gui.transform, gui.transform.position + new Vector3(0f, 0.86f, 10f));
-		button.AddComponent<tk2dSprite>();
-		button.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 1f);
-		JumpButtonScript script = button.AddComponent<JumpButtonScript>();
-		script.viewCamera = gui.GetComponent<Camera>();
-		script.jumpType = type;
-		script.jumpTypeSprite = Scene.Object("JumpType", null, button.transform).AddComponent<tk2dSprite>();
-		foreach (string pip in new[] { "InfiniteRing", "JumpFG1", "JumpFG2", "JumpFG3", "JumpFG4", "JumpFG5", "JumpFG6", "JumpFG7", "JumpFG8",
-				"JumpBG1", "JumpBG2", "JumpBG3", "JumpBG4", "JumpBG5", "JumpBG6", "JumpBG7", "JumpBG8" }) {
-			GameObject go = Scene.Object(pip, null, button.transform, button.transform.position);
-			go.AddComponent<tk2dSprite>();
-			go.AddComponent<MeshRenderer>();
-		}
-		return button;
-	}
-
 	/// <summary>Touches the frog, drags by (dx, dy) pixels in two moves and lifts the finger there.</summary>
 	public static void Drag(GameObject body, float dx, float dy, bool lift = true) {
 		Vector3 frog = Camera.main.WorldToScreenPoint(body.transform.position);
@@ -196,15 +162,10 @@ static class Frog {
 
 	/// <summary>The frog comes to rest on a floor, as the physics would end its flight.</summary>
 	public static void Land(GameObject body) {
-		GameObject floor = Scene.Object("Floor", "Floor", null, body.transform.position + Vector3.down * 0.3f);
-		floor.AddComponent<BoxCollider>();
+		GameObject floor = Scene.Box("Floor", "Floor", body.transform.position + Vector3.down * 0.3f, false);
 		body.GetComponent<Rigidbody>().velocity = Vector3.zero;
 		Host.Collide(body, floor, Contact.Stay);
 		Host.Step(3);
-	}
-
-	public static Vector3 Velocity(GameObject body) {
-		return body.GetComponent<Rigidbody>().velocity;
 	}
 
 	public static MeshRenderer Marker() {

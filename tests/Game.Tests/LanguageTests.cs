@@ -30,10 +30,11 @@ public class LanguageTests {
 	[Fact]
 	public void AchievementKeysResolveWithOrWithoutThePrefixInEveryLanguage() {
 		Scene.Reset();
-		LanguageDictionaryScript dictionary = Scene.Build(() => Scene.Object("PlayerPrefs", "PlayerPrefs").AddComponent<LanguageDictionaryScript>());
-		Assert.Equal("Hungry Guy", dictionary.GetAchNameForKey("HUNGRY"));
+		LanguageDictionaryScript dictionary = Scene.Build(() => Scenes.Object("PlayerPrefs", "PlayerPrefs").AddComponent<LanguageDictionaryScript>());
+		string prefix = Achievement.HUNGRY.Substring(0, Achievement.HUNGRY.IndexOf('_') + 1);
+		Assert.Equal("Hungry Guy", dictionary.GetAchNameForKey(Achievement.HUNGRY.Substring(prefix.Length)));
 		Assert.Equal("Eat 500 flies.", dictionary.GetAchDescrForKey(Achievement.HUNGRY));
-		Assert.Equal("HOPPINGHERBERT_NOTHING", dictionary.GetAchNameForKey("HOPPINGHERBERT_NOTHING"));
+		Assert.Equal(prefix + "NOTHING", dictionary.GetAchNameForKey(prefix + "NOTHING"));
 		Assert.Equal("NO_SUCH_TEXT", dictionary.GetValueForKey("NO_SUCH_TEXT"));
 
 		string[] keys = typeof(Achievement).GetFields(BindingFlags.Public | BindingFlags.Static).Select(f => (string)f.GetValue(null)).ToArray();
@@ -53,7 +54,7 @@ public class LanguageTests {
 		string folder = Path.Combine(Path.GetTempPath(), "xml-export-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		try {
-			XmlConverterScript converter = Scene.Build(() => Scene.Object("XmlConverter").AddComponent<XmlConverterScript>());
+			XmlConverterScript converter = Scene.Build(() => Scenes.Object("XmlConverter").AddComponent<XmlConverterScript>());
 			converter.xmlDirectory = folder;
 			converter.systemLanguage = SystemLanguage.English;
 			converter.ExportXml();
@@ -74,7 +75,7 @@ public class LanguageTests {
 		AchievementTextScript achievement = Scene.Build(() => {
 			Scenes.Kept();
 			Scenes.MainMenu();
-			GameObject go = Scene.Object("AchievementText");
+			GameObject go = Scenes.Object("AchievementText");
 			go.AddComponent<tk2dTextMesh>();
 			AchievementTextScript script = go.AddComponent<AchievementTextScript>();
 			script.achievement = Achievement.HUNGRY;

@@ -1,18 +1,7 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class LevelBoundsTests {
-	const string Level = "Season_1_Level_1";
-
-	/// <summary>The kept managers, then the level loaded as the game loads it.</summary>
-	static void LoadLevel(System.Action level) {
-		Host.Register(Level, level);
-		Host.Build(Scenes.Kept);
-		Host.Load(Level);
-		Host.Step();
-	}
-
 	static string HitAt(float x, float y) {
 		RaycastHit hit;
 		return Physics.Raycast(new Ray(new Vector3(x, y, -5f), Vector3.forward), out hit) ? hit.collider.name : null;
@@ -21,7 +10,7 @@ public class LevelBoundsTests {
 	[Fact]
 	public void FallingOutReloadsTheLevelThatItsWallsCloseIn() {
 		Scene.Reset();
-		LoadLevel(() => Scenes.Level());
+		Scene.Level(frames: 1);
 		Assert.Equal("Left Boundary", HitAt(-1.6f, 4.9f));
 		Assert.Equal("Right Boundary", HitAt(1.6f, -9.9f));
 		Assert.Equal("Top Boundary", HitAt(0f, 5.1f));
@@ -34,7 +23,7 @@ public class LevelBoundsTests {
 		Host.Step(2);
 		Assert.True(frog == null);
 		Assert.NotNull(GameObject.Find("Body"));
-		Assert.Equal(Level, Application.loadedLevelName);
+		Assert.Equal(Scenes.Season1[0], Application.loadedLevelName);
 		Assert.False(GameObject.Find("LevelAttributes").GetComponent<LevelAttributes>().ShowIntro());
 	}
 
@@ -42,14 +31,11 @@ public class LevelBoundsTests {
 	public void FallenObjectsComeBackToTheirStartWithoutARestart() {
 		Scene.Reset();
 		GameObject crate = null;
-		LoadLevel(() => {
-			Scenes.Level();
-			crate = new GameObject("Crate");
-			crate.transform.position = new Vector3(0.5f, 0.5f, 0f);
-			crate.AddComponent<BoxCollider>();
+		Scene.Level((gui, attributes) => {
+			crate = Scene.Box("Crate", null, new Vector3(0.5f, 0.5f, 0f), false);
 			crate.AddComponent<Rigidbody>();
 			crate.AddComponent("RespawnObject");
-		});
+		}, frames: 1);
 		GameObject frog = GameObject.Find("Body");
 		crate.transform.position = new Vector3(0.9f, -6f, 0f);
 		crate.GetComponent<Rigidbody>().velocity = new Vector3(0.5f, -3f, 0f);
@@ -69,12 +55,9 @@ public class LevelBoundsTests {
 		Transform shopDialog = null;
 		int loads = 0;
 		Host.SceneLoaded += name => loads++;
-		LoadLevel(() => {
-			Scenes.Level(0);
-			shopDialog = new GameObject("ShopDialog").transform;
-			shopDialog.gameObject.tag = "ShopDialog";
-			shopDialog.localPosition = new Vector3(0f, 10f, 1f);
-		});
+		Scene.Level((gui, attributes) => {
+			shopDialog = Scenes.Object("ShopDialog", "ShopDialog", null, new Vector3(0f, 10f, 1f)).transform;
+		}, frames: 1, normalJumps: 0);
 		for (int i = 0; i < 1000 && loads < maxLoads && Time.timeScale > 0f; i++) Host.Step();
 		dialog = shopDialog;
 		return loads;
@@ -157,8 +140,7 @@ public class LevelBoundsTests {
 		GameObject tutorial = null;
 		Host.Build(() => {
 			Scenes.Level();
-			typeof(Scenes).GetMethod("JumpButton", BindingFlags.NonPublic | BindingFlags.Static)
-				.Invoke(null, new object[] { GameObject.Find("GuiCamera"), "PowerJump", GuiCameraScript.JumpType.Power });
+			Scenes.JumpButton(GameObject.Find("GuiCamera"), "PowerJump", GuiCameraScript.JumpType.Power);
 			GameObject.Find("LevelAttributes").GetComponent<LevelAttributes>().numberOfPowerJumps = 2;
 			tutorial = new GameObject("JumpTutorial");
 			tutorial.AddComponent<MeshRenderer>();

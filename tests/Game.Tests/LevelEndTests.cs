@@ -7,7 +7,7 @@ public class LevelEndTests {
 	static PlayerPrefsScript Success(string level, int flys, int startJumps, int endJumps, float endTime, bool kept = true) {
 		if (kept) Host.Build(Scenes.Kept);
 		Host.Register("Success_Layer", Scenes.Success);
-		PlayerPrefsScript prefs = GameObject.FindGameObjectWithTag("PlayerPrefs").GetComponent<PlayerPrefsScript>();
+		PlayerPrefsScript prefs = Scene.Prefs();
 		prefs.SetActiveLevelData(new PlayerPrefsScript.ActiveLevelData { Name = level, Flys = flys, StartJumps = startJumps, EndJumps = endJumps, EndTime = endTime });
 		Host.Load("Success_Layer");
 		return prefs;
@@ -26,24 +26,23 @@ public class LevelEndTests {
 
 	/// <summary>A button of an internal class, with the camera that sees it.</summary>
 	static GameObject Button(string name, string script, Transform parent, Vector3 position, Camera view) {
-		GameObject button = Scene.Object(name, null, parent, position);
+		GameObject button = Scenes.Object(name, null, parent, position);
 		button.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 1f);
 		button.AddComponent<AudioSource>();
-		Component component = button.AddComponent(script);
-		component.GetType().GetField("viewCamera").SetValue(component, view);
+		Scenes.Add(button, script, "viewCamera", view);
 		return button;
 	}
 
 	/// <summary>The level with pause and restart buttons on the GUI camera and the parked pause
 	/// screen holding its resume button, seen by a camera of its own when shown at x = -10.</summary>
 	static GameObject PauseLevel() {
-		return Frog.Level(3, (gui, attributes) => {
+		return Scene.Level((gui, attributes) => {
 			Camera view = gui.GetComponent<Camera>();
 			Button("PauseButton", "PauseButtonScript", gui.transform, gui.transform.position + new Vector3(0.8f, 0.8f, 10f), view);
 			Button("RestartButton", "RestartButtonScript", gui.transform, gui.transform.position + new Vector3(0.8f, 0.5f, 10f), view);
-			GameObject screen = Scene.Object("PauseScreen", "PauseScreen", null, new Vector3(-20f, 0f, -15f));
+			GameObject screen = Scenes.Object("PauseScreen", "PauseScreen", null, new Vector3(-20f, 0f, -15f));
 			screen.AddComponent("PauseScreenScript");
-			Camera pauseView = Scene.Object("PauseCamera", null, null, new Vector3(-10f, 0f, -25f)).AddComponent<Camera>();
+			Camera pauseView = Scenes.Object("PauseCamera", null, null, new Vector3(-10f, 0f, -25f)).AddComponent<Camera>();
 			pauseView.orthographicSize = 1f;
 			Button("UnPauseButton", "UnPauseButtonScript", screen.transform, new Vector3(-20f, -0.5f, -15f), pauseView);
 		});
@@ -56,7 +55,7 @@ public class LevelEndTests {
 	[Fact]
 	public void ACaughtFlySticksToTheFrogLightsItsHudIconOnceAndIsEaten() {
 		Scene.Reset();
-		GameObject body = Frog.Level();
+		GameObject body = Scene.Level();
 		GameObject fly = GameObject.Find("Fly");
 		MeshRenderer[] icons = GameObject.Find("GuiCamera").GetComponent<GuiCameraScript>().flys;
 
@@ -74,13 +73,13 @@ public class LevelEndTests {
 	[Fact]
 	public void AFlyFliesToEachWaypointRestsThereAndGoesOnAroundItsPath() {
 		Scene.Reset();
-		Frog.Level(3, (gui, attributes) => {
+		Scene.Level((gui, attributes) => {
 			GameObject fly = GameObject.Find("Fly");
 			fly.GetComponent<FlyAnimationScript>().idleSecondsMin = fly.GetComponent<FlyAnimationScript>().idleSecondsMax = 0.2f;
 			AutoMovingFlyScript path = fly.AddComponent<AutoMovingFlyScript>();
 			path.flySpeed = 10f;
 			path.flyPath = new[] { new Vector2(1f, 1f), new Vector2(0.4f, 1f) };
-		}, true, 0);
+		}, 0);
 		Transform fly = GameObject.Find("Fly").transform;
 
 		Host.Step(20);
@@ -98,7 +97,7 @@ public class LevelEndTests {
 		Scene.Reset();
 		StringWriter console = Scene.Console();
 		Host.Register("Success_Layer", Scenes.Success);
-		GameObject body = Frog.Level();
+		GameObject body = Scene.Level();
 		Frog.Drag(body, 0f, -160f);
 		Host.Trigger(GameObject.Find("Fly"), body, Contact.Enter);
 		Vector3 exit = GameObject.Find("Exit").transform.position;
@@ -109,7 +108,7 @@ public class LevelEndTests {
 
 		Host.Step(40);
 		Assert.Equal("Success_Layer", Application.loadedLevelName);
-		PlayerPrefsScript prefs = GameObject.FindGameObjectWithTag("PlayerPrefs").GetComponent<PlayerPrefsScript>();
+		PlayerPrefsScript prefs = Scene.Prefs();
 		int score = 1000 + (3 - 1) * 100 + (int)(2 * 20 - prefs.GetActiveLevelData().EndTime) * 2 * 3;
 		Host.Step(150);
 		Assert.Equal(score.ToString(), Text("Score_Display"));
@@ -216,7 +215,7 @@ public class LevelEndTests {
 		Tap("RestartButton", "GuiCamera");
 		Frog.Drag(body, 0f, -160f);
 		Assert.Equal(0, loads);
-		Assert.Equal(Vector3.zero, Frog.Velocity(body));
+		Assert.Equal(Vector3.zero, Scene.Velocity(body));
 
 		Tap("UnPauseButton", "PauseCamera");
 		Assert.Equal(1f, Time.timeScale);
@@ -231,8 +230,7 @@ public class LevelEndTests {
 		Scene.Reset();
 		GameObject body = PauseLevel();
 		Transform screen = GameObject.Find("PauseScreen").transform;
-		GameObject spikes = Scene.Object("Spikes");
-		spikes.AddComponent<BoxCollider>().isTrigger = true;
+		GameObject spikes = Scene.Box("Spikes", null, Vector3.zero, true);
 		spikes.AddComponent<DeathTriggerScript>().deathType = DeathTypes.Spike;
 		Host.Trigger(spikes, body, Contact.Enter);
 		Tap("PauseButton", "GuiCamera");

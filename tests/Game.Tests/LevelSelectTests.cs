@@ -12,7 +12,7 @@ public class LevelSelectTests {
 		Scene.Reset();
 		StringWriter console = Scene.Console();
 		Host.Register("Season_1_Level_Selection", Selection);
-		Host.Register("Season_1_Level_1", () => Scene.Object("ResetLoading").AddComponent<ResetLoadingScript>());
+		Host.Register("Season_1_Level_1", () => Scenes.Object("ResetLoading").AddComponent<ResetLoadingScript>());
 		Kept();
 		Host.Load("Season_1_Level_Selection");
 		Host.Step();
@@ -38,7 +38,7 @@ public class LevelSelectTests {
 		Host.Register("Season_1_Level_Selection", Selection);
 		Host.Register("Season_1_Level_2", () => { });
 		Kept();
-		Buttons.Finish("Season_1_Level_1", 2);
+		Scene.Finish(Scene.Prefs(), "Season_1_Level_1", 2, 100);
 		Host.Load("Season_1_Level_Selection");
 		Host.Step();
 		Transform first = GameObject.Find("Level_01").transform;
@@ -61,10 +61,10 @@ public class LevelSelectTests {
 		foreach (string scene in new[] { "Season_1_Level_Selection", "Season_1_Level_1", "Season_1_Level_2" }) Host.Register(scene, () => { });
 		Host.Register("Success_Layer", () => {
 			Scene.MainCamera();
-			for (int i = 0; i < types.Length; i++) Buttons.Select(types[i], types[i], new Vector3(i - 1.5f, 0f, 0f));
+			for (int i = 0; i < types.Length; i++) Scenes.Button(types[i], null, new Vector3(i - 1.5f, 0f, 0f), types[i], null);
 		});
 		Kept();
-		PlayerPrefsScript prefs = GameObject.FindGameObjectWithTag("PlayerPrefs").GetComponent<PlayerPrefsScript>();
+		PlayerPrefsScript prefs = Scene.Prefs();
 		prefs.SetActiveLevelData(new PlayerPrefsScript.ActiveLevelData { Name = "Season_1_Level_1" });
 		List<string> loads = new List<string>();
 		Host.SceneLoaded += name => loads.Add(name);
@@ -87,14 +87,14 @@ public class LevelSelectTests {
 		Host.ProcessorCount = 1;
 		Host.Register("Season_1_Level_Selection", () => {
 			Selection();
-			Scene.Object("ResetLoading").AddComponent<ResetLoadingScript>();
-			Scene.Object("GuiCamera", "GuiCamera_UI").AddComponent<Camera>();
+			Scenes.Object("ResetLoading").AddComponent<ResetLoadingScript>();
+			Scenes.Object("GuiCamera", "GuiCamera_UI").AddComponent<Camera>();
 		});
 		Host.Register("Season_1_Level_1", () => { });
 		GameObject bar = Scene.Build(() => {
 			Scenes.Kept();
 			Scene.MainCamera(3f, 0f);
-			GameObject loadingBar = Scene.Object("LoadingBar", "LoadingBar", null, new Vector3(50f, 0f, 0f));
+			GameObject loadingBar = Scenes.Object("LoadingBar", "LoadingBar", null, new Vector3(50f, 0f, 0f));
 			loadingBar.AddComponent("LoadingBarScript");
 			return loadingBar;
 		});
@@ -169,8 +169,7 @@ public class LevelSelectTests {
 	// A season story: the intro camera with one waypoint, its picture, the faded-in intro picture and
 	// the hidden loading text.
 	static void Story() {
-		Camera camera = Scene.MainCamera();
-		camera.orthographicSize = 1f;
+		Camera camera = Scenes.CameraObject("Main Camera", "MainCamera", Vector3.zero);
 		SeasonIntroCameraMoveScript intro = camera.gameObject.AddComponent<SeasonIntroCameraMoveScript>();
 		intro.toLevel = "Season_1_Level_1";
 		intro.initialStartMovePath = new[] { new Vector2(0.4f, 0f) };
@@ -179,12 +178,12 @@ public class LevelSelectTests {
 		intro.zoomInFrames = new[] { 5 };
 		intro.stayOnWaypointFrames = new[] { 10 };
 		intro.fadeInOutFrames = 10;
-		GameObject picture = Scene.Object("Picture", null, null, new Vector3(0.4f, 0f, 0f));
+		GameObject picture = Scenes.Object("Picture", null, null, new Vector3(0.4f, 0f, 0f));
 		picture.AddComponent<MeshRenderer>().enabled = false;
 		picture.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
 		intro.triggerPics = new[] { picture.transform };
-		intro.seasonIntroPic = Scene.Object("SeasonIntro").AddComponent<tk2dSprite>();
+		intro.seasonIntroPic = Scenes.Object("SeasonIntro").AddComponent<tk2dSprite>();
 		intro.seasonIntroPic.color = new Color(1f, 1f, 1f, 0f);
-		Scene.Object("LoadingText", "LoadingText").AddComponent<MeshRenderer>().enabled = false;
+		Scenes.Object("LoadingText", "LoadingText").AddComponent<MeshRenderer>().enabled = false;
 	}
 }

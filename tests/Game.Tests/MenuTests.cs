@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,15 +11,12 @@ public class MenuTests {
 		Host.Language = SystemLanguage.German;
 		Host.Build(Scenes.Kept);
 		Camera camera = Scene.Build(() => {
-			Camera cam = MenuCamera();
+			Camera cam = Scenes.CameraObject("Main Camera", "MainCamera", Vector3.zero);
 			CameraMoveMenuScript move = cam.gameObject.AddComponent<CameraMoveMenuScript>();
 			move.maxX = 6f;
 			move.useTriggerTargets = true;
-			for (int i = 1; i <= 4; i++) Buttons.Select("Season_" + i + "_Trigger", "SeasonSelection", new Vector3(2f * (i - 1), 0f, 0f));
-			GameObject title = Scene.Object("SeasonTitle", null, null, new Vector3(0f, 0.8f, -1f));
-			title.AddComponent<MeshRenderer>();
-			title.AddComponent<tk2dTextMesh>();
-			title.AddComponent<SeasonTitleScript>();
+			for (int i = 1; i <= 4; i++) Scenes.Button("Season_" + i + "_Trigger", null, new Vector3(2f * (i - 1), 0f, 0f), "SeasonSelection", null);
+			Scenes.SeasonTitle();
 			return cam;
 		});
 		Host.Step();
@@ -61,20 +56,20 @@ public class MenuTests {
 		Host.Register("ShopMenu", () => { });
 		Host.Register("Season_2_Level_Selection", () => { });
 		Host.Build(Scenes.Kept);
-		Buttons.Finish("Season_1_Level_1", 3);
+		Scene.Finish(Scene.Prefs(), "Season_1_Level_1", 3, 100);
 		AudioSource lockedSound = null;
 		Camera camera = Scene.Build(() => {
-			Camera cam = MenuCamera();
-			GameObject season2 = Buttons.Select("Season_2_Trigger", "SeasonSelection", new Vector3(-1f, 0f, 0f), "Season_2_Level_Selection");
-			lockedSound = Scene.Object("LockedSound", null, season2.transform).AddComponent<AudioSource>();
-			Buttons.Set(season2, "lockedSound", lockedSound);
-			Buttons.Mark("Lock", season2);
-			Buttons.Mark("FlyCoin", season2);
-			Buttons.Mark("FlyCountText", season2).gameObject.AddComponent<tk2dTextMesh>();
-			Buttons.Mark("Shop", Buttons.Select("Season_4_Trigger", "SeasonSelection", new Vector3(1f, 0f, 0f), "Season_4_Level_Selection"));
-			Scene.Object("AllFlies").AddComponent<tk2dTextMesh>();
+			Camera cam = Scenes.CameraObject("Main Camera", "MainCamera", Vector3.zero);
+			GameObject season2 = Scenes.Button("Season_2_Trigger", null, new Vector3(-1f, 0f, 0f), "SeasonSelection", "Season_2_Level_Selection");
+			lockedSound = Scenes.Object("LockedSound", null, season2.transform).AddComponent<AudioSource>();
+			Scenes.Set(season2.transform.GetComponent("SelectSceneButtonScript"), "lockedSound", lockedSound);
+			Mark("Lock", season2);
+			Mark("FlyCoin", season2);
+			Mark("FlyCountText", season2).gameObject.AddComponent<tk2dTextMesh>();
+			Mark("Shop", Scenes.Button("Season_4_Trigger", null, new Vector3(1f, 0f, 0f), "SeasonSelection", "Season_4_Level_Selection"));
+			Scenes.Object("AllFlies").AddComponent<tk2dTextMesh>();
 			GameObject.Find("AllFlies").AddComponent<FlyCounterScript>();
-			Scene.Object("SeasonFlies").AddComponent<tk2dTextMesh>();
+			Scenes.Object("SeasonFlies").AddComponent<tk2dTextMesh>();
 			GameObject.Find("SeasonFlies").AddComponent<FlyCounterScript>().season = 0;
 			return cam;
 		});
@@ -100,7 +95,7 @@ public class MenuTests {
 	public void SwipeWithoutStopsCoastsOnWithinTheMenuBounds() {
 		Scene.Reset();
 		Camera camera = Scene.Build(() => {
-			Camera cam = MenuCamera();
+			Camera cam = Scenes.CameraObject("Main Camera", "MainCamera", Vector3.zero);
 			CameraMoveMenuScript move = cam.gameObject.AddComponent<CameraMoveMenuScript>();
 			move.maxX = 3f;
 			move.androidMaxXOffset = 0.5f;
@@ -124,11 +119,11 @@ public class MenuTests {
 		StringWriter console = Scene.Console();
 		GameObject credits = null, background = null, version = null;
 		Host.Build(() => {
-			credits = Scene.Object("Credits");
+			credits = Scenes.Object("Credits");
 			credits.AddComponent("CreditsScript");
-			background = Scene.Object("Background");
+			background = Scenes.Object("Background");
 			background.AddComponent("MainMenuBackground");
-			version = Scene.Object("Version");
+			version = Scenes.Object("Version");
 			version.AddComponent<MeshRenderer>();
 			version.AddComponent<tk2dTextMesh>();
 			version.AddComponent<VersionText>();
@@ -188,12 +183,6 @@ public class MenuTests {
 		Assert.True(other == null);
 	}
 
-	static Camera MenuCamera() {
-		Camera camera = Scene.MainCamera();
-		camera.orthographicSize = 1f;
-		return camera;
-	}
-
 	// A drag from one screen x to another at the height of no button, released where it ends.
 	static void Swipe(float fromX, float toX) {
 		Scene.Touch(fromX, 520f, TouchPhase.Began);
@@ -202,44 +191,13 @@ public class MenuTests {
 	}
 
 	static GameObject ExitButton() {
-		GameObject button = Scene.Object("ExitButton");
-		button.AddComponent<tk2dSprite>();
-		button.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.2f);
-		button.AddComponent<ExitButtonScript>();
-		return button;
-	}
-}
-
-/// <summary>Menu buttons as the scenes hold them, and progress saved through the game's prefs.</summary>
-static class Buttons {
-	/// <summary>A SelectSceneButtonScript button (internal to the game: fields set as the engine's serializer sets them).</summary>
-	public static GameObject Select(string name, string type, Vector3 position, string toScene = null, Transform parent = null) {
-		GameObject button = Scene.Object(name, null, parent, position);
-		button.AddComponent<tk2dSprite>();
-		button.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.2f);
-		button.AddComponent("SelectSceneButtonScript");
-		Set(button, "buttonType", type);
-		if (toScene != null) Set(button, "toScene", toScene);
-		return button;
-	}
-
-	public static void Set(GameObject button, string field, object value) {
-		Component script = button.transform.GetComponent("SelectSceneButtonScript");
-		FieldInfo f = script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		f.SetValue(script, value is string && f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)value) : value);
+		return Scenes.Button("ExitButton", null, Vector3.zero, Scenes.MenuButtonSize, "ExitButtonScript");
 	}
 
 	/// <summary>A child mark (lock, fly, price) hidden until the button shows it.</summary>
-	public static MeshRenderer Mark(string name, GameObject button) {
-		MeshRenderer mark = Scene.Object(name, null, button.transform, button.transform.position).AddComponent<MeshRenderer>();
+	static MeshRenderer Mark(string name, GameObject button) {
+		MeshRenderer mark = Scenes.Object(name, null, button.transform, button.transform.position).AddComponent<MeshRenderer>();
 		mark.enabled = false;
 		return mark;
-	}
-
-	/// <summary>A level finished with its flies, saved as the success screen saves it.</summary>
-	public static void Finish(string level, int flies) {
-		PlayerPrefsScript prefs = GameObject.FindGameObjectWithTag("PlayerPrefs").GetComponent<PlayerPrefsScript>();
-		prefs.SetActiveLevelData(new PlayerPrefsScript.ActiveLevelData { Name = level });
-		prefs.SaveActiveLevelData(level, flies, 100);
 	}
 }

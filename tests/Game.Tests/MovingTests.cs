@@ -1,40 +1,23 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class MovingTests {
-	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-	static void Set(object target, string field, object value) {
-		target.GetType().GetField(field, Fields).SetValue(target, value);
-	}
-
-	static void Near(Vector3 expected, Vector3 actual) {
-		Assert.True(expected == actual, "expected " + expected + ", got " + actual);
-	}
-
-	/// <summary>One frame with one touch at a world point seen by the main camera.</summary>
-	static void TouchAt(Vector3 world, TouchPhase phase) {
-		Vector3 p = Camera.main.WorldToScreenPoint(world);
-		Scene.Touch(p.x, p.y, phase);
-	}
-
 	/// <summary>A drag frame, then one without touches (the engine moves a body at its next physics step).</summary>
 	static void DragTo(Vector3 world) {
-		TouchAt(world, TouchPhase.Moved);
+		Scene.Touch(world, TouchPhase.Moved);
 		Host.Step();
 	}
 
 	/// <summary>The touch marker as the kept "TouchFx" object holds it.</summary>
 	static MeshRenderer TouchMarker() {
-		GameObject fx = Scene.Object("TouchFx", "TouchFx");
+		GameObject fx = Scenes.Object("TouchFx", "TouchFx");
 		MeshRenderer marker = fx.AddComponent<MeshRenderer>();
 		fx.AddComponent("TouchFx");
 		return marker;
 	}
 
 	static GameObject Body(string name, string tag, Vector3 position) {
-		GameObject go = Scene.Object(name, tag, null, position);
+		GameObject go = Scenes.Object(name, tag, null, position);
 		go.AddComponent<Rigidbody>();
 		go.AddComponent<BoxCollider>();
 		return go;
@@ -50,28 +33,28 @@ public class MovingTests {
 			marker = TouchMarker();
 			platform = Body("MovingPlatform", "MovingPlatform", Vector3.zero);
 			MovingPlatformScript script = platform.AddComponent<MovingPlatformScript>();
-			script.bigWheel = Scene.Object("BigWheel", null, platform.transform).transform;
-			script.smallWheel = Scene.Object("SmallWheel", null, platform.transform).transform;
-			GameObject glowObject = Scene.Object("Glow", null, platform.transform);
+			script.bigWheel = Scenes.Object("BigWheel", null, platform.transform).transform;
+			script.smallWheel = Scenes.Object("SmallWheel", null, platform.transform).transform;
+			GameObject glowObject = Scenes.Object("Glow", null, platform.transform);
 			glowObject.AddComponent<tk2dSprite>();
 			glow = glowObject.AddComponent<MeshRenderer>();
 			glowObject.AddComponent("GlowEffect");
 		});
 		Host.Step();
 
-		TouchAt(Vector3.zero, TouchPhase.Began);
+		Scene.Touch(Vector3.zero, TouchPhase.Began);
 		Assert.False(glow.enabled);
 		Assert.True(marker.enabled);
 		DragTo(new Vector3(0.5f, 0.3f, 0f));
-		Near(new Vector3(0.5f, 0f, 0f), platform.transform.position);
+		Scene.Near(new Vector3(0.5f, 0f, 0f), platform.transform.position);
 		DragTo(new Vector3(3f, 0f, 0f));
-		Near(new Vector3(1f, 0f, 0f), platform.transform.position);
+		Scene.Near(new Vector3(1f, 0f, 0f), platform.transform.position);
 
-		TouchAt(new Vector3(3f, 0f, 0f), TouchPhase.Ended);
+		Scene.Touch(new Vector3(3f, 0f, 0f), TouchPhase.Ended);
 		Assert.True(glow.enabled);
 		Assert.False(marker.enabled);
 		DragTo(new Vector3(0f, 0f, 0f));
-		Near(new Vector3(1f, 0f, 0f), platform.transform.position);
+		Scene.Near(new Vector3(1f, 0f, 0f), platform.transform.position);
 	}
 
 	[Fact]
@@ -83,28 +66,28 @@ public class MovingTests {
 			platform = Body("MovingPlatform", "MovingPlatform", new Vector3(0f, 1f, 0f));
 			MovingPlatformScript script = platform.AddComponent<MovingPlatformScript>();
 			script.upDownMovement = true;
-			script.bigWheel = Scene.Object("BigWheel", null, platform.transform).transform;
-			script.smallWheel = Scene.Object("SmallWheel", null, platform.transform).transform;
+			script.bigWheel = Scenes.Object("BigWheel", null, platform.transform).transform;
+			script.smallWheel = Scenes.Object("SmallWheel", null, platform.transform).transform;
 		});
 		Host.Step();
 
-		TouchAt(new Vector3(0.5f, 1f, 0f), TouchPhase.Began);
+		Scene.Touch(new Vector3(0.5f, 1f, 0f), TouchPhase.Began);
 		DragTo(new Vector3(0.5f, 0f, 0f));
-		Near(new Vector3(0f, 1f, 0f), platform.transform.position);
-		TouchAt(new Vector3(0.5f, 0f, 0f), TouchPhase.Ended);
+		Scene.Near(new Vector3(0f, 1f, 0f), platform.transform.position);
+		Scene.Touch(new Vector3(0.5f, 0f, 0f), TouchPhase.Ended);
 
 		Time.timeScale = 0f;
-		TouchAt(new Vector3(0f, 1f, 0f), TouchPhase.Began);
+		Scene.Touch(new Vector3(0f, 1f, 0f), TouchPhase.Began);
 		DragTo(new Vector3(0f, 0f, 0f));
-		Near(new Vector3(0f, 1f, 0f), platform.transform.position);
-		TouchAt(new Vector3(0f, 0f, 0f), TouchPhase.Ended);
+		Scene.Near(new Vector3(0f, 1f, 0f), platform.transform.position);
+		Scene.Touch(new Vector3(0f, 0f, 0f), TouchPhase.Ended);
 
 		Time.timeScale = 1f;
-		TouchAt(new Vector3(0f, 1f, 0f), TouchPhase.Began);
+		Scene.Touch(new Vector3(0f, 1f, 0f), TouchPhase.Began);
 		DragTo(new Vector3(0.4f, 0.2f, 0f));
-		Near(new Vector3(0f, 0.2f, 0f), platform.transform.position);
+		Scene.Near(new Vector3(0f, 0.2f, 0f), platform.transform.position);
 		DragTo(new Vector3(0f, -4f, 0f));
-		Near(new Vector3(0f, -1f, 0f), platform.transform.position);
+		Scene.Near(new Vector3(0f, -1f, 0f), platform.transform.position);
 
 		// while grabbed, a body on it rides along, and one leaving it is pulled down a little
 		Rigidbody crate = Body("Crate", "GravBox", new Vector3(0f, -0.5f, 0f)).GetComponent<Rigidbody>();
@@ -129,12 +112,12 @@ public class MovingTests {
 		GameObject floor = Body("Floor", "Floor", new Vector3(0f, -1f, 0f));
 		Host.Step();
 
-		TouchAt(Vector3.zero, TouchPhase.Began);
+		Scene.Touch(Vector3.zero, TouchPhase.Began);
 		Assert.False(cube.GetComponent<Rigidbody>().useGravity);
 		DragTo(new Vector3(1f, 0.5f, 0f));
 		Assert.Equal(0.2f, cube.transform.position.x, 4);
 		Assert.Equal(0.1f, cube.transform.position.y, 4);
-		TouchAt(new Vector3(1f, 0.5f, 0f), TouchPhase.Ended);
+		Scene.Touch(new Vector3(1f, 0.5f, 0f), TouchPhase.Ended);
 		Assert.True(cube.GetComponent<Rigidbody>().useGravity);
 
 		// the landing sound stays muted while the level settles, then plays for a real hit only
@@ -191,11 +174,11 @@ public class MovingTests {
 		LineRenderer line = null;
 		GameObject cable = null;
 		Host.Build(() => {
-			cable = Scene.Object("Cable");
+			cable = Scenes.Object("Cable");
 			line = cable.AddComponent<LineRenderer>();
 			Component stretcher = cable.AddComponent("CableStretcher");
-			Set(stretcher, "startPoint", Scene.Object("Start", null, null, new Vector3(-1f, 0f, 0f)).transform);
-			Set(stretcher, "endPoint", Scene.Object("End", null, null, new Vector3(1f, 0f, 0f)).transform);
+			Scenes.Set(stretcher, "startPoint", Scenes.Object("Start", null, null, new Vector3(-1f, 0f, 0f)).transform);
+			Scenes.Set(stretcher, "endPoint", Scenes.Object("End", null, null, new Vector3(1f, 0f, 0f)).transform);
 		});
 		Host.Step();
 		RaycastHit hit;
@@ -206,16 +189,16 @@ public class MovingTests {
 		GameObject frog = Body("Frog", "Player", new Vector3(0.3f, 0.1f, 0f));
 		Host.Collide(frog, cable, Contact.Enter);
 		Host.Step();
-		Near(new Vector3(0.3f, -0.04f, 0f), line.GetPosition(1));
+		Scene.Near(new Vector3(0.3f, -0.04f, 0f), line.GetPosition(1));
 		Host.Step();
 		Assert.Equal(-0.035f, line.GetPosition(1).y, 4);
 		Host.Step(8);
-		Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
+		Scene.Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
 
 		Host.Collide(frog, cable, Contact.Enter);
 		Host.Step();
 		Host.Collide(frog, cable, Contact.Exit);
-		Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
+		Scene.Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
 		Host.Step(10); // the sag of this landing runs out
 
 		frog.transform.position = new Vector3(0.95f, 0.1f, 0f);
@@ -223,7 +206,7 @@ public class MovingTests {
 		frog.transform.position = new Vector3(0.3f, -0.1f, 0f);
 		Host.Collide(frog, cable, Contact.Enter);
 		Host.Step();
-		Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
+		Scene.Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
 	}
 
 	[Fact]
@@ -232,18 +215,18 @@ public class MovingTests {
 		LineRenderer line = null;
 		GameObject cable = null;
 		Host.Build(() => {
-			cable = Scene.Object("Cable", null, null, new Vector3(0.5f, 0f, 0f));
+			cable = Scenes.Object("Cable", null, null, new Vector3(0.5f, 0f, 0f));
 			line = cable.AddComponent<LineRenderer>();
 			Component stretcher = cable.AddComponent("HorizontalCableStretcher");
-			Set(stretcher, "startPoint", Scene.Object("Start", null, null, new Vector3(0.5f, 1f, 0f)).transform);
-			Set(stretcher, "endPoint", Scene.Object("End", null, null, new Vector3(0.5f, 3f, 0f)).transform);
-			Set(stretcher, "createCollider", true);
+			Scenes.Set(stretcher, "startPoint", Scenes.Object("Start", null, null, new Vector3(0.5f, 1f, 0f)).transform);
+			Scenes.Set(stretcher, "endPoint", Scenes.Object("End", null, null, new Vector3(0.5f, 3f, 0f)).transform);
+			Scenes.Set(stretcher, "createCollider", true);
 		});
 		Host.Step();
 
 		Assert.Equal(2, line.vertexCount);
-		Near(new Vector3(0.5f, 1f, 0f), line.GetPosition(0));
-		Near(new Vector3(0.5f, 3f, 0f), line.GetPosition(1));
+		Scene.Near(new Vector3(0.5f, 1f, 0f), line.GetPosition(0));
+		Scene.Near(new Vector3(0.5f, 3f, 0f), line.GetPosition(1));
 		RaycastHit hit;
 		Assert.True(Physics.Raycast(new Ray(new Vector3(0.52f, 2.9f, -5f), Vector3.forward), out hit));
 		Assert.False(Physics.Raycast(new Ray(new Vector3(0.5f, 0.9f, -5f), Vector3.forward), out hit));
@@ -256,11 +239,11 @@ public class MovingTests {
 		GameObject cable = null;
 		Host.Build(() => {
 			Scene.MainCamera();
-			cable = Scene.Object("Cable");
+			cable = Scenes.Object("Cable");
 			cable.AddComponent<MeshRenderer>().material.mainTexture = new Texture2D(256, 128);
 			Component stretcher = cable.AddComponent("CustomHorizontalCableStretcher");
-			Set(stretcher, "startPoint", Scene.Object("Start", null, null, new Vector3(-1f, 0f, 0f)).transform);
-			Set(stretcher, "endPoint", Scene.Object("End", null, null, new Vector3(2f, 0f, 0f)).transform);
+			Scenes.Set(stretcher, "startPoint", Scenes.Object("Start", null, null, new Vector3(-1f, 0f, 0f)).transform);
+			Scenes.Set(stretcher, "endPoint", Scenes.Object("End", null, null, new Vector3(2f, 0f, 0f)).transform);
 		});
 		Host.Step();
 

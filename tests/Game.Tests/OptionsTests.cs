@@ -47,7 +47,7 @@ public class OptionsTests {
 		Assert.False(GameObject.Find("AudioTheme").GetComponent<AudioThemeScript>().mainTheme.isPlaying);
 		Assert.True(AudioListener.pause);
 		Assert.False(UsesMarker("PlayerTouchFx"));
-		PlayerPrefsScript.OptionData options = GameObject.Find("PlayerPrefs").GetComponent<PlayerPrefsScript>().GetOptionData();
+		PlayerPrefsScript.OptionData options = Scene.Prefs().GetOptionData();
 		Assert.True(options.UnimitedJumps);
 		Assert.Equal(1, options.Language);
 	}
@@ -70,7 +70,7 @@ public class OptionsTests {
 		Assert.False(Off("Jumps"));
 		Scene.Tap(camera, middle);
 		Assert.True(Off("Jumps"));
-		Assert.False(GameObject.Find("PlayerPrefs").GetComponent<PlayerPrefsScript>().GetOptionData().UnimitedJumps);
+		Assert.False(Scene.Prefs().GetOptionData().UnimitedJumps);
 	}
 
 	[Fact]
@@ -81,7 +81,7 @@ public class OptionsTests {
 		Camera camera = Scene.Build(() => {
 			Scenes.Kept();
 			GameObject.Find("PlayerPrefs").GetComponent<LanguageDictionaryScript>().usePlayerPrefs = true;
-			GameObject caption = Scene.Object("Caption", null, GameObject.Find("LoadingScreen").transform);
+			GameObject caption = Scenes.Object("Caption", null, GameObject.Find("LoadingScreen").transform);
 			text = caption.AddComponent<tk2dTextMesh>();
 			caption.AddComponent<LanguageTextScript>().tag = "SEASON_1";
 			Button("Language", SettingsButtonScript.ButtonType.Language, middle);
@@ -107,7 +107,7 @@ public class OptionsTests {
 		Transform dialog = null;
 		Camera camera = Scene.Build(() => {
 			Scenes.Kept();
-			dialog = Scene.Object("ResetDialog", null, null, new Vector3(-10f, 0f, -1f)).transform;
+			dialog = Scenes.Object("ResetDialog", null, null, new Vector3(-10f, 0f, -1f)).transform;
 			Button("Reset", SettingsButtonScript.ButtonType.Reset, new Vector3(-11f, 0f, -1f), dialog).transform.parent = dialog;
 			Button("Cancel", SettingsButtonScript.ButtonType.DialogCancel, new Vector3(-9f, 0f, -1f), dialog).transform.parent = dialog;
 			Button("Ask", SettingsButtonScript.ButtonType.Dialog, new Vector3(0f, -2f, 0f), dialog);
@@ -127,7 +127,7 @@ public class OptionsTests {
 		Scene.Tap(camera, new Vector3(-1f, 0f, -1f));
 		Assert.Equal(-10f, dialog.position.x);
 		Assert.Equal("Season_1_Level_1,1,0,0,0;Season_1_Level_2,0,0,0,0", PlayerPrefs.GetString("SEASON0"));
-		PlayerPrefsScript prefs = GameObject.Find("PlayerPrefs").GetComponent<PlayerPrefsScript>();
+		PlayerPrefsScript prefs = Scene.Prefs();
 		Assert.Equal(0, prefs.GetCaughtNumberOfFlies());
 
 		Scene.Tap(camera, new Vector3(0f, 2f, 0f));
@@ -137,10 +137,10 @@ public class OptionsTests {
 
 	/// <summary>A settings button as the options screen holds it: sprite, collider and its off overlay (or flag icon).</summary>
 	static SettingsButtonScript Button(string name, SettingsButtonScript.ButtonType type, Vector3 position, Transform dialog = null) {
-		GameObject button = Scene.Object(name, null, null, position);
+		GameObject button = Scenes.Object(name, null, null, position);
 		button.AddComponent<tk2dSprite>();
 		button.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.2f);
-		GameObject off = Scene.Object(name + "_Off", null, button.transform, position);
+		GameObject off = Scenes.Object(name + "_Off", null, button.transform, position);
 		off.AddComponent<MeshRenderer>();
 		off.AddComponent<tk2dSprite>();
 		SettingsButtonScript script = button.AddComponent<SettingsButtonScript>();

@@ -8,13 +8,13 @@ public class ProgressTests {
 		PlayerPrefsScript prefs = Start();
 		Assert.False(prefs.IsLevelOpen(0, 1));
 
-		Assert.Equal(PlayerPrefsScript.ReturnCode.FirstTime, Finish(prefs, "Season_1_Level_1", 3, 1500));
+		Assert.Equal(PlayerPrefsScript.ReturnCode.FirstTime, Scene.Finish(prefs, "Season_1_Level_1", 3, 1500));
 		Assert.Equal("Season_1_Level_1,1,1,3,1500;Season_1_Level_2,1,0,0,0", PlayerPrefs.GetString("SEASON0"));
 		Assert.True(prefs.IsLevelOpen(0, 1));
 		// Slip 8: season 1's last level is open but unfinished, and 3 flies are short of the 4 needed.
 		Assert.False(prefs.IsSeasonOpen(1));
 
-		Finish(prefs, "Season_1_Level_2", 0, 700);
+		Scene.Finish(prefs, "Season_1_Level_2", 0, 700);
 		Assert.True(prefs.IsSeasonOpen(1));
 		Assert.True(prefs.IsLevelOpen(1, 0));
 		Assert.False(prefs.IsLevelOpen(1, 1));
@@ -28,7 +28,7 @@ public class ProgressTests {
 		Assert.Equal(2, prefs.GetCaughtNumberOfFliesInLevel(0, 0));
 		Assert.False(prefs.IsLevelOpen(0, 1));
 
-		Assert.Equal(PlayerPrefsScript.ReturnCode.Improved, Finish(prefs, "Season_1_Level_1", 1, 2500));
+		Assert.Equal(PlayerPrefsScript.ReturnCode.Improved, Scene.Finish(prefs, "Season_1_Level_1", 1, 2500));
 		Assert.Equal("Season_1_Level_1,1,1,2,2500;Season_1_Level_2,0,0,0,0", PlayerPrefs.GetString("SEASON0"));
 	}
 
@@ -41,9 +41,9 @@ public class ProgressTests {
 		Assert.True(prefs.IsLevelOpen(2, 0));
 		Assert.False(prefs.IsLevelOpen(2, 1));
 
-		Finish(prefs, "Season_2_Level_2", 3, 0);
-		Finish(prefs, "Season_3_Level_1", 1, 0);
-		Finish(prefs, "Season_3_Level_2", 0, 0);
+		Scene.Finish(prefs, "Season_2_Level_2", 3, 0);
+		Scene.Finish(prefs, "Season_3_Level_1", 1, 0);
+		Scene.Finish(prefs, "Season_3_Level_2", 0, 0);
 		Assert.Equal(12, prefs.GetCaughtNumberOfFlies());
 		Assert.False(prefs.IsSeasonOpen(3));
 	}
@@ -96,12 +96,6 @@ public class ProgressTests {
 	static PlayerPrefsScript Start(params string[] savedSeasons) {
 		for (int i = 0; i < savedSeasons.Length; i++) PlayerPrefs.SetString("SEASON" + i, savedSeasons[i]);
 		Host.Build(Scenes.Kept);
-		return GameObject.FindGameObjectWithTag("PlayerPrefs").GetComponent<PlayerPrefsScript>();
-	}
-
-	/// <summary>A level left by its exit, saved as the success screen saves it.</summary>
-	static PlayerPrefsScript.ReturnCode Finish(PlayerPrefsScript prefs, string level, int flies, int score) {
-		prefs.SetActiveLevelData(new PlayerPrefsScript.ActiveLevelData { Name = level });
-		return prefs.SaveActiveLevelData(level, flies, score);
+		return Scene.Prefs();
 	}
 }

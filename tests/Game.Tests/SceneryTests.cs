@@ -1,20 +1,10 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class SceneryTests {
-	/// <summary>Adds a script by name (most scenery scripts are internal to the game) with its fields as a scene sets them.</summary>
-	static Component Add(GameObject go, string script, params object[] fieldsAndValues) {
-		Component c = go.AddComponent(script);
-		for (int i = 0; i < fieldsAndValues.Length; i += 2)
-			c.GetType().GetField((string)fieldsAndValues[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-				.SetValue(c, fieldsAndValues[i + 1]);
-		return c;
-	}
-
 	static GameObject Object(string name, float x = 0f, float y = 0f, Transform parent = null) {
-		return Scene.Object(name, null, parent, new Vector3(x, y, 0f));
+		return Scenes.Object(name, null, parent, new Vector3(x, y, 0f));
 	}
 
 	/// <summary>Steps up to this many frames; true once the condition held after a frame.</summary>
@@ -28,12 +18,7 @@ public class SceneryTests {
 
 	/// <summary>A menu button that reloads the menu and sets the music as the editor would.</summary>
 	static void MusicButton(string name, float x, string music) {
-		GameObject button = Object(name, x);
-		button.AddComponent<tk2dSprite>();
-		button.AddComponent<BoxCollider>();
-		Component script = Add(button, "SelectSceneButtonScript", "toScene", "Menu");
-		FieldInfo type = script.GetType().GetField("musicType");
-		type.SetValue(script, Enum.Parse(type.FieldType, music));
+		Scenes.Button(name, null, new Vector3(x, 0f, 0f), Vector3.one, "SelectSceneButtonScript", "toScene", "Menu", "musicType", music);
 	}
 
 	[Fact]
@@ -108,7 +93,7 @@ public class SceneryTests {
 			Scenes.Level();
 			GameObject ambient = Object("Ambient");
 			source = ambient.AddComponent<AudioSource>();
-			Add(ambient, "AmbientAudioEffect", "playSource", source, "linkedClips", clips, "idleTimerMin", 0.5f, "idleTimerMax", 0.5f);
+			Scenes.Add(ambient, "AmbientAudioEffect", "playSource", source, "linkedClips", clips, "idleTimerMin", 0.5f, "idleTimerMax", 0.5f);
 		});
 		Host.Step(20);
 		Assert.False(source.isPlaying);
@@ -120,8 +105,7 @@ public class SceneryTests {
 	[Fact]
 	public void CollisionSoundIsMutedWhileTheLevelSettlesThenPlaysForHardHits() {
 		Scene.Reset();
-		GameObject rock = Object("Rock");
-		rock.AddComponent<BoxCollider>();
+		GameObject rock = Scene.Box("Rock", null, Vector3.zero, false);
 		Rigidbody body = rock.AddComponent<Rigidbody>();
 		AudioSource sound = Object("RockSound", 0f, 0f, rock.transform).AddComponent<AudioSource>();
 		Host.Build(() => {
@@ -134,13 +118,12 @@ public class SceneryTests {
 		Host.Step();
 		Assert.False(sound.mute);
 
-		GameObject floor = Scene.Object("Floor", "Floor");
-		floor.AddComponent<BoxCollider>();
+		GameObject floor = Scene.Box("Floor", "Floor", Vector3.zero, false);
 		body.velocity = new Vector3(0f, -0.05f, 0f);
 		Host.Collide(rock, floor, Contact.Enter);
 		Assert.False(sound.isPlaying);
 		body.velocity = new Vector3(0f, -2f, 0f);
-		Host.Collide(rock, Scene.Object("Special", "SpecialObject"), Contact.Enter);
+		Host.Collide(rock, Scenes.Object("Special", "SpecialObject"), Contact.Enter);
 		Host.Collide(rock, Object("Stone"), Contact.Enter);
 		Assert.False(sound.isPlaying);
 		Host.Collide(rock, floor, Contact.Enter);
@@ -151,13 +134,11 @@ public class SceneryTests {
 	[Fact]
 	public void TriggerSoundPlaysForTheFrogOnly() {
 		Scene.Reset();
-		GameObject zone = Object("Zone");
-		zone.AddComponent<BoxCollider>().isTrigger = true;
+		GameObject zone = Scene.Box("Zone", null, Vector3.zero, true);
 		AudioSource sound = zone.AddComponent<AudioSource>();
 		Host.Build(() => zone.AddComponent<SoundEffectTrigger>().soundFx = sound);
-		GameObject crate = Object("Crate");
-		crate.AddComponent<BoxCollider>();
-		GameObject frog = Scene.Object("Body", "Player");
+		GameObject crate = Scene.Box("Crate", null, Vector3.zero, false);
+		GameObject frog = Scenes.Object("Body", "Player");
 		frog.AddComponent<SphereCollider>();
 
 		Host.Trigger(crate, zone, Contact.Enter);
@@ -174,21 +155,21 @@ public class SceneryTests {
 		Host.Build(() => {
 			GameObject glowObject = Object("Glow");
 			glow = glowObject.AddComponent<tk2dSprite>();
-			Add(glowObject, "GlowEffect");
+			Scenes.Add(glowObject, "GlowEffect");
 			cloud = Object("Cloud", -2.5f).transform;
-			Add(cloud.gameObject, "CloudMovingEffect", "speed", 10f);
+			Scenes.Add(cloud.gameObject, "CloudMovingEffect", "speed", 10f);
 			wheel = Object("Wheel", 1f).transform;
-			Add(wheel.gameObject, "RotationScript", "rotationSpeed", 45f, "rotateAround", Object("Axle").transform);
+			Scenes.Add(wheel.gameObject, "RotationScript", "rotationSpeed", 45f, "rotateAround", Object("Axle").transform);
 			leaf = Object("Leaf").transform;
 			leaf.gameObject.AddComponent<tk2dAnimatedSprite>();
 			leaf.gameObject.AddComponent<Rigidbody>();
-			Add(leaf.gameObject, "LeafMovingEffect", "despawnX", -0.045f);
+			Scenes.Add(leaf.gameObject, "LeafMovingEffect", "despawnX", -0.045f);
 			flicker = Object("Lamp").transform;
-			Add(flicker.gameObject, "FlickeringEffect", "sprite", flicker);
+			Scenes.Add(flicker.gameObject, "FlickeringEffect", "sprite", flicker);
 			arrow = Object("Arrow").transform;
 			arrow.gameObject.AddComponent<BlinkingArrowScript>();
 			chain = Object("Chain").transform;
-			Add(chain.gameObject, "ChainScript", "moveVelocity", 5f);
+			Scenes.Add(chain.gameObject, "ChainScript", "moveVelocity", 5f);
 		});
 
 		Host.Step(2);
@@ -227,7 +208,7 @@ public class SceneryTests {
 		Host.Build(() => {
 			GameObject eyesObject = Object("Eyes");
 			eyes = eyesObject.AddComponent<MeshRenderer>();
-			Add(eyesObject, "EyesBlinkingEffect", "idleSecondsMinInvisible", 0.1f, "idleSecondsMaxInvisible", 0.1f,
+			Scenes.Add(eyesObject, "EyesBlinkingEffect", "idleSecondsMinInvisible", 0.1f, "idleSecondsMaxInvisible", 0.1f,
 				"idleSecondsMinVisible", 0.1f, "idleSecondsMaxVisible", 0.1f);
 			GameObject steamObject = Object("Steam");
 			steam = steamObject.AddComponent<tk2dAnimatedSprite>();
@@ -252,7 +233,7 @@ public class SceneryTests {
 			GameObject glintObject = Object("Glint");
 			glint = glintObject.AddComponent<tk2dAnimatedSprite>();
 			spikes = new[] { Object("Spike1", -1f, 1f).transform, Object("Spike2", 1f, 1f).transform };
-			Add(glintObject, "SpikesBlingBling", "sprite", glint, "points", spikes, "idleSecondsStart", 0.1f, "idleSecondsEnd", 0.1f);
+			Scenes.Add(glintObject, "SpikesBlingBling", "sprite", glint, "points", spikes, "idleSecondsStart", 0.1f, "idleSecondsEnd", 0.1f);
 		});
 
 		Host.Step(2);
@@ -296,10 +277,10 @@ public class SceneryTests {
 		AudioSource wormOut = null, wormIn = null;
 		int decalPlays = 0;
 		Host.Build(() => {
-			frog = Scene.Object("Body", "Player", null, new Vector3(10f, 0f, 0f));
+			frog = Scenes.Object("Body", "Player", null, new Vector3(10f, 0f, 0f));
 			frog.AddComponent<SphereCollider>();
 			eyes = Object("Eyes");
-			Add(eyes, "EyesFollowingEffect", "maxRadius", 0.1f, "followSpeed", 50f);
+			Scenes.Add(eyes, "EyesFollowingEffect", "maxRadius", 0.1f, "followSpeed", 50f);
 			decal = Object("Decal");
 			decal.AddComponent<BoxCollider>().isTrigger = true;
 			tk2dAnimatedSprite decalSprite = Object("DecalSprite").AddComponent<tk2dAnimatedSprite>();
@@ -312,7 +293,7 @@ public class SceneryTests {
 			worm.AddClip("Worm_Animation", 4, 0f, false, 3);
 			wormOut = Object("WormOut").AddComponent<AudioSource>();
 			wormIn = Object("WormIn").AddComponent<AudioSource>();
-			Add(Object("Worms"), "WormScriptt", "wormSprites", new[] { worm }, "idleMinSeconds", 0.1f, "idleMaxSeconds", 0.1f,
+			Scenes.Add(Object("Worms"), "WormScriptt", "wormSprites", new[] { worm }, "idleMinSeconds", 0.1f, "idleMaxSeconds", 0.1f,
 				"wormComesOut", wormOut, "wormGoesbackIn", wormIn);
 			glider = Object("GlidingFrog", 2f);
 			glider.AddComponent<tk2dAnimatedSprite>();
@@ -327,7 +308,7 @@ public class SceneryTests {
 		Assert.Equal(0f, eyes.transform.position.x, 4);
 		Assert.Equal(-0.1f, eyes.transform.position.y, 4);
 
-		Host.Trigger(Object("Crate").AddComponent<BoxCollider>().gameObject, decal, Contact.Enter);
+		Host.Trigger(Scene.Box("Crate", null, Vector3.zero, false), decal, Contact.Enter);
 		Assert.Equal(0, decalPlays);
 		Host.Trigger(frog, decal, Contact.Enter);
 		Host.Trigger(frog, decal, Contact.Enter);
@@ -337,7 +318,7 @@ public class SceneryTests {
 		Assert.True(Seen(5, () => wormIn.isPlaying && wormIn.transform.position == worm.transform.position));
 
 		Assert.True(glider.GetComponent<Rigidbody>().velocity.x < 0f);
-		GameObject fly = Scene.Object("Fly", "Fly");
+		GameObject fly = Scenes.Object("Fly", "Fly");
 		Host.Collide(glider, fly, Contact.Enter);
 		Assert.Same(glider.transform, fly.transform.parent);
 		Host.Step(12);
@@ -350,7 +331,7 @@ public class SceneryTests {
 	/// <summary>A button built and started now, under the current screen and platform.</summary>
 	static Transform Button(string script, params object[] fieldsAndValues) {
 		GameObject button = Object("Button", 1.2f, 0.8f);
-		Host.Build(() => Add(button, script, fieldsAndValues));
+		Host.Build(() => Scenes.Add(button, script, fieldsAndValues));
 		Host.Step();
 		return button.transform;
 	}

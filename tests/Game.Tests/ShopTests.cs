@@ -1,24 +1,11 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class ShopTests {
 	// The shop's buttons are internal to the game: added by class name, fields set as a scene sets them.
 	static GameObject ShopButton(string name, Vector3 position, string type, string product = "None", Transform dialog = null, Transform parent = null) {
-		GameObject button = Scene.Object(name, null, parent, position);
-		button.AddComponent<tk2dSprite>();
-		button.AddComponent<BoxCollider>();
-		Component script = button.AddComponent("ShopButtonScript");
-		Set(script, "shopButtonType", type);
-		Set(script, "productType", product);
-		Set(script, "dialog", dialog);
-		return button;
-	}
-
-	static void Set(Component c, string field, object value) {
-		FieldInfo f = c.GetType().GetField(field);
-		f.SetValue(c, value is string && f.FieldType.IsEnum ? System.Enum.Parse(f.FieldType, (string)value) : value);
+		return Scenes.Button(name, parent, position, Vector3.one, "ShopButtonScript", "shopButtonType", type, "productType", product, "dialog", dialog);
 	}
 
 	[Fact]
@@ -29,12 +16,12 @@ public class ShopTests {
 		Transform dialog = null;
 		MeshRenderer confirm = null, buyable = null;
 		Camera camera = Scene.Build(() => {
-			dialog = Scene.Object("Dialog", null, null, new Vector3(-10f, 0f, 0f)).transform;
+			dialog = Scenes.Object("Dialog", null, null, new Vector3(-10f, 0f, 0f)).transform;
 			ShopButton("Buy", new Vector3(-10f, -1f, 0f), "Buy", "None", dialog, dialog);
 			GameObject season = ShopButton("Season4", new Vector3(3f, 0f, 0f), "Dialog", "Season", dialog);
-			confirm = Scene.Object("Confirm", null, season.transform).AddComponent<MeshRenderer>();
+			confirm = Scenes.Object("Confirm", null, season.transform).AddComponent<MeshRenderer>();
 			confirm.enabled = false;
-			buyable = Scene.Object("Buyable", null, season.transform).AddComponent<MeshRenderer>();
+			buyable = Scenes.Object("Buyable", null, season.transform).AddComponent<MeshRenderer>();
 			return Scene.MainCamera();
 		});
 		Host.Step();
@@ -102,7 +89,7 @@ public class ShopTests {
 		Host.Build(Scenes.Kept);
 		Transform dialog = null;
 		Camera camera = Scene.Build(() => {
-			dialog = Scene.Object("Dialog", null, null, new Vector3(-10f, 0f, 0f)).transform;
+			dialog = Scenes.Object("Dialog", null, null, new Vector3(-10f, 0f, 0f)).transform;
 			ShopButton("Cancel", new Vector3(-10f, -1f, 0f), "DialogCancel", "None", dialog, dialog);
 			ShopButton("Jumps", new Vector3(3f, 0f, 0f), "Dialog", "UnlimitedJumps", dialog);
 			return Scene.MainCamera();
@@ -136,10 +123,6 @@ public class ShopTests {
 	}
 
 	static GameObject GiftButton(Vector3 position) {
-		GameObject button = Scene.Object("GiftApp", null, null, position);
-		button.AddComponent<tk2dSprite>();
-		button.AddComponent<BoxCollider>();
-		button.AddComponent("GiftAppButtonScript");
-		return button;
+		return Scenes.Button("GiftApp", null, position, Vector3.one, "GiftAppButtonScript");
 	}
 }

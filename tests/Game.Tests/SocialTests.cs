@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -8,13 +7,7 @@ public class SocialTests {
 	const string PostingKey = "jjsocialpostenabled";
 
 	static GameObject SocialButton(string name, Vector3 position, SocialButtonScript.ButtonType type, Transform dialog, Transform parent = null) {
-		GameObject button = Scene.Object(name, null, parent, position);
-		button.AddComponent<tk2dSprite>();
-		button.AddComponent<BoxCollider>();
-		SocialButtonScript script = button.AddComponent<SocialButtonScript>();
-		script.buttonType = type;
-		script.dialog = dialog;
-		return button;
+		return Scenes.Button(name, parent, position, Vector3.one, "SocialButtonScript", "buttonType", type, "dialog", dialog);
 	}
 
 	static int Count(StringWriter console, string text) {
@@ -29,16 +22,16 @@ public class SocialTests {
 		Host.Build(Scenes.Kept);
 		Transform dialog = null;
 		Camera camera = Scene.Build(() => {
-			GameObject gui = Scene.Object("GuiCamera", "GuiCamera", null, new Vector3(100f, 0f, -10f));
+			GameObject gui = Scenes.Object("GuiCamera", "GuiCamera", null, new Vector3(100f, 0f, -10f));
 			gui.AddComponent<Camera>();
 			gui.AddComponent<GuiCameraScript>();
-			dialog = Scene.Object("FacebookDialog", null, null, new Vector3(-10f, 0f, 0f)).transform;
+			dialog = Scenes.Object("FacebookDialog", null, null, new Vector3(-10f, 0f, 0f)).transform;
 			SocialButton("Post", new Vector3(-10f, -1f, 0f), SocialButtonScript.ButtonType.Facebook, dialog, dialog);
 			SocialButton("DontPost", new Vector3(-9f, -1f, 0f), SocialButtonScript.ButtonType.DialogCancel, dialog, dialog);
 			SocialButton("Facebook", new Vector3(3f, 0f, 0f), SocialButtonScript.ButtonType.Dialog, dialog);
 			return Scene.MainCamera();
 		});
-		AchievementSystem achievements = GameObject.FindGameObjectWithTag("GameCenterManager").GetComponent<AchievementBehavior>().achievementSystem;
+		AchievementSystem achievements = Scene.Achievements();
 		Host.Step();
 
 		Scene.Tap(camera, new Vector3(3f, 0f, 0f));
@@ -83,7 +76,7 @@ public class SocialTests {
 		Scene.Reset();
 		StringWriter console = Scene.Console();
 		PlayerPrefs.SetInt(PostingKey, 1);
-		LanguageDictionaryScript dictionary = Scene.Build(() => Scene.Object("PlayerPrefs", "PlayerPrefs").AddComponent<LanguageDictionaryScript>());
+		LanguageDictionaryScript dictionary = Scene.Build(() => Scenes.Object("PlayerPrefs", "PlayerPrefs").AddComponent<LanguageDictionaryScript>());
 		SocialSystemAndroid social = new SocialSystemAndroid();
 		social.SetLanguageMapper(dictionary);
 		Assert.Equal("Know Your Enemy I\nTap the scientist.", social.GetAchievementText(Achievement.ENEMY_1));
@@ -100,12 +93,7 @@ public class SocialTests {
 		Host.Register("ShopMenu", () => { });
 		Host.Build(Scenes.Kept);
 		Camera camera = Scene.Build(() => {
-			GameObject shop = Scene.Object("Shop", null, null, Vector3.zero);
-			shop.AddComponent<tk2dSprite>();
-			shop.AddComponent<BoxCollider>();
-			Component script = shop.AddComponent("SelectSceneButtonScript");
-			Set(script, "buttonType", "ShopMenu");
-			Set(script, "toScene", "ShopMenu");
+			Scenes.Button("Shop", null, Vector3.zero, Vector3.one, "SelectSceneButtonScript", "buttonType", "ShopMenu", "toScene", "ShopMenu");
 			return Scene.MainCamera();
 		});
 		Host.Step();
@@ -152,11 +140,5 @@ public class SocialTests {
 		Assert.Contains("Tracker action: Tutorial", lines);
 		Assert.Contains("Flurry timed event ended: Tutorial", lines);
 		Assert.Single(lines, l => l.Contains("Tutorial") && l.StartsWith("Tracker"));
-	}
-
-	// SelectSceneButtonScript is internal to the game: its fields are set as the engine's serializer sets them.
-	static void Set(Component c, string field, string value) {
-		FieldInfo f = c.GetType().GetField(field);
-		f.SetValue(c, f.FieldType.IsEnum ? System.Enum.Parse(f.FieldType, value) : value);
 	}
 }

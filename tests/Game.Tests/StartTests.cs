@@ -44,7 +44,7 @@ public class StartTests {
 		Assert.Equal(3, prefs.GetCaughtNumberOfFlies());
 		Assert.Equal(2000, prefs.GetScore());
 		Assert.True(prefs.IsLevelOpen(2, 1)); // the bought level unlocker, read by the shop
-		Assert.True(PlayerPrefs.HasKey("ACHIEVEMENT_" + Achievement.EXIT));
+		Assert.True(PlayerPrefs.HasKey(Scene.AchievementKey(Achievement.EXIT)));
 
 		string output = console.ToString();
 		Assert.Single(Regex.Matches(output, "Flurry session started"));
