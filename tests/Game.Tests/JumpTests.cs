@@ -49,6 +49,20 @@ public class JumpTests {
 	}
 
 	[Fact]
+	public void TheFrogIgnoresTouchesWhileTheCameraPlaysACutscene() {
+		Scene.Reset();
+		GameObject body = Scene.Level();
+		CameraMoveScript camera = Camera.main.GetComponent<CameraMoveScript>();
+		camera.SetCameraState(CameraMoveScript.CameraState.Cutscene);
+		Frog.Drag(body, 40f, -160f);
+		Assert.True(Scene.Velocity(body).magnitude < 0.1f, "no jump during a cutscene: " + Scene.Velocity(body));
+
+		camera.SetCameraState(CameraMoveScript.CameraState.Locked);
+		Frog.Drag(body, 40f, -160f);
+		Assert.True(Scene.Velocity(body).y > 9f, "the frog jumps once the cutscene is over");
+	}
+
+	[Fact]
 	public void ADoubleTapOnTheFrogTurnsItOnceAndTheCameraFollowsItsNewSide() {
 		Scene.Reset();
 		GameObject body = Scene.Level();
