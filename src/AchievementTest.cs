@@ -112,6 +112,10 @@ public class AchievementTest : MonoBehaviour
 	
 	private void OnGetShopItems()
 	{
+		if (this.shopSystem != null)
+		{
+			this.shopSystem.GetProductListFromShop();
+		}
 	}
 	
 	

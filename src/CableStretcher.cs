@@ -69,6 +69,7 @@ internal class CableStretcher : MonoBehaviour {
 	/// Any body leaving straightens the cable at once, cutting short a sag in progress.
 	/// </summary>
 	private void OnCollisionExit(Collision collision) {
+		currentStretchDownValue = 0.0f;
 		lineRenderer.SetPosition(1, endPoint.position);
 	}
 	

@@ -51,8 +51,9 @@ public class CustomLineRenderer : MonoBehaviour {
 			// The line's direction at a point runs from its previous to its next neighbour.
 			Vector3 along = vertices[i < count - 1 ? i + 1 : i].position - vertices[i > 0 ? i - 1 : i].position;
 			Vector3 across = Vector3.Cross(along, camera.transform.forward).normalized * (vertex.width * 0.5f);
-			meshVertices[2 * i] = vertex.position + across;
-			meshVertices[2 * i + 1] = vertex.position - across;
+			// The points are in the world; the mesh is drawn in this object's own space.
+			meshVertices[2 * i] = transform.InverseTransformPoint(vertex.position + across);
+			meshVertices[2 * i + 1] = transform.InverseTransformPoint(vertex.position - across);
 			float u = count > 1 ? (float)i / (count - 1) : 0f;
 			uv[2 * i] = new Vector2(u, 1f);
 			uv[2 * i + 1] = new Vector2(u, 0f);

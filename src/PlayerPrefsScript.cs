@@ -460,8 +460,8 @@ public class PlayerPrefsScript : MonoBehaviour
 		// replay saves nothing.
 		if(return_code == ReturnCode.FirstTime || return_code == ReturnCode.Improved)
 		{
-			// level completed: save
-			SaveSeasonData(season);
+			// level completed: save, with the next season whose first level may have opened
+			SaveAllSeasonData(SaveSeasonMode.Normal);
 			CheckGameCenter(season);
 		}
 

@@ -149,6 +149,9 @@ class SpiderScript : MonoBehaviour {
 	void OnCollisionEnter(Collision collision) {
 		if (collision.gameObject.tag == "Player") {
 			if (canKillStretchingPlayer || !collision.collider.isTrigger) {
+				if (achievementSystem != null) {
+					achievementSystem.AddAchievementProgressElement(Achievement.DELIGHT);
+				}
 				collision.transform.GetComponent<PlayerControlScript>().Death(deathType);
 			}
 		}

@@ -62,7 +62,7 @@ namespace UnityEngine {
 			return parentTransform == null ? local : parentTransform.TransformPoint(local);
 		}
 
-		internal Vector3 InverseTransformPoint(Vector3 p) {
+		public Vector3 InverseTransformPoint(Vector3 p) {
 			Vector3 inParent = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
 			Vector3 v = localRot.Inverse() * (inParent - localPos);
 			return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));

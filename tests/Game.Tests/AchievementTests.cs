@@ -138,6 +138,8 @@ public class AchievementTests {
 		Assert.Contains("Billing: purchase of unlimitedjumps failed (unpaid)", console.ToString());
 		Send(panel, "OnGiftThisApp");
 		Assert.Contains("Application.OpenURL: " + ProductIdentifiers.GIFT_THIS_APP, console.ToString());
+		Send(panel, "OnGetShopItems");
+		Assert.Contains("try to get product list", console.ToString());
 		Send(panel, "OnForceAuthenticate");
 		Send(panel, "OnReportScore");
 		Assert.Contains("OpenFeint score 1002", console.ToString());
@@ -152,7 +154,7 @@ public class AchievementTests {
 		AchievementTest panel = Scene.Build(() => Scenes.Object("AchievementTest").AddComponent<AchievementTest>());
 		Host.Step();
 		foreach (string handler in new[] { "OnEndEvents", "OnLogEvent", "OnLogEventDic", "OnResetAchievements", "OnSendAchievements",
-			"OnForceAuthenticate", "OnShowLeaderboard", "OnBuyFirstItem", "OnRestoreItems", "OnGiftThisApp", "OnReportScore" })
+			"OnForceAuthenticate", "OnShowLeaderboard", "OnBuyFirstItem", "OnRestoreItems", "OnGiftThisApp", "OnGetShopItems", "OnReportScore" })
 			Send(panel, handler);
 		Assert.Equal("", console.ToString());
 		Assert.Empty(Host.errors);

@@ -127,6 +127,8 @@ public class EnemyTests {
 		Host.Step(20);
 		Assert.True(link.position.y > 1.6f); // and back up
 
+		// The first contact kills and counts; the next one finds the frog dead already.
+		Host.Collide(GameObject.Find("Spider"), frog, Contact.Enter);
 		Host.Collide(GameObject.Find("Spider"), frog, Contact.Stay);
 		Assert.Equal("DeadPlayer", frog.tag);
 		Assert.Equal(1, Scene.Achieved(Achievement.DELIGHT));

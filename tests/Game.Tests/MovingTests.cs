@@ -199,7 +199,8 @@ public class MovingTests {
 		Host.Step();
 		Host.Collide(frog, cable, Contact.Exit);
 		Scene.Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
-		Host.Step(10); // the sag of this landing runs out
+		Host.Step(); // the sag of this landing ended with it
+		Scene.Near(new Vector3(1f, 0f, 0f), line.GetPosition(1));
 
 		frog.transform.position = new Vector3(0.95f, 0.1f, 0f);
 		Host.Collide(frog, cable, Contact.Enter);
@@ -239,7 +240,7 @@ public class MovingTests {
 		GameObject cable = null;
 		Host.Build(() => {
 			Scene.MainCamera();
-			cable = Scenes.Object("Cable");
+			cable = Scenes.Object("Cable", null, null, new Vector3(1f, 1.2f, 0f));
 			cable.AddComponent<MeshRenderer>().material.mainTexture = new Texture2D(256, 128);
 			Component stretcher = cable.AddComponent("CustomHorizontalCableStretcher");
 			Scenes.Set(stretcher, "startPoint", Scenes.Object("Start", null, null, new Vector3(-1f, 0f, 0f)).transform);
@@ -249,10 +250,11 @@ public class MovingTests {
 
 		Mesh mesh = cable.GetComponent<MeshFilter>().mesh;
 		Assert.Equal(4, mesh.vertices.Length);
-		Assert.Contains(mesh.vertices, v => v == new Vector3(-1f, 0.1f, 0f));
-		Assert.Contains(mesh.vertices, v => v == new Vector3(-1f, -0.1f, 0f));
-		Assert.Contains(mesh.vertices, v => v == new Vector3(2f, 0.1f, 0f));
-		Assert.Contains(mesh.vertices, v => v == new Vector3(2f, -0.1f, 0f));
+		// In the cable object's own space: its points less its place (1, 1.2).
+		Assert.Contains(mesh.vertices, v => v == new Vector3(-2f, -1.1f, 0f));
+		Assert.Contains(mesh.vertices, v => v == new Vector3(-2f, -1.3f, 0f));
+		Assert.Contains(mesh.vertices, v => v == new Vector3(1f, -1.1f, 0f));
+		Assert.Contains(mesh.vertices, v => v == new Vector3(1f, -1.3f, 0f));
 		Assert.Equal(6, mesh.triangles.Length);
 		// 960 / 256 = 3 in ints, divided by 2 * 1.5, times the length 3
 		Assert.Equal(new Vector2(3f, 1f), cable.GetComponent<MeshRenderer>().material.mainTextureScale);

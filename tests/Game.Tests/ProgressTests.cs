@@ -18,6 +18,8 @@ public class ProgressTests {
 		Assert.True(prefs.IsSeasonOpen(1));
 		Assert.True(prefs.IsLevelOpen(1, 0));
 		Assert.False(prefs.IsLevelOpen(1, 1));
+		// The opened first level of the next season is saved too, so it stays open at the next start.
+		Assert.Equal("Season_2_Level_1,1,0,0,0;Season_2_Level_2,0,0,0,0", PlayerPrefs.GetString("SEASON1"));
 	}
 
 	[Fact]
