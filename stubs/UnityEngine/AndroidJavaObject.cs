@@ -1,11 +1,12 @@
-// Stands in for the engine's Java bridge; there is no Java here.
+// Stands in for the engine's Java bridge; there is no Java here. A plugin's stand-in answers the
+// calls of the Java objects it hands out.
 namespace UnityEngine {
 	public class AndroidJavaObject {
-		public T Call<T>(string methodName, params object[] args) {
+		public virtual T Call<T>(string methodName, params object[] args) {
 			return default(T);
 		}
 
-		public T Get<T>(string fieldName) {
+		public virtual T Get<T>(string fieldName) {
 			return default(T);
 		}
 	}

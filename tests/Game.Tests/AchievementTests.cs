@@ -189,12 +189,20 @@ public class AchievementTests {
 		Assert.Contains("Open OpenFeint Dashboard", Host.GuiButtons);
 
 		foreach (string button in new[] { "Open OpenFeint Dashboard", "UpdateAchievement", "IsAchievementUnlocked", "GetHighScores", "GetAchievements" }) {
+			if (button == "GetHighScores") {
+				// One achievement completed and two scores on the panel's leaderboard, sent as the game sends them.
+				new OpenFeintFacade().UpdateAchievement(1659322, 100f, false);
+				OpenFeintController.ReportScore(800, "1123097");
+				OpenFeintController.ReportScore(1200, "1123097");
+			}
 			Host.PressButton(button);
 			Host.Step();
 		}
 		Assert.Contains("OpenFeint dashboard opened", console.ToString());
 		Assert.Contains("OpenFeint achievement 1598652: 33%", console.ToString());
 		Assert.Contains("OpenFeint notification: Achievement JUMPS unlocked False", console.ToString());
+		Assert.Contains("OpenFeint notification: Highest score:1200", console.ToString());
+		Assert.Contains("OpenFeint notification: You have 1 locked and 1 unlocked achivements", console.ToString());
 		Assert.Empty(Host.errors);
 	}
 }
