@@ -44,8 +44,8 @@ public static class Scenes {
 
 		GameObject themeObject = Object("AudioTheme", "AudioTheme");
 		AudioThemeScript theme = themeObject.AddComponent<AudioThemeScript>();
-		theme.mainTheme = Object("MainTheme", null, themeObject.transform).AddComponent<AudioSource>();
-		theme.menuTheme = Object("MenuTheme", null, themeObject.transform).AddComponent<AudioSource>();
+		theme.mainTheme = Theme("MainTheme", themeObject.transform, 40f);
+		theme.menuTheme = Theme("MenuTheme", themeObject.transform, 30f);
 
 		GameObject libObject = Object("AudioLib", "AudioLib");
 		AudioLib lib = libObject.AddComponent<AudioLib>();
@@ -62,6 +62,14 @@ public static class Scenes {
 		GameObject loading = Object("LoadingScreen", "LoadingScreen", null, new Vector3(0f, 0f, 5f));
 		loading.AddComponent<LoadingScreenScript>();
 		Object("LoadingIllu", null, loading.transform).AddComponent<tk2dSprite>();
+	}
+
+	/// <summary>A theme's source playing its clip in a loop (the clip a blank placeholder of the given length).</summary>
+	static AudioSource Theme(string name, Transform parent, float seconds) {
+		AudioSource source = Object(name, null, parent).AddComponent<AudioSource>();
+		source.clip = new AudioClip { length = seconds };
+		source.loop = true;
+		return source;
 	}
 
 	/// <summary>The menu camera and the first season's button straight ahead of it.</summary>

@@ -18,6 +18,7 @@ namespace UnityEngine {
 		static readonly List<Object> destroyQueue = new List<Object>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<MonoBehaviour> deferred = new List<MonoBehaviour>();
+		internal static readonly List<Rigidbody> moving = new List<Rigidbody>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static int building;
 		internal static string pendingLevel;
@@ -57,6 +58,7 @@ namespace UnityEngine {
 			destroyQueue.Clear();
 			coroutines.Clear();
 			deferred.Clear();
+			moving.Clear();
 			errors.Clear();
 			building = 0;
 			pendingLevel = null;
@@ -211,7 +213,10 @@ namespace UnityEngine {
 				IEnumerator routine = Send(b, "Start") as IEnumerator;
 				if (routine != null) StartCoroutine(b, routine);
 			}
-			if (Time.timeScale > 0f) Run(live, "FixedUpdate");
+			if (Time.timeScale > 0f) {
+				Run(live, "FixedUpdate");
+				PhysicsStep();
+			}
 			Run(live, "Update");
 			foreach (Coroutine co in coroutines.ToArray()) {
 				if (co.owner.destroyed || co.stack.Count == 0) coroutines.Remove(co);
@@ -221,6 +226,13 @@ namespace UnityEngine {
 			GUI.drawnButtons.Clear();
 			Run(live, "OnGUI");
 			EndFrame();
+		}
+
+		/// <summary>The physics step: bodies moved by MovePosition get to their targets.</summary>
+		static void PhysicsStep() {
+			foreach (Rigidbody body in moving)
+				if (!body.destroyed) body.transform.position = body.moveTarget;
+			moving.Clear();
 		}
 
 		static void Run(List<MonoBehaviour> live, string message) {

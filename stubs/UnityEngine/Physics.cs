@@ -173,8 +173,12 @@ namespace UnityEngine {
 			velocity += force / mass * Time.step;
 		}
 
+		internal Vector3 moveTarget;
+
+		// As in the engine, the body gets there at the next physics step.
 		public void MovePosition(Vector3 position) {
-			transform.position = position;
+			moveTarget = position;
+			if (!Host.moving.Contains(this)) Host.moving.Add(this);
 		}
 	}
 

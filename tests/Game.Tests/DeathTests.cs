@@ -228,7 +228,7 @@ public class DeathTests {
 			float before = hand.transform.position.x;
 			frog.transform.position = new Vector3(x += 0.1f, 0f, 0f);
 			camera.SetCameraState(state);
-			Host.Step();
+			Host.Step(2); // moved in Update, there at the next physics step
 			Assert.Equal(state == CameraMoveScript.CameraState.Scrolling ? before : x, hand.transform.position.x, 4);
 		}
 		Assert.Empty(Host.errors);

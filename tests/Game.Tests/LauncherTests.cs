@@ -212,9 +212,11 @@ public class LauncherTests {
 
 		Host.Collide(frog, chute, Contact.Enter);
 		Host.Collide(frog, chute, Contact.Stay);
+		Host.Step(); // the move lands at the physics step
 		Assert.Equal(18f * 0.02f, frog.transform.position.x, 4); // slideSpeed units a second
 		Host.Collide(frog, chute, Contact.Exit);
 		Host.Collide(frog, chute, Contact.Stay);
+		Host.Step();
 		Assert.Equal(18f * 0.02f, frog.transform.position.x, 4);
 	}
 

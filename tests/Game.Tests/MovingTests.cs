@@ -32,6 +32,7 @@ public class MovingTests {
 			Scene.MainCamera();
 			marker = TouchMarker();
 			platform = Body("MovingPlatform", "MovingPlatform", Vector3.zero);
+			platform.AddComponent<AudioSource>().volume = 0.6f;
 			MovingPlatformScript script = platform.AddComponent<MovingPlatformScript>();
 			script.bigWheel = Scenes.Object("BigWheel", null, platform.transform).transform;
 			script.smallWheel = Scenes.Object("SmallWheel", null, platform.transform).transform;
@@ -47,6 +48,8 @@ public class MovingTests {
 		Assert.True(marker.enabled);
 		DragTo(new Vector3(0.5f, 0.3f, 0f));
 		Scene.Near(new Vector3(0.5f, 0f, 0f), platform.transform.position);
+		AudioSource sound = platform.GetComponent<AudioSource>();
+		Assert.True(sound.isPlaying); // the drag sound plays while the platform moves
 		DragTo(new Vector3(3f, 0f, 0f));
 		Scene.Near(new Vector3(1f, 0f, 0f), platform.transform.position);
 
@@ -55,6 +58,9 @@ public class MovingTests {
 		Assert.False(marker.enabled);
 		DragTo(new Vector3(0f, 0f, 0f));
 		Scene.Near(new Vector3(1f, 0f, 0f), platform.transform.position);
+		Assert.True(sound.isPlaying && sound.volume < 0.6f); // and fades after release
+		Host.Step(14);
+		Assert.False(sound.isPlaying);
 	}
 
 	[Fact]

@@ -50,6 +50,12 @@ public class SceneryTests {
 		Scene.Tap(Camera.main, new Vector3(2f, 0f, 0f));
 		Assert.True(theme.mainTheme.isPlaying);
 		Assert.Same(theme, GameObject.Find("AudioTheme").GetComponent<AudioThemeScript>());
+
+		Host.Step(1950); // 39 s into its 40 s clip: the swirl after 32 s has lowered the theme to silence, not below
+		Assert.Equal(0f, theme.mainTheme.volume);
+		Host.Step(1050); // a minute: the looping clip started over and the theme is back
+		Assert.True(theme.mainTheme.isPlaying);
+		Assert.Equal(0.7f, theme.mainTheme.volume, 4);
 	}
 
 	[Fact]
