@@ -38,7 +38,7 @@ public static class Scenes {
 		prefs.season_3_levels = new[] { "Season_3_Level_1", "Season_3_Level_2" };
 		prefs.season_4_levels = new[] { "Season_4_Level_1", "Season_4_Level_2" };
 		prefs.fly_count_season_unlock = new[] { 0, 4, 8, 12 };
-		prefsObject.AddComponent<LanguageDictionaryScript>();
+		prefsObject.AddComponent<LanguageDictionaryScript>().usePlayerPrefs = true; // the saved language wins
 
 		Object("FacebookManager", "FacebookManager").AddComponent<SocialBehavior>();
 
@@ -115,6 +115,7 @@ public static class Scenes {
 		PlayerAnimationScript animation = frog.AddComponent<PlayerAnimationScript>();
 		GameObject body = Object("Body", "Player", frog.transform);
 		animation.bodySprite = body.AddComponent<tk2dAnimatedSprite>();
+		animation.bodySprite.AddClip("PlayerWinAnimation", 8, 15f, false); // the exit waits for it
 		animation.legSprite = Object("Leg", null, frog.transform).AddComponent<tk2dAnimatedSprite>();
 		animation.changeSprite = Object("ChangeFx", null, frog.transform).AddComponent<tk2dAnimatedSprite>();
 		body.AddComponent<MeshRenderer>();

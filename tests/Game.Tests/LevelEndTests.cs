@@ -108,6 +108,9 @@ public class LevelEndTests {
 
 		Host.Step(40);
 		Assert.Equal("Success_Layer", Application.loadedLevelName);
+		// counted while the win clip played: a level left with its first jump
+		Assert.Equal(1, Scene.Achieved(Achievement.SHORTCUT));
+		Assert.Equal(1, Scene.Achieved(Achievement.JUMPER));
 		PlayerPrefsScript prefs = Scene.Prefs();
 		int score = 1000 + (3 - 1) * 100 + (int)(2 * 20 - prefs.GetActiveLevelData().EndTime) * 2 * 3;
 		Host.Step(150);

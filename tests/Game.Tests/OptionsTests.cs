@@ -79,8 +79,7 @@ public class OptionsTests {
 		PlayerPrefs.SetString("OPTIONS", "1,1,1,1," + (int)SystemLanguage.Spanish);
 		tk2dTextMesh text = null;
 		Camera camera = Scene.Build(() => {
-			Scenes.Kept();
-			GameObject.Find("PlayerPrefs").GetComponent<LanguageDictionaryScript>().usePlayerPrefs = true;
+			Scenes.Kept(); // an English device, Spanish saved in the options at an earlier start
 			GameObject caption = Scenes.Object("Caption", null, GameObject.Find("LoadingScreen").transform);
 			text = caption.AddComponent<tk2dTextMesh>();
 			caption.AddComponent<LanguageTextScript>().tag = "SEASON_1";
