@@ -461,7 +461,11 @@ public class PlayerPrefsScript : MonoBehaviour
 		if(return_code == ReturnCode.FirstTime || return_code == ReturnCode.Improved)
 		{
 			// level completed: save, with the next season whose first level may have opened
-			SaveAllSeasonData(SaveSeasonMode.Normal);
+			SaveSeasonData(season);
+			if(season + 1 < currentSeasonDataList.Length)
+			{
+				SaveSeasonData(season + 1);
+			}
 			CheckGameCenter(season);
 		}
 

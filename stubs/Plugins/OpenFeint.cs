@@ -43,8 +43,9 @@ public class OpenFeintFacade {
 	}
 
 	public void UpdateAchievement(int achievementId, float percentComplete, bool showNotification) {
-		if (!updated.Contains(achievementId.ToString())) updated.Add(achievementId.ToString());
-		if (percentComplete >= 100f) unlocked.Add(achievementId.ToString());
+		string id = achievementId.ToString();
+		if (!updated.Contains(id)) updated.Add(id);
+		if (percentComplete >= 100f) unlocked.Add(id);
 		Debug.Log("OpenFeint achievement " + achievementId + ": " + percentComplete.ToString(CultureInfo.InvariantCulture) + "%");
 	}
 
