@@ -20,8 +20,10 @@ public class LanguageDictionaryScript : MonoBehaviour {
 	private PlayerPrefsScript playerPrefsScript;
 
 	void Awake(){
-		// Later copies are destroyed, so only the first dictionary stays.
+		// Later copies are destroyed, so only the first dictionary stays. The destroy waits for the
+		// frame's end, so the copy drops its tag at once and lookups by tag find the first one.
 		if(loaded){
+			this.gameObject.tag = "Untagged";
 			Destroy(this.gameObject);
 		}
 		else{

@@ -18,11 +18,17 @@ public class LoadingScreenScript : MonoBehaviour
         }
         else
         {
-            // The static flag makes only the first instance persist across scene loads.
+            // The static flag makes only the first instance persist across scene loads; later
+            // copies drop their tag at once and are destroyed at the frame's end.
             if (!loaded)
             {
                 DontDestroyOnLoad(this.transform.gameObject);
                 loaded = true;
+            }
+            else
+            {
+                this.gameObject.tag = "Untagged";
+                Destroy(gameObject);
             }
             resetPosition = this.transform.position;
         }

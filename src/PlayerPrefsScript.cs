@@ -103,9 +103,11 @@ public class PlayerPrefsScript : MonoBehaviour
 	
 	void Awake()
 	{
-		// Only the first instance survives scene loads; later copies destroy themselves.
+		// Only the first instance survives scene loads; later copies destroy themselves, dropping
+		// their tag at once so that lookups by tag do not find them before the frame's end.
 		if(loaded)
 		{
+			gameObject.tag = "Untagged";
 			Destroy(gameObject);
 		}
 		else
@@ -312,8 +314,8 @@ public class PlayerPrefsScript : MonoBehaviour
 
 	public int GetLevel(string levelName)
 	{
-		// Same parse as GetSeason, so it returns the season index, not a level index.
-		return (int.Parse(levelName.Substring(levelName.IndexOf('_')+1,1)) - 1);
+		// Reads the one-based level number after the last underscore, so "Season_1_Level_2" gives 1.
+		return (int.Parse(levelName.Substring(levelName.LastIndexOf('_')+1)) - 1);
 	}
 
 	public string GetNextLevel(string levelName, out bool showLoadingScreen)
@@ -563,11 +565,15 @@ public class PlayerPrefsScript : MonoBehaviour
 
 			int levelIndex = 0;
 
-			// Stored data with more levels than the current list overflows the array; fewer levels
+			// Stored levels beyond the current list (removed in an update) are dropped; fewer levels
 			// are padded below.
 			string[] season_list = PlayerPrefs.GetString("SEASON"+i, GetDefaultSeasonData(i, size)).Split(';');
 			foreach(string level_element in season_list)
 			{
+				if(levelIndex == size)
+				{
+					break;
+				}
 
 				string[] level_data = level_element.Split(',');
 				LevelData leveldata = new LevelData();

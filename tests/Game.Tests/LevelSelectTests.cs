@@ -29,6 +29,14 @@ public class LevelSelectTests {
 		Assert.Contains("levelId=Season_1_Level_1}", console.ToString());
 		Host.Step();
 		Assert.Equal(new Vector3(50f, 0f, 5f), loading.position);
+
+		// A scene holding its own copy of the loading screen drops the copy and keeps the first one.
+		GameObject copy = null;
+		Host.Register("Season_1_Level_2", () => copy = Scenes.Object("LoadingScreen", "LoadingScreen").AddComponent<LoadingScreenScript>().gameObject);
+		Host.Load("Season_1_Level_2");
+		Host.Step();
+		Assert.True(copy == null, "the copy is destroyed");
+		Assert.Same(loading, GameObject.FindGameObjectWithTag("LoadingScreen").transform);
 	}
 
 	// Job 6: a finished level shows the flies caught in it and opens the next level's button.

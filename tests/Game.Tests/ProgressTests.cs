@@ -32,6 +32,13 @@ public class ProgressTests {
 
 		Assert.Equal(PlayerPrefsScript.ReturnCode.Improved, Scene.Finish(prefs, "Season_1_Level_1", 1, 2500));
 		Assert.Equal("Season_1_Level_1,1,1,2,2500;Season_1_Level_2,0,0,0,0", PlayerPrefs.GetString("SEASON0"));
+
+		// A season saved when it held more levels loads the levels still listed.
+		Scene.Reset();
+		prefs = Start("Season_1_Level_1,1,1,2,2000;Season_1_Level_2,1,1,1,900;Season_1_Level_3,1,0,0,0");
+		Assert.Empty(Host.errors);
+		Assert.Equal(3, prefs.GetCaughtNumberOfFlies());
+		Assert.True(prefs.IsLevelOpen(0, 1));
 	}
 
 	[Fact]
