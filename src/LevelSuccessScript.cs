@@ -398,13 +398,14 @@ public class LevelSuccessScript : MonoBehaviour {
 				
 				((MeshRenderer) caughtFlyTransform.GetComponent<MeshRenderer>()).enabled = true;
 			}			
+			currentScore = scaleDownFlys.Length * CAUGHT_FLY_BONUS;
 		}
 		
 		scoreText.text = finalScoreText;
 		scoreText.Commit();
 		
-		// Runs before currentScore is set to the final value, so the result text still reflects
-		// the score reached so far.
+		// Runs on the score of all caught flies, before currentScore is set to the final value, so
+		// the result text rates the flies as the full count would.
 		SetResultText();
 		
 		currentScore = finalScore;		

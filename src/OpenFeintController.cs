@@ -96,14 +96,17 @@ public class OpenFeintController : MonoBehaviour
 			if(allScores != null)
 			{
 				// Results are Java lists read through AndroidJavaObject, so this only works on
-				// Android. Entry 0 is reported as the highest score.
+				// Android. Entry 0 is reported as the highest score. Each Java object is disposed
+				// once read, to release its native reference.
 				int count = allScores.Call<int>("size");
 				if(count > 0)
 				{
 					var highScore = allScores.Call<AndroidJavaObject>("get", 0);
 					long highestScore = highScore.Get<long>("score");
+					highScore.Dispose();
 					openFeint.InGameNotification("Highest score:" + highestScore, "");
 				}
+				allScores.Dispose();
 			}
 		}
 		if(GUI.Button(new Rect(10, 410, 300, 80), "IsAchievementUnlocked"))
@@ -124,11 +127,13 @@ public class OpenFeintController : MonoBehaviour
 				{
 					var achievement = achievements.Call<AndroidJavaObject>("get", i);
 					bool isunlocked = achievement.Get<bool>("isUnlocked");
+					achievement.Dispose();
 					if(isunlocked)
 						unlocked++;
 					else
 						locked++;
 				}
+				achievements.Dispose();
 				openFeint.InGameNotification("You have " + locked + " locked and " + unlocked + " unlocked achivements", "");
 			}
 		}

@@ -14,6 +14,7 @@ public class VersionText : MonoBehaviour {
 				var textMesh = GetComponent<tk2dTextMesh>();
 				if (textMesh != null) {
 					textMesh.text = versionString;
+					textMesh.Commit();
 					
 					var meshRenderer = GetComponent<MeshRenderer>();
 					if (meshRenderer != null) {
@@ -25,8 +26,6 @@ public class VersionText : MonoBehaviour {
 						pos.x = 1.5f - bounds.extents.x / 2.0f;
 						transform.position = pos;
 					}
-					
-					textMesh.Commit();
 				}
 			}
 		} catch (Exception ex) {
