@@ -35,10 +35,10 @@ class CustomHorizontalCableStretcher : MonoBehaviour {
             float aspectRatio = screenWidth / screenHeight;
             if (mat.mainTexture != null)
             {
-                // Integer division happens first, because Screen.width and texture width are ints.
-                // For example, 1024/256 = 4, then divided by 2 * aspect.
-                float tileX = Screen.width / mat.mainTexture.width / (2f * aspectRatio);
-                float tileY = Screen.height / mat.mainTexture.height / 2f;
+                // Divided as floats, so a texture wider than the screen still tiles.
+                // For example, 960/256 = 3.75, then divided by 2 * aspect.
+                float tileX = screenWidth / mat.mainTexture.width / (2f * aspectRatio);
+                float tileY = screenHeight / mat.mainTexture.height / 2f;
                 float distanceX = Vector3.Magnitude(vec);
                 mat.mainTextureScale = new Vector2(Mathf.Max(Mathf.Abs(tileX * distanceX), 0f),
                                                     Mathf.Max(Mathf.Abs(1f), 1f));
@@ -50,10 +50,10 @@ class CustomHorizontalCableStretcher : MonoBehaviour {
             if (bCollider != null)
             {
                 // The collider's height spans only the vertical distance between the points. Its
-                // center is offset relative to this object's y.
+                // center is the points' middle, offset relative to this object's y.
                 bCollider.size = new Vector3(0.1f, Mathf.Abs(startPoint.position.y - endPoint.position.y), 1.0f);
                 bCollider.center = new Vector3(0, 
-                                                startPoint.position.y + Mathf.Abs(startPoint.position.y - endPoint.position.y) * 0.5f - transform.position.y, 
+                                                (startPoint.position.y + endPoint.position.y) * 0.5f - transform.position.y, 
                                                 0);
             }
         }

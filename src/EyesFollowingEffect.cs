@@ -28,7 +28,7 @@ class EyesFollowingEffect : MonoBehaviour {
 	    if (objectToFollow != null)
         {
             Vector3 dir = objectToFollow.position - startPos;
-            dir = new Vector3(dir.x, dir.y, transform.position.z);
+            dir = new Vector3(dir.x, dir.y, 0f);
             dir.Normalize();
 
             transform.position = Vector3.Lerp(transform.position, startPos + dir * maxRadius, Time.deltaTime * followSpeed);

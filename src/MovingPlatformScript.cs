@@ -80,7 +80,7 @@ public class MovingPlatformScript : MonoBehaviour {
 		if(colliderComponent != null){
 			colliderComponent.isTrigger = true;
 		    colliderComponent.radius = controlColliderRadius;
-	        colliderComponent.center = transform.position;
+	        colliderComponent.center = controller.transform.InverseTransformPoint(transform.position + controller.transform.position);
 		}
 		
 	}
@@ -290,7 +290,7 @@ public class MovingPlatformScript : MonoBehaviour {
 					audioIsPlaying = true;
 				}
 			}
-			else if(audioStopFrameCounter < 0) {
+			else if(Mathf.Abs(distAlt - transform.position.y) <= 0.005f && audioStopFrameCounter < 0) {
 				audioStopFrameCounter = AUDIO_STOP_FRAMES;
 			}
 		}
@@ -337,7 +337,7 @@ public class MovingPlatformScript : MonoBehaviour {
 					audioIsPlaying = true;
 				}
 			}
-			else if(audioStopFrameCounter < 0) {
+			else if(Mathf.Abs(distAlt - transform.position.x) <= 0.005f && audioStopFrameCounter < 0) {
 				audioStopFrameCounter = AUDIO_STOP_FRAMES;
 			}
 		}

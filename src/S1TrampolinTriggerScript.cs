@@ -44,13 +44,17 @@ public class S1TrampolinTriggerScript : MonoBehaviour
                 {
                     this.bouncer = other.transform;
                     // On collision we get the current position of the trampolin (which can be changed by animation). So we do not reset the postion to an old one.
-                    if (useLocalPosition)
+                    // Mid-squash the trampolin is lowered, so the rest position saved by the first entry is kept.
+                    if (this.currentBounceScaleDown <= 0f)
                     {
-                        this.savedPosition = this.trampolin.localPosition;
-                    }
-                    else
-                    {
-                        this.savedPosition = this.trampolin.position;
+                        if (useLocalPosition)
+                        {
+                            this.savedPosition = this.trampolin.localPosition;
+                        }
+                        else
+                        {
+                            this.savedPosition = this.trampolin.position;
+                        }
                     }
                     // Any value above zero starts the squash in FixedUpdate; it then follows
                     // localScale.y.

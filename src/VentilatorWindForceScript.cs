@@ -277,8 +277,8 @@ public class VentilatorWindForceScript : MonoBehaviour
                     float distance = Vector3.Distance(startPointTmp, hit.transform.position);
                     // Force drops linearly with distance to the hit object's pivot. Example: force
                     // 60, windDistance 2, distance 0.5 gives 45. The measurement is to the pivot,
-                    // so it can exceed windDistance and give a negative force.
-                    newForce = force * (1 - (distance / this.windDistance));
+                    // so it can exceed windDistance; the force then stays at zero.
+                    newForce = force * Mathf.Max(1 - (distance / this.windDistance), 0f);
                 }
                 else
                 {

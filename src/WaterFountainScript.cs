@@ -55,9 +55,9 @@ public class WaterFountainScript : MonoBehaviour
 		{
 			col.isTrigger = true;
 			col.radius = controlColliderRadius;
-			// The sphere sits at the parent's world position through its center, while its own
-			// transform stays at z = -2.
-			col.center = transform.parent.position;
+			// The sphere sits at the parent's world position through its center, given in the
+			// sphere's own space, while its own transform stays at z = -2.
+			col.center = controller.transform.InverseTransformPoint(transform.parent.position + controller.transform.position);
 		}
 
 		var touchGo = GameObject.FindGameObjectWithTag("TouchFx");
@@ -265,6 +265,7 @@ public class WaterFountainScript : MonoBehaviour
                 // Shifts the cloud collider two units back against the stream instead of disabling
                 // it.
                 waterCollider.position -= waterForceDirection * 2;
+                waterColliderUp = false;
             }
             else if (collider != null)
             {

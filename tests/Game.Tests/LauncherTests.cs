@@ -173,6 +173,19 @@ public class LauncherTests {
 		Assert.Equal(4f, Scene.Velocity(frog).y, 4);
 		Assert.Equal(1f, water.localScale.x);
 		Assert.True(water.GetComponent<Collider>().enabled);
+
+		// A fountain under a scaled parent is closed by a tap on it too.
+		Transform bigWater = Scene.Build(() => {
+			GameObject fountain = Scenes.Object("BigFountain", null, null, new Vector3(-2f, -0.6f, 0f));
+			fountain.transform.localScale = new Vector3(2f, 2f, 1f);
+			GameObject big = Scene.Box("BigWater", null, fountain.transform.position, true, fountain.transform);
+			big.AddComponent<tk2dAnimatedSprite>();
+			big.AddComponent<WaterFountainScript>().startPoint = Child("BigWaterStart", fountain.transform, new Vector3(-2f, -0.4f, 0f)).transform;
+			return big.transform;
+		});
+		Host.Step();
+		Scene.Touch(new Vector3(-2f, -0.6f, 0f), TouchPhase.Began);
+		Assert.Equal(2f, bigWater.localScale.x);
 	}
 
 	[Fact]

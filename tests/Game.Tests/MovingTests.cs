@@ -262,7 +262,23 @@ public class MovingTests {
 		Assert.Contains(mesh.vertices, v => v == new Vector3(1f, -1.1f, 0f));
 		Assert.Contains(mesh.vertices, v => v == new Vector3(1f, -1.3f, 0f));
 		Assert.Equal(6, mesh.triangles.Length);
-		// 960 / 256 = 3 in ints, divided by 2 * 1.5, times the length 3
-		Assert.Equal(new Vector2(3f, 1f), cable.GetComponent<MeshRenderer>().material.mainTextureScale);
+		// 960 / 256 = 3.75, divided by 2 * 1.5, times the length 3
+		Assert.Equal(new Vector2(3.75f, 1f), cable.GetComponent<MeshRenderer>().material.mainTextureScale);
+
+		// A texture wider than the screen, and a collider between a higher start and a lower end.
+		GameObject rope = null;
+		Host.Build(() => {
+			rope = Scenes.Object("Rope");
+			rope.AddComponent<MeshRenderer>().material.mainTexture = new Texture2D(1920, 128);
+			Component stretcher = Scenes.Add(rope, "CustomHorizontalCableStretcher", "createCollider", true);
+			Scenes.Set(stretcher, "startPoint", Scenes.Object("Start", null, null, new Vector3(0f, 1f, 0f)).transform);
+			Scenes.Set(stretcher, "endPoint", Scenes.Object("End", null, null, new Vector3(3f, -3f, 0f)).transform);
+		});
+		Host.Step();
+		// 960 / 1920 = 0.5, divided by 2 * 1.5, times the length 5
+		Assert.Equal(5f / 6f, rope.GetComponent<MeshRenderer>().material.mainTextureScale.x, 4);
+		RaycastHit hit;
+		Assert.True(Physics.Raycast(new Ray(new Vector3(0f, -1f, -5f), Vector3.forward), out hit));
+		Assert.Same(rope, hit.collider.gameObject);
 	}
 }

@@ -278,7 +278,7 @@ public class SceneryTests {
 	[Fact]
 	public void SceneryAnswersTheFrog() {
 		Scene.Reset();
-		GameObject frog = null, eyes = null, decal = null, glider = null;
+		GameObject frog = null, eyes = null, deepEyes = null, decal = null, glider = null;
 		tk2dAnimatedSprite worm = null;
 		AudioSource wormOut = null, wormIn = null;
 		int decalPlays = 0;
@@ -287,6 +287,8 @@ public class SceneryTests {
 			frog.AddComponent<SphereCollider>();
 			eyes = Object("Eyes");
 			Scenes.Add(eyes, "EyesFollowingEffect", "maxRadius", 0.1f, "followSpeed", 50f);
+			deepEyes = Scenes.Object("DeepEyes", null, null, new Vector3(0f, 0f, 1f));
+			Scenes.Add(deepEyes, "EyesFollowingEffect", "maxRadius", 0.1f, "followSpeed", 50f);
 			decal = Object("Decal");
 			decal.AddComponent<BoxCollider>().isTrigger = true;
 			tk2dAnimatedSprite decalSprite = Object("DecalSprite").AddComponent<tk2dAnimatedSprite>();
@@ -309,6 +311,7 @@ public class SceneryTests {
 
 		Host.Step();
 		Assert.Equal(new Vector3(0.1f, 0f, 0f), eyes.transform.position);
+		Scene.Near(new Vector3(0.1f, 0f, 1f), deepEyes.transform.position, 0.0001f); // eyes layered in depth keep their z
 		frog.transform.position = new Vector3(0f, -10f, 0f);
 		Host.Step();
 		Assert.Equal(0f, eyes.transform.position.x, 4);
