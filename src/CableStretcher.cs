@@ -29,10 +29,9 @@ internal class CableStretcher : MonoBehaviour {
 		
 		BoxCollider colliderComponent = gameObject.AddComponent("BoxCollider") as BoxCollider;
 		if(colliderComponent != null){
-			// The collider spans the horizontal gap between the endpoints. The center offset
-			// assumes startPoint is the left end.
+			// The collider spans the horizontal gap between the endpoints, centred between them.
 			colliderComponent.size = new Vector3(Mathf.Abs(startPoint.position.x - endPoint.position.x),0.1f,1f);
-			colliderComponent.center = new Vector3(startPoint.position.x + Mathf.Abs(startPoint.position.x - endPoint.position.x) * 0.5f - transform.position.x, 0, 0);
+			colliderComponent.center = new Vector3((startPoint.position.x + endPoint.position.x) * 0.5f - transform.position.x, 0, 0);
 			if(colliderMaterial != null){
 				colliderComponent.material = colliderMaterial;
 			}

@@ -60,9 +60,9 @@ public class MovableCubeScript : MonoBehaviour
 		{
 			sphereCollider.isTrigger = true;
 			sphereCollider.radius = controlColliderRadius;
-			// The center is set to the cube's world position in local space of a child placed at z
-			// -2, so the sphere sits offset by that position.
-			sphereCollider.center = transform.position;
+			// The center puts the sphere at the cube's position, 2 units in front, given in the
+			// local space of the child.
+			sphereCollider.center = controller.transform.InverseTransformPoint(transform.position + controller.transform.position);
 		}
 	}
 	

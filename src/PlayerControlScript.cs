@@ -247,9 +247,9 @@ public class PlayerControlScript : MonoBehaviour
         {
             sphereCollider.isTrigger = true;
             sphereCollider.radius = controlColliderRadius;
-            // The center is given the player's world position in local space, so where the sphere
-            // ends up depends on where the player is at start.
-            sphereCollider.center = transform.position;
+            // The center puts the sphere at the player's position, offset as the child is placed,
+            // given in the local space of the child.
+            sphereCollider.center = controlller.transform.InverseTransformPoint(transform.position + controlller.transform.position);
         }
     }
 
