@@ -228,10 +228,10 @@ public class CameraMoveScript : MonoBehaviour {
                 targetPosition = CheckCameraPosition(targetPosition);
                 Vector3 direction = targetPosition - transform.position;
                 direction.Normalize();
-                transform.Translate(direction * Time.deltaTime * initialStartMoveSpeed);
+                transform.Translate(direction * Mathf.Min(Time.deltaTime * initialStartMoveSpeed, Vector3.Distance(transform.position, targetPosition)));
 
-                // The camera snaps within 0.03 units because fixed-speed steps could otherwise
-                // overshoot and oscillate around the waypoint.
+                // A step never passes the waypoint, so the camera lands on it; within 0.03 units
+                // it snaps onto it.
                 if (Vector3.Distance(transform.position, targetPosition) < 0.03f)
                 {
                     transform.position = targetPosition;
@@ -402,7 +402,7 @@ public class CameraMoveScript : MonoBehaviour {
             cameraState = CameraState.AutoMove;
             return true;
         }
-        else if (cameraState != CameraState.Initial && objectToFollow.rigidbody != null)
+        else if (cameraState != CameraState.Initial && objectToFollow != null && objectToFollow.rigidbody != null)
         {
             if (objectToFollow.rigidbody.velocity.magnitude > idleVelocityForCameraAutoMove)
             {

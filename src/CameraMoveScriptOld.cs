@@ -175,7 +175,7 @@ public class CameraMoveScriptOld : MonoBehaviour {
 				goToPoint = CheckCameraPosition(goToPoint);
 				Vector3 direction = goToPoint - transform.position;
 				direction.Normalize();
-				transform.Translate(direction * Time.deltaTime * initialStartMoveSpeed);
+				transform.Translate(direction * Mathf.Min(Time.deltaTime * initialStartMoveSpeed, Vector3.Distance(transform.position, goToPoint)));
 				// can be a bit off? so just switch to next point
 				if (Vector3.Distance(transform.position, goToPoint) < 0.03f) {
 					transform.position = goToPoint;
@@ -369,14 +369,15 @@ public class CameraMoveScriptOld : MonoBehaviour {
 	}
 
     private void ReleaseCamera(Vector3 position) {
+		// Only a release that ends a drag smooths out, as only a drag set startDragPosition.
 		if (cameraState == CameraState.Activated || cameraState == CameraState.Dragged) {
 			cameraState = CameraState.Locked;
-		}
-		if (smoothOutCamera) {
-			Vector3 dragPosition = Camera.main.ScreenToWorldPoint(position);
-			Vector3 newPosition = new Vector3(transform.position.x - (dragPosition.x - startDragPosition.x) * smoothOutMult, transform.position.y - (dragPosition.y - startDragPosition.y), transform.position.z);
-			smoothOutDirection = CheckCameraPosition(newPosition);
-			currentSmoothOutFrames = smoothOutFrames;
+			if (smoothOutCamera) {
+				Vector3 dragPosition = Camera.main.ScreenToWorldPoint(position);
+				Vector3 newPosition = new Vector3(transform.position.x - (dragPosition.x - startDragPosition.x) * smoothOutMult, transform.position.y - (dragPosition.y - startDragPosition.y), transform.position.z);
+				smoothOutDirection = CheckCameraPosition(newPosition);
+				currentSmoothOutFrames = smoothOutFrames;
+			}
 		}
     }
 

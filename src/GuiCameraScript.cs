@@ -10,7 +10,7 @@ public class GuiCameraScript : MonoBehaviour {
 	private const float START_POSITION_Y = 0.8f;
 	private const float FINAL_POSITION_Y = 0.9f;
 	
-	private const float MAX_SCALE_DOWN = 1.5f;
+	private const float MAX_SCALE_DOWN = 1.0f;
 
 	private int flyCount = 0;
 	
@@ -179,7 +179,7 @@ public class GuiCameraScript : MonoBehaviour {
 	private void Update(){
 		// The animation counts rendered frames, not time, so it lasts 24 frames at any frame rate.
 		if(scaleFly != null && scaleFrames > 0){
-			// 1.5 / 24 = 0.0625 scale lost per frame.
+			// 1 / 24 ≈ 0.042 scale lost per frame, from the hidden scale 2 down to 1.
 			float scaleChange = MAX_SCALE_DOWN / SCALE_FLY_IN_FRAMES_DOWN;
 			scaleFly.localScale = new Vector3(scaleFly.localScale.x - scaleChange, scaleFly.localScale.y - scaleChange, scaleFly.localScale.z);
 			

@@ -113,15 +113,17 @@ public class SeasonIntroCameraMoveScript : MonoBehaviour
                 }
                 currentFadeInFrames--;
             }
-            // Any positive value here loads the level on the same tick. The fade-out count is
-            // never decremented or animated.
-            if (currentFadeOutFrames > 0)
+        }
+        // Any positive value here loads the level on the same tick, with or without a picture.
+        // The fade-out count is never decremented or animated.
+        if (currentFadeOutFrames > 0)
+        {
+            if (loadingTextMeshRenderer != null)
             {
-                // Throws if no object tagged LoadingText was found in Start.
                 loadingTextMeshRenderer.enabled = true;
-                HandleAudioTheme();
-                Application.LoadLevel(toLevel);
             }
+            HandleAudioTheme();
+            Application.LoadLevel(toLevel);
         }
     }
 
@@ -289,7 +291,10 @@ public class SeasonIntroCameraMoveScript : MonoBehaviour
                     // Jumps to the final zoom and alpha so the loading frame shows the end state
                     // rather than a mid-animation frame.
                     Camera.main.orthographicSize = zoomOutCameraSize;
-                    loadingTextMeshRenderer.enabled = true;
+                    if (loadingTextMeshRenderer != null)
+                    {
+                        loadingTextMeshRenderer.enabled = true;
+                    }
                     SetAlpha();
                     HandleAudioTheme();
                     Application.LoadLevel(toLevel);
@@ -301,7 +306,10 @@ public class SeasonIntroCameraMoveScript : MonoBehaviour
             if(Input.GetMouseButtonDown(0))
             {
                 Camera.main.orthographicSize = zoomOutCameraSize;
-                loadingTextMeshRenderer.enabled = true;
+                if (loadingTextMeshRenderer != null)
+                {
+                    loadingTextMeshRenderer.enabled = true;
+                }
                 SetAlpha();
                 HandleAudioTheme();
                 Application.LoadLevel(toLevel);
@@ -358,10 +366,9 @@ public class SeasonIntroCameraMoveScript : MonoBehaviour
                 initialStartSpeed = initialStartMoveSpeed[currentWayPoint];
             }
 
-            transform.Translate(direction * Time.deltaTime * initialStartSpeed);
-            // Arrival within 0.01 units starts zoom in. Speed is in units per second. A speed that
-            // overshoots 0.01 per tick makes the camera oscillate around the point instead of
-            // arriving.
+            transform.Translate(direction * Mathf.Min(Time.deltaTime * initialStartSpeed, Vector3.Distance(transform.position, targetMove)));
+            // Arrival within 0.01 units starts zoom in. Speed is in units per second. A step never
+            // passes the point, so a fast speed lands on it instead of oscillating around it.
             if(Vector3.Distance(transform.position, targetMove) < 0.01f)
             {
                 currentZoomInFrames = 30;

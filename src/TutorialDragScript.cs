@@ -102,9 +102,9 @@ public class TutorialDragScript : TutorialBaseScript
             case TutorialEvent.Drag:
                 transform.localPosition = Vector3.Lerp(transform.localPosition, targetPoint, Time.deltaTime * speed);
                 var currentPoint = transform.position;
-                // The camera is pulled opposite to the object's travel from the drag start, so
-                // dragging right scrolls the view left.
-                currentPoint = new Vector3(dragCamera.position.x - (currentPoint.x - startDragPosition.x), dragCamera.position.y - (currentPoint.y - startDragPosition.y), dragCamera.position.z);
+                // The camera is pulled opposite to the object's travel from the drag start, measured
+                // from where the camera was then, so dragging right scrolls the view left.
+                currentPoint = new Vector3(cameraSavedPosition.x - (currentPoint.x - startDragPosition.x), cameraSavedPosition.y - (currentPoint.y - startDragPosition.y), dragCamera.position.z);
                 dragCamera.position = Vector3.Lerp(dragCamera.position, currentPoint, Time.deltaTime * 2f);
                 if (Vector3.Distance(transform.localPosition, targetPoint) < 0.01f)
                 {

@@ -195,9 +195,9 @@ public class TutorialZoomScript : TutorialBaseScript
 	{
 		currentWaypoint++; // Set a new waypoint for the object to move to
 		
-		// The run ends only when both lists are used up. If one list is shorter, the next step
-		// indexes past its end.
-		if(currentWaypoint >= waypointListLeft.Length && currentWaypoint >= waypointListRight.Length)
+		// The run ends as soon as either list is used up, so a shorter list is never indexed
+		// past its end.
+		if(currentWaypoint >= waypointListLeft.Length || currentWaypoint >= waypointListRight.Length)
 		{
 			currentTimeOutFrames = TIME_OUT_FRAMES;
 			tutorialHandLeft.gameObject.GetComponent<MeshRenderer>().enabled = false;

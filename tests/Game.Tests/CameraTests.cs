@@ -36,6 +36,12 @@ public class CameraTests {
 		Assert.Equal(new Vector3(0.5f, 3f, -10f), Camera.main.transform.position);
 		Assert.Equal(CameraMoveScript.CameraState.Locked, Camera.main.GetComponent<CameraMoveScript>().GetCameraState());
 		Assert.Equal(Vector3.one, GameObject.Find("NormalJump").transform.localScale);
+
+		// A step (0.1) that would pass a waypoint 1.55 away lands on it and the intro ends.
+		Scene.Reset();
+		Level(30, new Vector2(0f, 1.55f));
+		Assert.Equal(new Vector3(0f, 1.55f, -10f), Camera.main.transform.position);
+		Assert.Equal(CameraMoveScript.CameraState.Locked, Camera.main.GetComponent<CameraMoveScript>().GetCameraState());
 	}
 
 	[Fact]
@@ -70,6 +76,33 @@ public class CameraTests {
 		Scene.Touch(700f, 500f, TouchPhase.Began, 2);
 		Host.Step(80);
 		Near(-0.5f, 0.45f); // the frog looks left: the view opens to its left
+
+		// With no frog to follow the camera still drags (up: the unpadded level is as wide as the view).
+		Scene.Reset();
+		Host.Build(() => {
+			Scene.MainCamera().gameObject.AddComponent<CameraMoveScript>();
+			Scenes.Object("LevelAttributes", "LevelAttributes").AddComponent<LevelAttributes>();
+		});
+		Scene.Touch(480f, 320f, TouchPhase.Began);
+		for (int i = 0; i < 10; i++) Scene.Touch(480f, 220f, TouchPhase.Moved);
+		Assert.Equal(100f / 320f, Camera.main.transform.position.y, 2);
+
+		// The old camera smooths out a released drag, but a later tap on a fly does not move it.
+		Scene.Reset();
+		Host.Platform = RuntimePlatform.IPhonePlayer;
+		Host.Build(() => {
+			Scenes.Add(Scene.MainCamera().gameObject, "CameraMoveScriptOld", "smoothOutCamera", true);
+			Scene.Box("Fly", "Fly", new Vector3(-0.8f, 0.5f, 0f), false);
+		});
+		Scene.Touch(480f, 320f, TouchPhase.Began);
+		for (int i = 0; i < 10; i++) Scene.Touch(580f, 320f, TouchPhase.Moved);
+		Scene.Touch(580f, 320f, TouchPhase.Ended);
+		Host.Step(50);
+		Vector3 smoothed = Camera.main.transform.position;
+		Assert.True(smoothed.x < -0.3f, "dragged left: " + smoothed);
+		Scene.Tap(Camera.main, new Vector3(-0.8f, 0.5f, 0f));
+		Host.Step(50);
+		Assert.Equal(smoothed, Camera.main.transform.position);
 	}
 
 	[Fact]

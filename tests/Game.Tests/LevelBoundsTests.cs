@@ -204,7 +204,10 @@ public class LevelBoundsTests {
 		Assert.True(drag.transform.position.x > 0.5f);
 		Assert.True(camera.transform.position.x < -0.1f);
 		Assert.Equal(0f, tapHand.localPosition.y);
-		Host.Step(40);
+		for (int i = 0; i < 40; i++) {
+			Host.Step();
+			Assert.True(camera.transform.position.x > -1f, "the camera follows the 1 unit drag, no further: " + camera.transform.position);
+		}
 		Assert.Equal(new Vector3(0f, 0f, -10f), camera.transform.position);
 		Assert.Equal(Vector3.zero, drag.transform.position);
 		Assert.False(drag.GetComponent<MeshRenderer>().enabled);

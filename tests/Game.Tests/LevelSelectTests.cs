@@ -133,6 +133,17 @@ public class LevelSelectTests {
 		Assert.True(shown.enabled);
 		Assert.Equal(0.8f, picture.localScale.x);
 		Assert.True(loadingText.enabled);
+
+		// At 3 units/s a tick's step (0.06) passes the waypoint 0.4 away: the camera lands on it.
+		Scene.Reset();
+		Host.Register("Season_1_Level_1", () => { });
+		Host.Register("Season_1_Story", () => {
+			Story();
+			GameObject.Find("Main Camera").GetComponent<SeasonIntroCameraMoveScript>().initialStartMoveSpeed = new[] { 3f };
+		});
+		Host.Load("Season_1_Story");
+		Host.Step(200);
+		Assert.Equal("Season_1_Level_1", Application.loadedLevelName);
 	}
 
 	// Job 7: a tap skips the story at once to the first level, its picture at full alpha.
@@ -148,6 +159,15 @@ public class LevelSelectTests {
 		Scene.Tap(Camera.main, Vector3.zero);
 		Assert.Equal("Season_1_Level_1", Application.loadedLevelName);
 		Assert.Equal(1f, intro.color.a);
+
+		// A story without a loading text skips all the same.
+		Scene.Reset();
+		Host.Register("Season_1_Level_1", () => { });
+		Host.Register("Season_1_Story", () => { Story(); GameObject.Find("LoadingText").tag = "Untagged"; });
+		Host.Load("Season_1_Story");
+		Host.Step(3);
+		Scene.Tap(Camera.main, Vector3.zero);
+		Assert.Equal("Season_1_Level_1", Application.loadedLevelName);
 	}
 
 	// The kept managers, the loading screen parked off view at x 50 as the first scene holds it.
