@@ -49,7 +49,7 @@ public class FlyAnimationScript : MonoBehaviour {
 		{
 			if (this.destroyInFrames < 9.022556390977444)
 			{
-				this.transform.localScale = new Vector3(this.transform.localScale.x - 0.05f, this.transform.localScale.y - 0.05f, this.transform.localPosition.z);
+				this.transform.localScale = new Vector3(this.transform.localScale.x - 0.05f, this.transform.localScale.y - 0.05f, this.transform.localScale.z);
 				this.transform.localPosition = new Vector3(this.transform.localPosition.x + 0.025f, this.transform.localPosition.y, this.transform.localPosition.z);
 			}
 			this.destroyInFrames--;

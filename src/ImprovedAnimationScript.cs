@@ -20,7 +20,6 @@ class ImprovedAnimationScript : MonoBehaviour
     void Start()
     {
         playerIntroAnimation = GetComponent<tk2dAnimatedSprite>();
-        transform.position = introStartPos;
         if(viewCamera == null)
         {
             viewCamera = Camera.main;
@@ -32,6 +31,7 @@ class ImprovedAnimationScript : MonoBehaviour
             introMovePos = ButtonAdjustScript.AdjustPosition(aspect, introMovePos, viewCamera);
             introStartPos = ButtonAdjustScript.AdjustPosition(aspect, introStartPos, viewCamera);
         }
+        transform.position = introStartPos;
     }
 
     public void SetActive()

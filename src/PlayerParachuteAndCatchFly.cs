@@ -29,7 +29,7 @@ public class PlayerParachuteAndCatchFly : MonoBehaviour {
 			// 12 / 1.33 ≈ 9.02, so the fly shrinks on the last 9 steps: 0.45 smaller and 0.225
 			// further right in total.
 			if(destroyInFrames < FRAMES_TILL_DESTROY_FLY / 1.33){
-				fly.localScale = new Vector3(fly.localScale.x - 0.05f, fly.localScale.y - 0.05f, fly.localPosition.z);
+				fly.localScale = new Vector3(fly.localScale.x - 0.05f, fly.localScale.y - 0.05f, fly.localScale.z);
 				fly.localPosition = new Vector3(fly.localPosition.x + 0.025f, fly.localPosition.y, fly.localPosition.z);
 			}
 			destroyInFrames --;
@@ -59,7 +59,11 @@ public class PlayerParachuteAndCatchFly : MonoBehaviour {
 	}
 
 	void OnCollisionEnter(Collision collision) {
-		// Every collision is treated as a fly and re-parented onto the player.
+		// Every collision is treated as a fly and re-parented onto the player; a fly still being
+		// eaten goes at once.
+		if(fly != null && destroyInFrames > 0){
+			Destroy(fly.gameObject);
+		}
 		fly = collision.transform;
 		fly.position = transform.position;
 		fly.parent = transform;

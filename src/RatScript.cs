@@ -36,7 +36,7 @@ public class RatScript : MonoBehaviour {
     private int currentIdleFrames = -1;
     /// <summary>
     /// Index of the waypoint that last turned the rat, so the same waypoint cannot turn it again
-    /// while it is still within 0.1 of it.
+    /// while it is still within 0.1 of it; cleared once the rat is farther away.
     /// </summary>
     private int lastWayPoint = -1;
 
@@ -202,10 +202,14 @@ public class RatScript : MonoBehaviour {
     private void FixedUpdate()
     {
         // A killed rat falls with gravity and is pushed toward negative z; once it passes z = -10
-        // it is removed.
+        // it is removed. It no longer kills, charges or turns.
         if (gameObject.tag == "DeathEnemy" && transform.position.z < -10)
         {
             Destroy(transform.gameObject);
+        }
+        if (gameObject.tag == "DeathEnemy")
+        {
+            return;
         }
 
         KillStretchingPlayer();
@@ -246,6 +250,10 @@ public class RatScript : MonoBehaviour {
 
         if (moveSpeed > 0 && wayPointsX != null && wayPointsX.Length > 0)
         {
+            if (lastWayPoint >= 0 && Mathf.Abs(transform.position.x - wayPointsX[lastWayPoint]) >= 0.1f)
+            {
+                lastWayPoint = -1;
+            }
             for (int i = 0; i < wayPointsX.Length; i++)
             {
                 if (lastWayPoint < 0 || lastWayPoint != i)
@@ -335,6 +343,7 @@ public class RatScript : MonoBehaviour {
         if (sneakingRatSound != null && sneakingRatSoundPlaying)
         {
             sneakingRatSound.Stop();
+            sneakingRatSoundPlaying = false;
         }
 
         if (sneakingRatSound != null && killingSounds != null && killingSounds.Length > 0)

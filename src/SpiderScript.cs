@@ -189,8 +189,9 @@ class SpiderScript : MonoBehaviour {
 	
 	public void LooseChain() {
 		hasLanded = true;
-		// Runs before the chain null check, so lineRenderer must be assigned.
-		lineRenderer.SetVertexCount(0);
+		if (lineRenderer != null) {
+			lineRenderer.SetVertexCount(0);
+		}
 		if (chain != null && chain.Length > 0) {
 			foreach (var chainElement in chain) {
 				Destroy(chainElement.gameObject);

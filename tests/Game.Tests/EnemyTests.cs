@@ -13,8 +13,8 @@ public class EnemyTests {
 		return rat;
 	}
 
-	/// <summary>A spider hanging from a two-link chain at (1, 1.5), with its bounce pad and thread.</summary>
-	static void Spider() {
+	/// <summary>A spider hanging from a two-link chain at (1, 1.5), with its bounce pad and (unless not asked) thread.</summary>
+	static void Spider(bool thread = true) {
 		Transform[] chain = new Transform[2];
 		for (int i = 0; i < 2; i++) {
 			GameObject link = Scene.Box("Chain_" + i, null, new Vector3(1f, 1.8f - 0.15f * i, 0f), true);
@@ -25,7 +25,7 @@ public class EnemyTests {
 		spider.AddComponent<Rigidbody>().isKinematic = true;
 		spider.AddComponent<tk2dAnimatedSprite>();
 		spider.AddComponent<AudioSource>();
-		Scenes.Add(spider, "SpiderScript", "chain", chain, "lineRenderer", spider.AddComponent<LineRenderer>(),
+		Scenes.Add(spider, "SpiderScript", "chain", chain, "lineRenderer", thread ? spider.AddComponent<LineRenderer>() : null,
 			"spiderNet", chain[0], "deathType", DeathTypes.Enemy, "moveDownY", 0.1f, "idleTimeMinInSeconds", 0.1f, "idleTimeMaxInSeconds", 0.1f);
 		foreach (Transform link in chain) link.gameObject.AddComponent<SpiderChainScript>().spider = spider.transform;
 		GameObject pad = Scene.Box("BouncePad", null, new Vector3(1f, 1.6f, 0f), false, spider.transform);
@@ -63,6 +63,12 @@ public class EnemyTests {
 		Assert.Equal("DeathEnemy", rat.tag);
 		Assert.True(rat.GetComponent<Collider>().isTrigger); // falls through the level
 		Assert.Equal(1, Scene.Achieved(Achievement.RATKILLER));
+
+		Time.timeScale = 0f;
+		Host.Step();
+		Time.timeScale = 1f;
+		Host.Step();
+		Assert.False(rat.GetComponent<AudioSource>().isPlaying); // a pause does not bring back a dead rat's sneaking
 	}
 
 	[Fact]
@@ -90,6 +96,20 @@ public class EnemyTests {
 		Host.Step();
 		Assert.Equal(Vector3.left, guard.direction); // turned to the frog behind it
 		Assert.Equal(g - 0.02f * 3f, guard.transform.position.x, 4); // at aggroSpeed
+
+		guard.transform.position = new Vector3(0.6f, 0f, 0f); // the frog in sight again
+		guard.DeathRat();
+		Host.Step(3);
+		Assert.Equal(0.6f, guard.transform.position.x); // a killed rat charges no more
+
+		// A single waypoint turns the rat each time it comes to it, also back from a wall.
+		rat.wayPointsX = new[] { rat.transform.position.x - 0.2f };
+		Host.Step(150);
+		Assert.Equal(Vector3.right, rat.direction);
+		Host.Collide(rat.gameObject, GameObject.Find("Wall"), Contact.Enter);
+		Assert.Equal(Vector3.left, rat.direction);
+		Host.Step(150);
+		Assert.Equal(Vector3.right, rat.direction);
 	}
 
 	[Fact]
@@ -114,6 +134,13 @@ public class EnemyTests {
 		frog.GetComponent<Rigidbody>().velocity = Vector3.zero;
 		Host.Collide(frog, pad, Contact.Enter);
 		Assert.Equal(Vector3.zero, Scene.Velocity(frog)); // a dead spider bounces no more
+
+		Scene.Reset();
+		frog = Scene.Level((gui, attributes) => Spider(false), frames: 1);
+		Host.Collide(frog, GameObject.Find("BouncePad"), Contact.Enter);
+		Host.Step();
+		Assert.True(GameObject.Find("Chain_0") == null); // a spider without a thread drops its chain too
+		Assert.Empty(Host.errors);
 	}
 
 	[Fact]

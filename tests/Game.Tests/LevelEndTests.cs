@@ -188,6 +188,12 @@ public class LevelEndTests {
 		Host.Step();
 		Assert.Equal(2, prefs.GetCaughtNumberOfFliesInLevel(0, 0));
 		Assert.Equal(2000L, prefs.GetScore());
+
+		Scene.Reset();
+		Host.SetScreen(1136, 640); // a wider screen moves the start out with its edge: -1.4 to -1.657
+		Success("Season_1_Level_1", 1, 3, 3, 50f);
+		Host.Step();
+		Assert.Equal(-1.657f, GameObject.Find("ImprovedAnimation").transform.position.x, 3);
 	}
 
 	[Fact]

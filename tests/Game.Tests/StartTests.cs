@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,7 @@ public class StartTests {
 		PlayerPrefs.SetString("SEASON0", "Season_1_Level_1,1,1,3,2000;Season_1_Level_2,1,0,0,0");
 		PlayerPrefs.SetString("PURCHASED_JJ_" + ProductIdentifiers.LEVELUNLOCKER, ProductIdentifiers.LEVELUNLOCKER + ",1");
 		GameObject copy = null;
+		var areas = new List<GameObject>();
 		Host.Register("Start", Scenes.Start);
 		Host.Register("MainMenu", () => {
 			Scenes.MainMenu();
@@ -28,6 +30,7 @@ public class StartTests {
 			copy.tag = "PlayerPrefs";
 			copy.AddComponent<PlayerPrefsScript>();
 			copy.AddComponent<LanguageDictionaryScript>();
+			areas.Add(Scenes.Add(new GameObject("PlayerActiveArea"), "PlayerActiveArea").gameObject);
 		});
 		Host.Load("Start");
 		GameObject first = GameObject.FindGameObjectWithTag("PlayerPrefs");
@@ -50,5 +53,10 @@ public class StartTests {
 		Assert.Single(Regex.Matches(output, "Flurry session started"));
 		string startApp = "Flurry event: " + FlurryEvent.START_APP + " {userId=" + SystemInfo.deviceUniqueIdentifier + ", affiliateId=0}";
 		Assert.Single(Regex.Matches(output, Regex.Escape(startApp)));
+
+		Host.Load("MainMenu");
+		Host.Step();
+		Assert.True(areas[1] == null); // the menu loaded again keeps the first active area only
+		Assert.False(areas[0] == null);
 	}
 }
