@@ -20,7 +20,7 @@ class EyesBlinkingEffect : MonoBehaviour
 	
 	private MeshRenderer meshRenderer;
 	
-	private int currentTime = 0;
+	private int blinkCount = 0;
 	
 	private int currentFrames = 0;
 	
@@ -79,7 +79,7 @@ class EyesBlinkingEffect : MonoBehaviour
 				// to exactly 0 to drop float error.
 				this.transform.localScale = new UnityEngine.Vector3(
 					this.transform.localScale.x, 
-					this.transform.localScale.y - 1.0f/(float)SCALE_FRAMES_DOWN,
+					this.transform.localScale.y - 1.0f/SCALE_FRAMES_DOWN,
 				 	this.transform.localScale.z);
 				 
 				this.currentFrames--;
@@ -105,7 +105,7 @@ class EyesBlinkingEffect : MonoBehaviour
 				// exactly 1.
 				this.transform.localScale = new UnityEngine.Vector3(
 					this.transform.localScale.x, 
-					this.transform.localScale.y + 1.0f/(float)SCALE_FRAMES_UP, 
+					this.transform.localScale.y + 1.0f/SCALE_FRAMES_UP, 
 					this.transform.localScale.z);
 				 
 				this.currentFrames--;
@@ -121,12 +121,12 @@ class EyesBlinkingEffect : MonoBehaviour
 					
 					this.currentFrames = SCALE_FRAMES_DOWN;
 				 
-					this.currentTime++;
+					this.blinkCount++;
 
 					// After 2 blinks the eyes rest for the visible idle time.
-					if(this.currentTime >= SCALE_TIMES)
+					if(this.blinkCount >= SCALE_TIMES)
 					{
-						this.currentTime = 0;
+						this.blinkCount = 0;
 						
 						this.idleTimer = Time.time + UnityEngine.Random.Range(this.idleSecondsMinVisible, this.idleSecondsMaxVisible);
 						
