@@ -250,16 +250,16 @@ public class MovingPlatformScript : MonoBehaviour {
 	void DragPlatformUpDown(Vector3 position) {
 		// change touch position to world point
 		Vector3 touchPos = Camera.main.ScreenToWorldPoint(position);
-		// distAlt is the target coordinate after clamping to [maxLeft, maxRight]. It is used below
-		// to decide whether the platform actually moves.
-		float distAlt = touchPos.y;
+		// The touch coordinate clamped to [maxLeft, maxRight]. It is used below to decide whether
+		// the platform actually moves.
+		float clampedTarget = touchPos.y;
 		if(touchPos.y > maxRight){
 			rigidbody.MovePosition(new Vector3(transform.position.x, maxRight, transform.position.z));
-			distAlt = maxRight;
+			clampedTarget = maxRight;
 		}
 		else if(touchPos.y < maxLeft){
 			rigidbody.MovePosition(new Vector3(transform.position.x, maxLeft, transform.position.z));
-			distAlt = maxLeft;
+			clampedTarget = maxLeft;
 		}
 		else{
 			// Wheels turn in opposite directions by a fixed step per frame, whatever the drag
@@ -282,7 +282,7 @@ public class MovingPlatformScript : MonoBehaviour {
 			// A move of more than 0.005 units restarts full-volume sound and cancels any fade. The
 			// counter >= 0 test means this only happens when the sound is idle or fading, not when
 			// it is already playing.
-			if(Mathf.Abs(distAlt - transform.position.y) > 0.005f && audioStopFrameCounter >= 0){
+			if(Mathf.Abs(clampedTarget - transform.position.y) > 0.005f && audioStopFrameCounter >= 0){
 				audioStopFrameCounter = -1;
 				movingPlatformAudio.volume = savedVolume;
 				if(audioIsPlaying == false) {
@@ -290,7 +290,7 @@ public class MovingPlatformScript : MonoBehaviour {
 					audioIsPlaying = true;
 				}
 			}
-			else if(Mathf.Abs(distAlt - transform.position.y) <= 0.005f && audioStopFrameCounter < 0) {
+			else if(Mathf.Abs(clampedTarget - transform.position.y) <= 0.005f && audioStopFrameCounter < 0) {
 				audioStopFrameCounter = AUDIO_STOP_FRAMES;
 			}
 		}
@@ -301,16 +301,16 @@ public class MovingPlatformScript : MonoBehaviour {
 		// change touch position to world point
 		Vector3 touchPos = Camera.main.ScreenToWorldPoint(position);
 		// check if touch is still in set boundary
-		float distAlt = touchPos.x;
+		float clampedTarget = touchPos.x;
 		// Touches outside the track pin the platform to the nearest end, for example maxRight = 1
 		// and touch x = 3 places it at x = 1.
 		if(touchPos.x > maxRight){
 			rigidbody.MovePosition(new Vector3(maxRight, transform.position.y, transform.position.z));
-			distAlt = maxRight;
+			clampedTarget = maxRight;
 		}
 		else if(touchPos.x < maxLeft){
 			rigidbody.MovePosition(new Vector3(maxLeft, transform.position.y, transform.position.z));
-			distAlt = maxLeft;
+			clampedTarget = maxLeft;
 		}
 		else{
 			if(transform.position.x > touchPos.x){
@@ -329,7 +329,7 @@ public class MovingPlatformScript : MonoBehaviour {
 		
 		if(movingPlatformAudio != null){
 			// Same audio rule as the vertical case, measured on x.
-			if(Mathf.Abs(distAlt - transform.position.x) > 0.005f && audioStopFrameCounter >= 0){
+			if(Mathf.Abs(clampedTarget - transform.position.x) > 0.005f && audioStopFrameCounter >= 0){
 				audioStopFrameCounter = -1;
 				movingPlatformAudio.volume = savedVolume;
 				if(audioIsPlaying == false) {
@@ -337,7 +337,7 @@ public class MovingPlatformScript : MonoBehaviour {
 					audioIsPlaying = true;
 				}
 			}
-			else if(Mathf.Abs(distAlt - transform.position.x) <= 0.005f && audioStopFrameCounter < 0) {
+			else if(Mathf.Abs(clampedTarget - transform.position.x) <= 0.005f && audioStopFrameCounter < 0) {
 				audioStopFrameCounter = AUDIO_STOP_FRAMES;
 			}
 		}
