@@ -21,7 +21,7 @@ public class SlideTriggerScript : MonoBehaviour {
 	
 	void Start()
 	{
-		slideAudio = (AudioSource)GetComponent<AudioSource>();
+		slideAudio = GetComponent<AudioSource>();
 		if (slideAudio != null)
 		{
 			savedPitch = slideAudio.pitch;
@@ -52,7 +52,7 @@ public class SlideTriggerScript : MonoBehaviour {
 		}
 		if (other.gameObject.tag == "Player" && other.rigidbody != null && !other.collider.isTrigger)
 		{
-			playerControl = ((Transform)other.transform).GetComponent<PlayerControlScript>();
+			playerControl = other.transform.GetComponent<PlayerControlScript>();
 			if (playerControl != null)
 			{
 				playerControl.SetSliding(true);
