@@ -33,7 +33,7 @@ public class AcidDroppingScript : MonoBehaviour
 		
 		savedPosition = transform.position;
 		// Random.Range with floats returns a value in [min, max].
-		idleTimer = Time.time + (float)Random.Range(idleSecondsMin, idleSecondsMax);
+		idleTimer = Time.time + Random.Range(idleSecondsMin, idleSecondsMax);
 	}
 	
 	// Update is called once per frame
@@ -43,7 +43,7 @@ public class AcidDroppingScript : MonoBehaviour
 		{
 			acidOriginSprite.Play("Slime_Reg");
 			slimeReg = -1;
-			idleTimer = Time.time + (float)Random.Range(idleSecondsMin, idleSecondsMax);
+			idleTimer = Time.time + Random.Range(idleSecondsMin, idleSecondsMax);
 		}
 		else if (slimeReg > 0)
 		{
