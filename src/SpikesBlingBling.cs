@@ -18,8 +18,7 @@ internal class SpikesBlingBling : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if (timer < Time.time && sprite != null && points != null && points.Length > 0) {
-			Vector3 position = points [nextPoint].position;
-			(sprite as Component).transform.position = position;
+			sprite.transform.position = points [nextPoint].position;
 			sprite.Play ("SpikesBlingBling");
 			nextPoint++;
 			if (nextPoint >= points.Length) {
