@@ -193,21 +193,19 @@ public class WaterFountainScript : MonoBehaviour
 
         if (Input.touchCount > 1)
         {
-            Vector3 vect = Camera.main.ScreenToWorldPoint(touch.position);
-            // Despite the name this is a plain distance; comparing distances gives the same
-            // nearest touch.
-            float sqrMagn = Vector3.Distance(transform.position, vect);
+            Vector3 worldPos = Camera.main.ScreenToWorldPoint(touch.position);
+            float dist = Vector3.Distance(transform.position, worldPos);
 
             for (int i = 1; i < Input.touchCount; i++)
             {
                 Touch t = Input.GetTouch(i);
-                vect = Camera.main.ScreenToWorldPoint(t.position);
-                float sqrMagn2 = Vector3.Distance(transform.position, vect);
+                worldPos = Camera.main.ScreenToWorldPoint(t.position);
+                float newDist = Vector3.Distance(transform.position, worldPos);
 
-                if (sqrMagn2 < sqrMagn)
+                if (newDist < dist)
                 {
                     touch = t;
-                    sqrMagn = sqrMagn2;
+                    dist = newDist;
                 }
             }
         }
