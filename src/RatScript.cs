@@ -218,10 +218,10 @@ public class RatScript : MonoBehaviour {
         {
             // Aggro state before this step's raycast, used to return a stationary rat to idle when
             // it loses sight of the player.
-            bool defaultAggroMode = isInAggroMode;
+            bool wasInAggroMode = isInAggroMode;
             RayCastForPlayer();
 
-            if (defaultAggroMode && isInAggroMode == false && moveSpeed <= 0)
+            if (wasInAggroMode && isInAggroMode == false && moveSpeed <= 0)
             {
                 IdleAnimation();
             }
