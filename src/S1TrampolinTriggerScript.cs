@@ -127,8 +127,8 @@ public class S1TrampolinTriggerScript : MonoBehaviour
                     }
 
                     // Fire player into direction
-                    Vector3 newEndPoint = this.transform.position - trampolin.position;
-                    newEndPoint.Normalize();
+                    Vector3 launchDirection = this.transform.position - trampolin.position;
+                    launchDirection.Normalize();
                     // Kinematic bodies would ignore the launch force, so kinematic is turned off
                     // first.
                     if (bouncer.rigidbody.isKinematic)
@@ -148,13 +148,13 @@ public class S1TrampolinTriggerScript : MonoBehaviour
                     if (controlScript != null)
                     {
                         // use custom function
-                        controlScript.PlayerForceJump(newEndPoint, this.trampolinForce, true, PlayerControlScript.ForceJumpObject.Trampolin);
+                        controlScript.PlayerForceJump(launchDirection, this.trampolinForce, true, PlayerControlScript.ForceJumpObject.Trampolin);
                     }
                     else
                     {
                         if (this.bouncer.rigidbody != null)
                         {
-                            this.bouncer.rigidbody.AddForce(newEndPoint * this.trampolinForce);
+                            this.bouncer.rigidbody.AddForce(launchDirection * this.trampolinForce);
                         }
                     }
 

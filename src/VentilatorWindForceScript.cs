@@ -41,24 +41,24 @@ public class VentilatorWindForceScript : MonoBehaviour
         Gizmos.color = ventilatorWindDirectionColor;
         // Wind blows from endPoint towards startPoint and beyond, so the gizmo line and the
         // raycast both use start minus end.
-        Vector3 endPos = startPoint.position - endPoint.position;
-        endPos.Normalize();
-        Gizmos.DrawLine(startPoint.position, startPoint.position + endPos * windDistance);
+        Vector3 windDirection = startPoint.position - endPoint.position;
+        windDirection.Normalize();
+        Gizmos.DrawLine(startPoint.position, startPoint.position + windDirection * windDistance);
 
         // Strong wind
         if (startPosLeftRightMod > 0)
         {
             Vector3 startPointTmp = new Vector3(startPoint.position.x + startPosLeftRightMod, startPoint.position.y, startPoint.position.z);
             Vector3 endPointTmp = new Vector3(endPoint.position.x + startPosLeftRightMod, endPoint.position.y, endPoint.position.z);
-            endPos = startPointTmp - endPointTmp;
-            endPos.Normalize();
-            Gizmos.DrawLine(startPointTmp, startPointTmp + endPos * windDistance);
+            windDirection = startPointTmp - endPointTmp;
+            windDirection.Normalize();
+            Gizmos.DrawLine(startPointTmp, startPointTmp + windDirection * windDistance);
 
             startPointTmp = new Vector3(startPoint.position.x - startPosLeftRightMod, startPoint.position.y, startPoint.position.z);
             endPointTmp = new Vector3(endPoint.position.x - startPosLeftRightMod, endPoint.position.y, endPoint.position.z);
-            endPos = startPointTmp - endPointTmp;
-            endPos.Normalize();
-            Gizmos.DrawLine(startPointTmp, startPointTmp + endPos * windDistance);
+            windDirection = startPointTmp - endPointTmp;
+            windDirection.Normalize();
+            Gizmos.DrawLine(startPointTmp, startPointTmp + windDirection * windDistance);
         }
     }
 
@@ -247,10 +247,10 @@ public class VentilatorWindForceScript : MonoBehaviour
     {
         Vector3 startPointTmp = new Vector3(startPoint.position.x + xModifier, startPoint.position.y, startPoint.position.z);
         Vector3 endPointTmp = new Vector3(endPoint.position.x + xModifier, endPoint.position.y, endPoint.position.z);
-        Vector3 newEndPoint = startPointTmp - endPointTmp;
-        newEndPoint.Normalize();
+        Vector3 windDirection = startPointTmp - endPointTmp;
+        windDirection.Normalize();
         RaycastHit hit;
-        Ray r = new Ray(startPointTmp, newEndPoint);
+        Ray r = new Ray(startPointTmp, windDirection);
         if (Physics.Raycast(r, out hit, windDistance, 1 << LayerMask.NameToLayer("Game_Player") | 1 << LayerMask.NameToLayer("Game_Objects_Back") | 1 << LayerMask.NameToLayer("Platform_Objects_Back")))
         {
             if (hit.rigidbody != null && !hit.rigidbody.isKinematic && !hit.collider.isTrigger)
@@ -296,11 +296,11 @@ public class VentilatorWindForceScript : MonoBehaviour
                 if (controlScript != null)
                 {
                     // use custom function
-                    controlScript.PlayerForceJump(newEndPoint, newForce, false, PlayerControlScript.ForceJumpObject.Ventilator);
+                    controlScript.PlayerForceJump(windDirection, newForce, false, PlayerControlScript.ForceJumpObject.Ventilator);
                 }
                 else
                 {
-                    hit.rigidbody.AddForce(newEndPoint * newForce);
+                    hit.rigidbody.AddForce(windDirection * newForce);
                 }
                 return true;
             }
