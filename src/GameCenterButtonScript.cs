@@ -146,14 +146,14 @@ class GameCenterButtonScript : MonoBehaviour
 			// after any press.
 			for (int i = 0; i < Input.touchCount; i++)
 			{
-				UnityEngine.Touch c = Input.GetTouch (i);
-				switch(c.phase)
+				UnityEngine.Touch touch = Input.GetTouch (i);
+				switch(touch.phase)
 				{
 					case TouchPhase.Began:
-						SafeHitInfo(c.position);
+						SafeHitInfo(touch.position);
 						break;
 					case TouchPhase.Ended:
-						LoadGameCenter(c.position);
+						LoadGameCenter(touch.position);
 						break;
 					case TouchPhase.Canceled:
 						ResetButton();

@@ -40,14 +40,14 @@ class GiftAppButtonScript : MonoBehaviour
 		{
 			for (int i = 0; i < Input.touchCount; i++)
 			{
-				UnityEngine.Touch c = Input.GetTouch (i);
-				switch(c.phase)
+				UnityEngine.Touch touch = Input.GetTouch (i);
+				switch(touch.phase)
 				{
 					case TouchPhase.Began:
-						SafeHitInfo(c.position);
+						SafeHitInfo(touch.position);
 						break;
 					case TouchPhase.Ended:
-						GiftApp(c.position);
+						GiftApp(touch.position);
 						break;
 					case TouchPhase.Canceled:
 					// Any finger move cancels the press, so a drag never gifts.

@@ -57,14 +57,14 @@ public class SocialButtonScript : MonoBehaviour
         {
             for (int i = 0; i < Input.touchCount; i++)
             {
-                Touch fingerOne = Input.GetTouch(i);
-                switch (fingerOne.phase)
+                Touch touch = Input.GetTouch(i);
+                switch (touch.phase)
                 {
                     case TouchPhase.Began:
-                        this.SafeHitInfo(fingerOne.position);
+                        this.SafeHitInfo(touch.position);
                         break;
                     case TouchPhase.Ended:
-                        this.ExecuteButtonFunction(fingerOne.position);
+                        this.ExecuteButtonFunction(touch.position);
                         this.ResetButton();
                         break;
                     case TouchPhase.Canceled:
