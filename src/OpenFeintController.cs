@@ -120,10 +120,10 @@ public class OpenFeintController : MonoBehaviour
 			var achievements = openFeint.GetAchievements();
 			if(achievements != null)
 			{
-				int lastAchtId = achievements.Call<int>("size");
+				int achievementCount = achievements.Call<int>("size");
 				var locked = 0;
 				var unlocked = 0;
-				for(int i = 0; i < lastAchtId; i++)
+				for(int i = 0; i < achievementCount; i++)
 				{
 					var achievement = achievements.Call<AndroidJavaObject>("get", i);
 					bool isunlocked = achievement.Get<bool>("isUnlocked");
