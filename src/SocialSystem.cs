@@ -25,7 +25,7 @@ public class SocialSystem
 	/// PlayerPrefs key holding the opt-in flag as 1 or 0.
 	/// </summary>
 	protected string JJ_SOCIAL_POST_ENABLED = "jjsocialpostenabled";
-	private AchievementConfig ac = new AchievementConfig();
+	private AchievementConfig achievementConfig = new AchievementConfig();
  
 	private string imageServer = "http://images.example/";
 	
@@ -213,9 +213,9 @@ public class SocialSystem
 		string link = "http://images.example/gfx/promotional.jpg";
  
 		// Achievements with no AchievementConfig entry fall back to the promotional image.
-		if (ac.ContainsKey(achievement))
+		if (achievementConfig.ContainsKey(achievement))
 		{
-			link = imageServer + ac[achievement].TextureName;
+			link = imageServer + achievementConfig[achievement].TextureName;
 		}
  
 		this.PostWithLink(achievementName, link, linkToGame, linkToGameName, linktToGameCaption, achievementMessage);
