@@ -51,10 +51,10 @@ public class SocialTextures : MonoBehaviour {
 	
 	public byte[] GetTextureBinary(string s) {
 		if(mapper.ContainsKey(s)) {
-			int pos = mapper[s];
+			int index = mapper[s];
 			
-			if(pos < atextures.Length) {
-				return atextures[pos].bytes;
+			if(index < atextures.Length) {
+				return atextures[index].bytes;
 			}
 		}
 		return null;
@@ -62,10 +62,10 @@ public class SocialTextures : MonoBehaviour {
 	
 	public Texture2D GetTexture(string s) {
 		if(mapper.ContainsKey(s)) {
-			int pos = mapper[s];
+			int index = mapper[s];
 			
-			if(pos < textures.Length) {
-				return textures[pos];
+			if(index < textures.Length) {
+				return textures[index];
 			}
 		}
 		return null;
