@@ -38,10 +38,10 @@ public class ExitTriggerScript : MonoBehaviour {
 		if(!string.IsNullOrEmpty(toLevel)){
 			GameObject playerPrefs = GameObject.FindGameObjectWithTag("PlayerPrefs");
 			if(playerPrefs != null){
-				PlayerPrefsScript prefs = (PlayerPrefsScript) playerPrefs.GetComponent<PlayerPrefsScript>();
+				PlayerPrefsScript prefs = playerPrefs.GetComponent<PlayerPrefsScript>();
 				prefs.GetActiveLevelData().AlternativeLevelExit = toLevel;
 				
-				tk2dSprite sprite = (tk2dSprite) GetComponent<tk2dSprite>();				
+				tk2dSprite sprite = GetComponent<tk2dSprite>();				
 				
 				if(sprite != null && sprite.spriteId == sprite.GetSpriteIdByName(JUMP_SCHOOL_SPRITE)){
 					prefs.GetActiveLevelData().WinAnimation = PlayerPrefsScript.WinAnimation.Shrink;

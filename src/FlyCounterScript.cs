@@ -18,7 +18,7 @@ public class FlyCounterScript : MonoBehaviour {
 		if (playerPrefs != null)
 		{
 			PlayerPrefsScript playerPrefsScript = playerPrefs.GetComponent<PlayerPrefsScript>();
-			tk2dTextMesh textMesh = (tk2dTextMesh)GetComponent<tk2dTextMesh>();
+			tk2dTextMesh textMesh = GetComponent<tk2dTextMesh>();
 			
 			if (season < 0)
 			{
