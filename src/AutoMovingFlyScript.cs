@@ -24,7 +24,7 @@ public class AutoMovingFlyScript : MonoBehaviour
 		Vector2 previous = flyPath[flyPath.Length-1];
 		foreach(Vector2 way in flyPath)
 		{
-			Gizmos.DrawLine((Vector2)previous, way);
+			Gizmos.DrawLine(previous, way);
 			previous = way;
 		}
 	}
