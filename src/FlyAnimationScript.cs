@@ -47,7 +47,7 @@ public class FlyAnimationScript : MonoBehaviour {
 		// 0.05 and shifts 0.025 in x each frame.
 		if (this.destroyInFrames > 0)
 		{
-			if (this.destroyInFrames < 9.022556390977444)
+			if (this.destroyInFrames < FRAMES_TILL_DESTROY_FLY / 1.33)
 			{
 				this.transform.localScale = new Vector3(this.transform.localScale.x - 0.05f, this.transform.localScale.y - 0.05f, this.transform.localScale.z);
 				this.transform.localPosition = new Vector3(this.transform.localPosition.x + 0.025f, this.transform.localPosition.y, this.transform.localPosition.z);
