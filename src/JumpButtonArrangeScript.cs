@@ -64,7 +64,7 @@ public class JumpButtonArrangeScript : MonoBehaviour
 			// Called every fixed step for FRAMES_INIT_BUTTON (9) steps per button, so each button
 			// takes 9 fixed steps to fade in.
 			activeJumpButtons[currentInitJumpButton].
-				FadeIn(1.0f/9.0f, 1.0f/7.5f, 1.0f/45.0f);
+				FadeIn(1.0f/FRAMES_INIT_BUTTON, 1.0f/7.5f, 1.0f/45.0f);
 			
 			if(frameCounterInitButton == 0)
 			{

@@ -94,7 +94,7 @@ public class JumpButtonScript : MonoBehaviour
 		
 		jumpTypeSprite.color = new Color(jumpTypeSprite.color.r, jumpTypeSprite.color.g, jumpTypeSprite.color.b, 0f);
 		sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, 0f);
-		transform.localScale = new Vector3(2.4f, 2.4f, transform.localScale.z);
+		transform.localScale = new Vector3(JumpButtonArrangeScript.INIT_SCALE_BUTTON, JumpButtonArrangeScript.INIT_SCALE_BUTTON, transform.localScale.z);
 	}
 	
 	/// <summary>
@@ -130,7 +130,7 @@ public class JumpButtonScript : MonoBehaviour
 
 	public void SetInitPosition()
 	{
-		transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y - 0.2f, transform.localPosition.z);
+		transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y - JumpButtonArrangeScript.INIT_Y_OFFSET, transform.localPosition.z);
 	}
 
 	/// <summary>
