@@ -179,15 +179,15 @@ public class PlayerControlScript : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        GameObject gameObject1 = GameObject.FindGameObjectWithTag("MainCamera");
-        if (gameObject1 != null)
+        GameObject gameObjectMainCamera = GameObject.FindGameObjectWithTag("MainCamera");
+        if (gameObjectMainCamera != null)
         {
-            cameraMoveScript = gameObject1.GetComponent<CameraMoveScript>();
+            cameraMoveScript = gameObjectMainCamera.GetComponent<CameraMoveScript>();
         }
-        GameObject gameObject2 = GameObject.FindGameObjectWithTag("GuiCamera");
-        if (gameObject2 != null)
+        GameObject gameObjectGuiCamera = GameObject.FindGameObjectWithTag("GuiCamera");
+        if (gameObjectGuiCamera != null)
         {
-            guiCameraScript = gameObject2.GetComponent<GuiCameraScript>();
+            guiCameraScript = gameObjectGuiCamera.GetComponent<GuiCameraScript>();
         }
         GameObject gameObjectAchievementManager = GameObject.FindGameObjectWithTag("GameCenterManager");
         if (gameObjectAchievementManager != null)
@@ -319,8 +319,7 @@ public class PlayerControlScript : MonoBehaviour
         }
         else if (playerState == PlayerState.Idle)
         {
-            Vector3 v = rigidbody.velocity;
-            if (v.magnitude < magnitudeTolerance)
+            if (rigidbody.velocity.magnitude < magnitudeTolerance)
             {
                 // While sliding, or while still moving slightly just after a landing, only the
                 // current jump button is checked, so a jump the player could still use does not
@@ -1378,7 +1377,7 @@ public class PlayerControlScript : MonoBehaviour
         transform.rigidbody.velocity = Vector3.zero;
         // Dividing by 1 keeps the drag at parachuteJumpDragModifier (30) while gliding;
         // ResetParachute sets it back to 0.
-        transform.rigidbody.drag = ((float)parachuteJumpDragModifier) / 1f;
+        transform.rigidbody.drag = parachuteJumpDragModifier / 1f;
         jumpState = JumpState.Parachuted;
         if (achievementSystem != null)
         {
@@ -1415,19 +1414,19 @@ public class PlayerControlScript : MonoBehaviour
 
     private void DwarfPlayer()
     {
-        float diffDot = dwarfJumpScaleModifier;
+        float scaleX = dwarfJumpScaleModifier;
         if (transform.localScale.x < 0)
         {
-            diffDot = dwarfJumpScaleModifier * (-1);
+            scaleX = dwarfJumpScaleModifier * (-1);
         }
-        transform.localScale = new Vector3(diffDot, dwarfJumpScaleModifier, 1);
+        transform.localScale = new Vector3(scaleX, dwarfJumpScaleModifier, 1);
         if (leg != null)
         {
             if (leg.transform.localScale.x < 0)
             {
-                diffDot = dwarfJumpScaleModifier * (-1);
+                scaleX = dwarfJumpScaleModifier * (-1);
             }
-            leg.transform.localScale = new Vector3(diffDot, dwarfJumpScaleModifier, 1);
+            leg.transform.localScale = new Vector3(scaleX, dwarfJumpScaleModifier, 1);
         }
         // avoid unwanted jumping effect
         diff *= dwarfJumpScaleModifier;
@@ -1449,18 +1448,18 @@ public class PlayerControlScript : MonoBehaviour
 
     private void ResetDwarf()
     {
-        float diffDot = 1;
+        float scaleX = 1;
         if (transform.localScale.x < 0)
         {
-            diffDot = -1;
+            scaleX = -1;
         }
         // Resets the scale to exactly plus or minus one, keeping only the facing sign.
-        transform.localScale = new Vector3(diffDot, 1, 1);
+        transform.localScale = new Vector3(scaleX, 1, 1);
         if (leg.transform.localScale.x < 0)
         {
-            diffDot = -1;
+            scaleX = -1;
         }
-        leg.transform.localScale = new Vector3(diffDot, 1, 1);
+        leg.transform.localScale = new Vector3(scaleX, 1, 1);
         // avoid unwanted jumping effect
         diff /= dwarfJumpScaleModifier;
         SphereCollider sphereCollider = GetComponent<SphereCollider>();
@@ -1519,13 +1518,13 @@ public class PlayerControlScript : MonoBehaviour
             {
                 // The pivot is offset by diff, mirrored in x for each facing, so the body swings
                 // around a point near the feet rather than its center.
-                Vector3 rotX = new Vector3((savedTransformPos.x - diff.x), (savedTransformPos.y - diff.y), savedTransformPos.z);
-                transform.RotateAround(rotX, Vector3.forward, rotZ);
+                Vector3 pivot = new Vector3((savedTransformPos.x - diff.x), (savedTransformPos.y - diff.y), savedTransformPos.z);
+                transform.RotateAround(pivot, Vector3.forward, rotZ);
             }
             else
             {
-                Vector3 rotX = new Vector3((savedTransformPos.x + diff.x), (savedTransformPos.y - diff.y), savedTransformPos.z);
-                transform.RotateAround(rotX, Vector3.forward, rotZ);
+                Vector3 pivot = new Vector3((savedTransformPos.x + diff.x), (savedTransformPos.y - diff.y), savedTransformPos.z);
+                transform.RotateAround(pivot, Vector3.forward, rotZ);
             }
         }
     }
