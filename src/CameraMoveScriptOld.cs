@@ -135,9 +135,9 @@ public class CameraMoveScriptOld : MonoBehaviour {
 
 		if (initialStartMovePath != null && initialStartMovePath.Length > 0 && initialStartMoveSpeed > 0.0f) {
 			Gizmos.color = initialStartPathColor;
-			Vector2 lastPoint = (Vector2) transform.position;
+			Vector2 lastPoint = transform.position;
 			foreach (Vector2 point in initialStartMovePath) {
-				Gizmos.DrawLine((Vector3) lastPoint, (Vector3) point);
+				Gizmos.DrawLine(lastPoint, point);
 				lastPoint = point;
 			}
 		}
