@@ -13,7 +13,7 @@ public class CameraMoveMenuScript : MonoBehaviour
 	
 	private Vector3 startDragPosition;
 	private int touchFingerId;
-	private CameraMoveMenuScript.CameraState cameraState = CameraMoveMenuScript.CameraState.Locked;
+	private CameraState cameraState = CameraState.Locked;
 	
 	private Vector3 smoothOutDirection = Vector3.zero;
 	
