@@ -18,10 +18,10 @@ class PauseButtonScript : MonoBehaviour
 		
 		buttonSound = transform.parent.GetComponent<AudioSource>();
 		
-		GameObject storePlane = GameObject.FindGameObjectWithTag("PauseScreen");
-		if(storePlane != null)
+		GameObject pauseScreenObject = GameObject.FindGameObjectWithTag("PauseScreen");
+		if(pauseScreenObject != null)
 		{
-			pauseScreen = storePlane.transform;
+			pauseScreen = pauseScreenObject.transform;
 		}
 		
 		GameObject audioTheme = GameObject.FindGameObjectWithTag("AudioTheme");

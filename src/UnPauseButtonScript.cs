@@ -19,10 +19,10 @@ class UnPauseButtonScript : MonoBehaviour
 		
 		buttonSound = GetComponent<AudioSource>();
 		
-		GameObject storePlane = GameObject.FindGameObjectWithTag("PauseScreen");
-		if(storePlane != null)
+		GameObject pauseScreenObject = GameObject.FindGameObjectWithTag("PauseScreen");
+		if(pauseScreenObject != null)
 		{
-			pauseScreen = storePlane.transform;
+			pauseScreen = pauseScreenObject.transform;
 		}
 		
 		GameObject audioTheme = GameObject.FindGameObjectWithTag("AudioTheme");
