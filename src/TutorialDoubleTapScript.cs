@@ -8,7 +8,7 @@ public class TutorialDoubleTapScript : TutorialBaseScript
 {
 	public enum TutorialEvent { None, MoveUp, MoveDown }
 	
-	public UnityEngine.Vector3 [] waypointList;
+	public Vector3 [] waypointList;
 	
 	public float [] speedList;
 	
@@ -16,7 +16,7 @@ public class TutorialDoubleTapScript : TutorialBaseScript
 	
 	public bool fastLoop;
 	
-	private readonly UnityEngine.Vector3 diff = new UnityEngine.Vector3(-0.1273596f, 0.1166698f, 0);
+	private readonly Vector3 diff = new Vector3(-0.1273596f, 0.1166698f, 0);
 	
 	private Vector3 startPoint;
 	
@@ -24,9 +24,9 @@ public class TutorialDoubleTapScript : TutorialBaseScript
 	
 	private TutorialEvent tutorialState;
 	
-	private UnityEngine.Transform tutorialHand;
+	private Transform tutorialHand;
 	
-	private UnityEngine.Vector3 tutorialHandStartPoint;
+	private Vector3 tutorialHandStartPoint;
 	
 	private int currentTimeOutFrames = 0;
 
@@ -73,7 +73,7 @@ public class TutorialDoubleTapScript : TutorialBaseScript
 			
 			this.tutorialState = this.eventList[this.currentWaypoint];
 			
-			UnityEngine.Vector3 nextPoint = this.waypointList[this.currentWaypoint];
+			Vector3 nextPoint = this.waypointList[this.currentWaypoint];
 			
 			float speed = this.speedList[currentWaypoint];
 
@@ -83,11 +83,11 @@ public class TutorialDoubleTapScript : TutorialBaseScript
 				{
 					// MoveDown brings the hand to its parent origin, keeping its z; the waypoint
 					// is ignored.
-					nextPoint = new UnityEngine.Vector3(0, 0, this.tutorialHand.localPosition.z);
+					nextPoint = new Vector3(0, 0, this.tutorialHand.localPosition.z);
 					
 					// A Lerp with factor deltaTime times speed eases out, so the 0.01 snap is
 					// needed to finish a step.
-					this.tutorialHand.localPosition = UnityEngine.Vector3.Lerp(this.tutorialHand.localPosition, nextPoint, Time.deltaTime * speed);
+					this.tutorialHand.localPosition = Vector3.Lerp(this.tutorialHand.localPosition, nextPoint, Time.deltaTime * speed);
 					
 					if(Vector3.Distance(this.tutorialHand.localPosition, nextPoint) < 0.01f)
 					{
@@ -100,7 +100,7 @@ public class TutorialDoubleTapScript : TutorialBaseScript
 				
 			case TutorialEvent.MoveUp:
 				{
-					this.tutorialHand.localPosition = UnityEngine.Vector3.Lerp(this.tutorialHand.localPosition, this.tutorialHandStartPoint, Time.deltaTime * speed);
+					this.tutorialHand.localPosition = Vector3.Lerp(this.tutorialHand.localPosition, this.tutorialHandStartPoint, Time.deltaTime * speed);
 					
 					if(Vector3.Distance(this.tutorialHand.localPosition, this.tutorialHandStartPoint) < 0.01f)
 					{
@@ -113,7 +113,7 @@ public class TutorialDoubleTapScript : TutorialBaseScript
 				
 			default:
 				{
-					this.transform.localPosition = UnityEngine.Vector3.Lerp(this.transform.localPosition, nextPoint, Time.deltaTime * speed);
+					this.transform.localPosition = Vector3.Lerp(this.transform.localPosition, nextPoint, Time.deltaTime * speed);
 					
 					if(Vector3.Distance(this.transform.localPosition, nextPoint) < 0.01f)
 					{
