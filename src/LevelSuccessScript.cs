@@ -69,7 +69,7 @@ public class LevelSuccessScript : MonoBehaviour {
 		scoreText = GameObject.Find ("Score_Text").GetComponent<tk2dTextMesh>();		
 		scoreDisplay = GameObject.Find ("Score_Display").GetComponent<tk2dTextMesh>();	
 
-        achievementTrophyScript = GameObject.Find ("UI_Trophy_Splash").GetComponent<AchievementTrophyScript>() as AchievementTrophyScript;
+        achievementTrophyScript = GameObject.Find ("UI_Trophy_Splash").GetComponent<AchievementTrophyScript>();
 
 		scoreSound = scoreDisplay.GetComponent<AudioSource>();
         scoreChangeSound = scoreText.GetComponent<AudioSource>();
@@ -106,7 +106,7 @@ public class LevelSuccessScript : MonoBehaviour {
 			resultText.text = scoreText0000;	
 			resultText.Commit();	
 				
-			PlayerPrefsScript playerPrefsScript = (PlayerPrefsScript) playerPrefs.GetComponent<PlayerPrefsScript>();
+			PlayerPrefsScript playerPrefsScript = playerPrefs.GetComponent<PlayerPrefsScript>();
 			PlayerPrefsScript.ActiveLevelData activeLevelData = playerPrefsScript.GetActiveLevelData();
 			
 			//reset the level stats
@@ -127,7 +127,7 @@ public class LevelSuccessScript : MonoBehaviour {
 				scaleDownFlys[0] = GameObject.Find("Fly_1").transform;
 				
 				//set caught fly renderer active in the glow fly
-				((MeshRenderer) scaleDownFlys[0].FindChild("Caught_Fly").GetComponent<MeshRenderer>()).enabled = true;
+				scaleDownFlys[0].FindChild("Caught_Fly").GetComponent<MeshRenderer>().enabled = true;
 				// The first fly animates for this many frames before the count moves on.
 				scaleFlysDownFrames = SCALE_FLY_IN_FRAMES_DOWN;
 			}
@@ -221,7 +221,7 @@ public class LevelSuccessScript : MonoBehaviour {
 			                                            caughtFlyTransform.localScale.z);	
 			
 			if(currentFly > 0){
-				tk2dSprite glowFlySprite = (tk2dSprite) scaleDownFlys[(currentFly - 1)].FindChild("Glow_Fly").GetComponent<tk2dSprite>();
+				tk2dSprite glowFlySprite = scaleDownFlys[(currentFly - 1)].FindChild("Glow_Fly").GetComponent<tk2dSprite>();
 				glowFlySprite.color = new Color(glowFlySprite.color.r, glowFlySprite.color.g, glowFlySprite.color.b, glowFlySprite.color.a - 0.06666667f);
 			}
 			
@@ -244,9 +244,9 @@ public class LevelSuccessScript : MonoBehaviour {
 				}	
 				
 				if(currentFly > 0){
-					((MeshRenderer) scaleDownFlys[(currentFly - 1)].FindChild("Glow_Fly").GetComponent<MeshRenderer>()).enabled = false;
+					scaleDownFlys[(currentFly - 1)].FindChild("Glow_Fly").GetComponent<MeshRenderer>().enabled = false;
 				}				
-				((MeshRenderer) scaleDownFlys[currentFly].FindChild("Glow_Fly").GetComponent<MeshRenderer>()).enabled = true;				
+				scaleDownFlys[currentFly].FindChild("Glow_Fly").GetComponent<MeshRenderer>().enabled = true;				
 				
 				currentScore += CAUGHT_FLY_BONUS;
 				scoreDisplay.text = currentScore.ToString ("###0");
@@ -275,7 +275,7 @@ public class LevelSuccessScript : MonoBehaviour {
 					}
 					scaleFlysDownFrames = SCALE_FLY_IN_FRAMES_DOWN;
 				} else {
-					((MeshRenderer) scaleDownFlys[currentFly].FindChild("Caught_Fly").GetComponent<MeshRenderer>()).enabled = true;
+					scaleDownFlys[currentFly].FindChild("Caught_Fly").GetComponent<MeshRenderer>().enabled = true;
 					scaleFlysDownFrames = SCALE_FLY_IN_FRAMES_DOWN;
 				}
 			}
@@ -330,11 +330,11 @@ public class LevelSuccessScript : MonoBehaviour {
 	private void ScaleDownLastFly(){
 		// Only fires once every fly is counted, so currentFly - 1 is the last fly.
 		if(scaleFlysDownFrames > 0 && scaleDownFlys != null && currentFly == scaleDownFlys.Length){
-			tk2dSprite glowFlySprite = (tk2dSprite) scaleDownFlys[(currentFly - 1)].FindChild("Glow_Fly").GetComponent<tk2dSprite>();
+			tk2dSprite glowFlySprite = scaleDownFlys[(currentFly - 1)].FindChild("Glow_Fly").GetComponent<tk2dSprite>();
 			glowFlySprite.color = new Color(glowFlySprite.color.r, glowFlySprite.color.g, glowFlySprite.color.b, glowFlySprite.color.a - 0.06666667f);
 			scaleFlysDownFrames--;
 			if(scaleFlysDownFrames == 0){
-				((MeshRenderer) scaleDownFlys[(currentFly - 1)].FindChild("Glow_Fly").GetComponent<MeshRenderer>()).enabled = false;
+				scaleDownFlys[(currentFly - 1)].FindChild("Glow_Fly").GetComponent<MeshRenderer>().enabled = false;
 			}
 		}
 	}
@@ -392,11 +392,11 @@ public class LevelSuccessScript : MonoBehaviour {
 		
 		if(scaleDownFlys != null  && scaleDownFlys.Length > 0){			
 			foreach(Transform scaleDownFly in scaleDownFlys){
-				((MeshRenderer) scaleDownFly.FindChild("Glow_Fly").GetComponent<MeshRenderer>()).enabled = false;
+				scaleDownFly.FindChild("Glow_Fly").GetComponent<MeshRenderer>().enabled = false;
 				Transform caughtFlyTransform = scaleDownFly.FindChild("Caught_Fly");
 				caughtFlyTransform.localScale = new Vector3(1f,1f,caughtFlyTransform.localScale.z);
 				
-				((MeshRenderer) caughtFlyTransform.GetComponent<MeshRenderer>()).enabled = true;
+				caughtFlyTransform.GetComponent<MeshRenderer>().enabled = true;
 			}			
 			currentScore = scaleDownFlys.Length * CAUGHT_FLY_BONUS;
 		}
