@@ -9,7 +9,7 @@ public class AchievementSendData
 	{
 		get
 		{
-			return a;
+			return achievement;
 		}
 	}
 	
@@ -17,16 +17,16 @@ public class AchievementSendData
 	{
 		get
 		{
-			return p;
+			return percentage;
 		}
 	}
 	
-	private string a;
-	private float p;
+	private string achievement;
+	private float percentage;
 	
-	public AchievementSendData(string a, float p)
+	public AchievementSendData(string achievement, float percentage)
 	{
-		this.a = a;
-		this.p = p;
+		this.achievement = achievement;
+		this.percentage = percentage;
 	}
 }
