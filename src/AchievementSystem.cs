@@ -35,17 +35,17 @@ public class AchievementSystem
         onAchievementCompleted = callback;
     }
 
-    public void AddAchievementProgressElement(string a)
+    public void AddAchievementProgressElement(string achievement)
     {
-        AddAchievementProgressElement(a, 1);
+        AddAchievementProgressElement(achievement, 1);
     }
 
-    public void AddAchievementProgressElement(string a, int value)
+    public void AddAchievementProgressElement(string achievement, int value)
     {
         // Unknown names are ignored silently.
-        if (achievements.ContainsKey(a))
+        if (achievements.ContainsKey(achievement))
         {
-            AchievementData achievementData = achievements[a];
+            AchievementData achievementData = achievements[achievement];
 
             // check
             if (achievementData.GetPercentage() < 100f)
@@ -53,13 +53,13 @@ public class AchievementSystem
                 achievementData.AddAchievementProgress(value);
 
                 // write
-                WritePlayerPrefsAchievement(a);
+                WritePlayerPrefsAchievement(achievement);
 
                 // Exact float comparison: the callback fires only if GetPercentage returns exactly
                 // 100.
                 if (onAchievementCompleted != null && achievementData.GetPercentage() == 100f)
                 {
-                    onAchievementCompleted(a);
+                    onAchievementCompleted(achievement);
                 }
             }
         }
@@ -166,19 +166,19 @@ public class AchievementSystem
         updater.ShowCompletionBannerForAchievements();
     }
 
-    private void LoadAchievementFromPlayerPrefs(int id, string a, int current, int max)
+    private void LoadAchievementFromPlayerPrefs(int id, string achievement, int current, int max)
     {
-        string achievementString = PlayerPrefs.GetString(achievementPreString + a);
-        ParseAchievement(achievementString, id, a, current, max);
+        string achievementString = PlayerPrefs.GetString(achievementPreString + achievement);
+        ParseAchievement(achievementString, id, achievement, current, max);
     }
 
-    private void ResetAchievementInPlayerPrefs(int id, string a, int current, int max)
+    private void ResetAchievementInPlayerPrefs(int id, string achievement, int current, int max)
     {
-        CreateAchievement(id, a, current, max);
-        WritePlayerPrefsAchievement(a);
+        CreateAchievement(id, achievement, current, max);
+        WritePlayerPrefsAchievement(achievement);
     }
 
-    private void ParseAchievement(string s, int id, string a, int current, int max)
+    private void ParseAchievement(string s, int id, string achievement, int current, int max)
     {
         AchievementData achievementData = new AchievementData();
 
@@ -186,28 +186,28 @@ public class AchievementSystem
         // saves it straight away.
         if (achievementData.ParseMe(s, max))
         {
-            achievements.Add(a, achievementData);
+            achievements.Add(achievement, achievementData);
         }
         else
         {
-            CreateAchievement(id, a, current, max);
-            WritePlayerPrefsAchievement(a);
+            CreateAchievement(id, achievement, current, max);
+            WritePlayerPrefsAchievement(achievement);
         }
     }
 
-    private void CreateAchievement(int id, string a, int current, int max)
+    private void CreateAchievement(int id, string achievement, int current, int max)
     {
-        AchievementData achievementData = new AchievementData(id, a, current, max);
-        achievements.Add(a, achievementData);
+        AchievementData achievementData = new AchievementData(id, achievement, current, max);
+        achievements.Add(achievement, achievementData);
     }
 
-    private void WritePlayerPrefsAchievement(string a)
+    private void WritePlayerPrefsAchievement(string achievement)
     {
-        if (achievements.ContainsKey(a))
+        if (achievements.ContainsKey(achievement))
         {
-            AchievementData achievementData = achievements[a];
+            AchievementData achievementData = achievements[achievement];
             string achievementString = achievementData.GetPlayerPrefsString();
-            PlayerPrefs.SetString(achievementPreString + a, achievementString);
+            PlayerPrefs.SetString(achievementPreString + achievement, achievementString);
         }
     }
 }
