@@ -11,9 +11,9 @@ public class AchievementTest : MonoBehaviour
 	private ShopSystem shopSystem;
 	private FlurryUpdater flurryUpdater;
 
-	private GameObject gos;
-	private GameObject goa;
-	private GameObject gof;
+	private GameObject storeKitManager;
+	private GameObject gameCenterManager;
+	private GameObject flurryManager;
 
 	/// <summary>
 	/// Managers are looked up by name. If one is absent its reference stays null and its handlers
@@ -21,9 +21,9 @@ public class AchievementTest : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		this.gos = GameObject.Find ("StoreKitManager");
-		this.goa = GameObject.Find ("GameCenterManager");
-		this.gof = GameObject.Find ("FlurryManager");
+		this.storeKitManager = GameObject.Find ("StoreKitManager");
+		this.gameCenterManager = GameObject.Find ("GameCenterManager");
+		this.flurryManager = GameObject.Find ("FlurryManager");
 	}
 
 	private void OnDestroy()
@@ -36,18 +36,18 @@ public class AchievementTest : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		if (this.shopSystem == null && this.gos != null)
+		if (this.shopSystem == null && this.storeKitManager != null)
 		{
 			// Throws if the object exists but lacks the expected component.
-			this.shopSystem = this.gos.GetComponent<ShopSystemBehavior>().shopSystem;
+			this.shopSystem = this.storeKitManager.GetComponent<ShopSystemBehavior>().shopSystem;
 		}
-		if (this.achievementSystem == null && this.goa != null)
+		if (this.achievementSystem == null && this.gameCenterManager != null)
 		{
-			this.achievementSystem = this.goa.GetComponent<AchievementBehavior>().achievementSystem;
+			this.achievementSystem = this.gameCenterManager.GetComponent<AchievementBehavior>().achievementSystem;
 		}
-		if (this.flurryUpdater == null && this.gof != null)
+		if (this.flurryUpdater == null && this.flurryManager != null)
 		{
-			this.flurryUpdater = this.gof.GetComponent<FlurryBehavior>().updater;
+			this.flurryUpdater = this.flurryManager.GetComponent<FlurryBehavior>().updater;
 		}
 	}
 
