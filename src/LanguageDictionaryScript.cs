@@ -49,40 +49,40 @@ public class LanguageDictionaryScript : MonoBehaviour {
 		}
 		
 		TextAsset textFile;
-		TextAsset textFile2;
-		TextAsset textFile3;
+		TextAsset achNameFile;
+		TextAsset achDescrFile;
 		
 		switch(sLang){
 		case SystemLanguage.French:
 			textFile = Resources.Load("lang_fr") as TextAsset;
-			textFile2 = Resources.Load("ach_name_lang_fr") as TextAsset;
-			textFile3 = Resources.Load("ach_descr_lang_fr") as TextAsset;
+			achNameFile = Resources.Load("ach_name_lang_fr") as TextAsset;
+			achDescrFile = Resources.Load("ach_descr_lang_fr") as TextAsset;
 			break;
 		case SystemLanguage.German:
 			textFile = Resources.Load("lang_de") as TextAsset;
-			textFile2 = Resources.Load("ach_name_lang_de") as TextAsset;
-			textFile3 = Resources.Load("ach_descr_lang_de") as TextAsset;
+			achNameFile = Resources.Load("ach_name_lang_de") as TextAsset;
+			achDescrFile = Resources.Load("ach_descr_lang_de") as TextAsset;
 			break;
 		case SystemLanguage.English:
 			textFile = Resources.Load("lang_en") as TextAsset;
-			textFile2 = Resources.Load("ach_name_lang_en") as TextAsset;
-			textFile3 = Resources.Load("ach_descr_lang_en") as TextAsset;
+			achNameFile = Resources.Load("ach_name_lang_en") as TextAsset;
+			achDescrFile = Resources.Load("ach_descr_lang_en") as TextAsset;
 			break;
 		case SystemLanguage.Italian:
 			textFile = Resources.Load("lang_it") as TextAsset;
-			textFile2 = Resources.Load("ach_name_lang_it") as TextAsset;
-			textFile3 = Resources.Load("ach_descr_lang_it") as TextAsset;
+			achNameFile = Resources.Load("ach_name_lang_it") as TextAsset;
+			achDescrFile = Resources.Load("ach_descr_lang_it") as TextAsset;
 			break;
 		case SystemLanguage.Spanish:
 			textFile = Resources.Load("lang_es") as TextAsset;
-			textFile2 = Resources.Load("ach_name_lang_es") as TextAsset;
-			textFile3 = Resources.Load("ach_descr_lang_es") as TextAsset;
+			achNameFile = Resources.Load("ach_name_lang_es") as TextAsset;
+			achDescrFile = Resources.Load("ach_descr_lang_es") as TextAsset;
 				break;
 		// Unsupported languages fall back to the English files.
 		default:
 			textFile = Resources.Load("lang_en") as TextAsset;
-			textFile2 = Resources.Load("ach_name_lang_en") as TextAsset;
-			textFile3 = Resources.Load("ach_descr_lang_en") as TextAsset;
+			achNameFile = Resources.Load("ach_name_lang_en") as TextAsset;
+			achDescrFile = Resources.Load("ach_descr_lang_en") as TextAsset;
 			break;
 		}
 
@@ -101,9 +101,9 @@ public class LanguageDictionaryScript : MonoBehaviour {
 			}
 		}
 		
-		if(textFile2 != null){
+		if(achNameFile != null){
 			achNameBase = new Dictionary<string, string>();
-			string[] lines = textFile2.text.Split('|');
+			string[] lines = achNameFile.text.Split('|');
 			foreach (var line in lines) {
 				string[] keyValue = line.Split('=');
 				if(keyValue.Length == 2){
@@ -112,9 +112,9 @@ public class LanguageDictionaryScript : MonoBehaviour {
 			}
 		}
 		
-		if(textFile3 != null){
+		if(achDescrFile != null){
 			achDescrBase = new Dictionary<string, string>();
-			string[] lines = textFile3.text.Split('|');
+			string[] lines = achDescrFile.text.Split('|');
 			foreach (var line in lines) {
 				string[] keyValue = line.Split('=');
 				if(keyValue.Length == 2){
