@@ -219,7 +219,7 @@ public class SettingsButtonScript : MonoBehaviour
 				case ButtonType.Language:
 					// Cycles to the next language; past Spanish the value has no name, and
 					// GetLanguage maps it to English, so the order wraps to English.
-					currentLanguage = (SelectableLanguages)currentLanguage + 1;
+					currentLanguage = currentLanguage + 1;
 					playerPrefsScript.GetOptionData().Language = GetLanguage();
 					playerPrefsScript.SaveOptionData();
 					SetLanguage();
