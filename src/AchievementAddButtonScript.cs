@@ -45,8 +45,7 @@ internal class AchievementAddButtonScript : MonoBehaviour
 			{
 				// Touch phase
 				Touch touch = Input.GetTouch(i);
-				TouchPhase phase = touch.phase;
-				switch (phase)
+				switch (touch.phase)
 				{
 					case TouchPhase.Began:
 						AddAchievement(touch.position);
