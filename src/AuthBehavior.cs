@@ -75,20 +75,20 @@ public class AuthBehavior : MonoBehaviour
         yield return www;
         if (isNotError(www.error))
         {
-            string check = null;
+            string verifier = null;
 
             foreach (string key in www.responseHeaders.Keys)
             {
                 if (key.Equals("LOCATION"))
                 {
-                    check = getOAuthVerifier(www.responseHeaders[key]);
+                    verifier = getOAuthVerifier(www.responseHeaders[key]);
                 }
             }
 
-            check = null;
+            verifier = null;
 
             AuthParams ap = new AuthParams();
-            ap.generateOAuthURL(consumer_key, consumer_secret, "POST", access_token_url, oauthtoken, oauthsecrettoken, check, null);
+            ap.generateOAuthURL(consumer_key, consumer_secret, "POST", access_token_url, oauthtoken, oauthsecrettoken, verifier, null);
 
             StartCoroutine(GetAccessTokens(ap));
         }
@@ -196,25 +196,25 @@ public class AuthBehavior : MonoBehaviour
     private void StartFlurry(bool authed)
     {
         var flurryManagerGameObject = GameObject.Find("FlurryManager");
-        FlurryBehavior fb = null;
-        FlurryUpdater fu = null;
+        FlurryBehavior flurryBehavior = null;
+        FlurryUpdater flurryUpdater = null;
         if (flurryManagerGameObject != null)
         {
-            fb = flurryManagerGameObject.GetComponent<FlurryBehavior>();
+            flurryBehavior = flurryManagerGameObject.GetComponent<FlurryBehavior>();
         }
-        if (fb != null)
+        if (flurryBehavior != null)
         {
-            fu = fb.updater;
+            flurryUpdater = flurryBehavior.updater;
         }
-        if (fu != null)
+        if (flurryUpdater != null)
         {
             if (authed)
             {
-                fu.OnAuthCompleted(authUser.username, authUser.affiliateid);
+                flurryUpdater.OnAuthCompleted(authUser.username, authUser.affiliateid);
             }
             else
             {
-                fu.OnAuthCompleted("0", "0");
+                flurryUpdater.OnAuthCompleted("0", "0");
             }
         }
         else
